@@ -1,0 +1,19 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Empty placeholder step; entering it changes no state.
+/// </summary>
+public class TutorialStateCombat07 : TutorialManager.TutorialState {
+	public TutorialStateCombat07() {
+	}
+	
+	public override void OnEnterState() {
+	}
+	
+	public override void OnExitState() {
+	}
+	
+	public override void Update() {
+	}
+}

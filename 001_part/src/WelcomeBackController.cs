@@ -1,0 +1,42 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class WelcomeBackController : MonoBehaviour 
+{
+    public string _urlImage;
+    public SimpleSprite _displayImage;
+    public Texture2D _fallBackTexture;
+
+	/// <summary>
+	/// Coroutine: up to four download attempts (tries 0 to 3), then the bundled fallback texture.
+	/// </summary>
+	IEnumerator Start()
+	{
+        int tries = 0;
+
+        while(tries <= 3)
+        {
+            using (WWW www = new WWW(_urlImage))
+            {
+                yield return www;
+                if (www.error == null && www.texture != null )
+                {
+                    www.texture.wrapMode = TextureWrapMode.Repeat;
+                    _displayImage.renderer.material.mainTexture = www.texture;
+                    _displayImage.renderer.material.mainTextureScale = Vector2.one;
+                    break;
+                }
+            }
+            ++tries;
+        }
+
+        // tries passes 3 only when every attempt failed, since a success breaks out first.
+        if (tries > 3)
+        {
+            _fallBackTexture.wrapMode = TextureWrapMode.Repeat;
+            _displayImage.renderer.material.mainTexture = _fallBackTexture;
+            _displayImage.renderer.material.mainTextureScale = Vector2.one;
+        }
+	}
+}

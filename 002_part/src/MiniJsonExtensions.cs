@@ -1,0 +1,29 @@
+using System.Collections;
+using System.Collections.Generic;
+
+public static class MiniJsonExtensions {
+
+    /// <summary>
+    /// Each overload returns whatever MiniJSON produces.
+    /// </summary>
+    public static string toJson( this Hashtable obj ) {
+        return MiniJSON.jsonEncode( obj );
+    }
+	
+	public static string toJson( this Dictionary<string, string> obj ) {
+       return MiniJSON.jsonEncode( obj );
+    }
+	
+    
+    /// <summary>
+    /// The as-casts yield null when the JSON root is not of the requested kind.
+    /// </summary>
+    public static ArrayList arrayListFromJson( this string json ) {
+        return MiniJSON.jsonDecode( json ) as ArrayList;
+    }
+    
+    
+    public static Hashtable hashtableFromJson( this string json ) {
+        return MiniJSON.jsonDecode( json ) as Hashtable;
+    }
+}
