@@ -907,7 +907,7 @@ public class CombatController : MonoBehaviour
       if (EventOnCombatEnd != null)
         EventOnCombatEnd(false, false, false);
 
-      this._resultWindowsController.ShowResultLoseWindow(data);
+      this._resultWindowsController.ShowResultDefeatWindow(data);
 
       AchievementsManager.Instance.CombatEnd(false, (_enemyController.EnemyDataWrapper.EnemyFightStyle).FightStyle, rewardInfo);
 

@@ -411,7 +411,7 @@ public class CombatDefeatWindowController : CombatWindowController
     {
         // Only a completed purchase changes the window. Any other result leaves the buy button
         // usable.
-        if ( result == BuyHelper.BuyResult.Bought ) {
+        if ( result == BuyHelper.BuyResult.Success ) {
             _buyButton.controlIsEnabled = false;
             _buyButtonObject.SetActiveRecursively( false );
             // After a purchase the restart button is rewired to Continue and no longer restarts

@@ -487,7 +487,7 @@ public class CombatVictoryWindowController : CombatWindowController
     
     private void HandleBuyResult(StoreData storeData, BuyHelper.BuyResult result)
 	{
-		if (result == BuyHelper.BuyResult.Ok)
+		if (result == BuyHelper.BuyResult.Success)
 		{
 			// _ready is set again so the skip input works for the boosted count-up.
 			_ready = true;

@@ -24,7 +24,7 @@ public class EnemySelectionController : MonoBehaviour
 	public GameObject _cursorbutton;
 	
 
-	public PlayerStats _curStats;
+	public PlayerConfig.PlayerStats _curStats;
 	
 	//Potion button struct
 	[System.Serializable]
@@ -236,14 +236,14 @@ public class EnemySelectionController : MonoBehaviour
 		// guard on the icon renderer blocks a second drink.
 		if (_playerProfile.AttackPotionUsed)
 		{
-			_itemAttackPotion.ItemData.Used = true;
+			((ItemPotion)_itemAttackPotion.ItemData).Used = true;
 			_playerProfile.AttackPotionUsed = true;
 			_buffAttackPotionIcon.renderer.enabled = true;
 		}
 		
 		if (_playerProfile.StaminaPotionUsed)
 		{
-			_itemStaminaPotion.ItemData.Used = true;
+			((ItemPotion)_itemStaminaPotion.ItemData).Used = true;
 			_playerProfile.StaminaPotionUsed = true;
 			_buffStaminaPotionIcon.renderer.enabled = true;
 		}
@@ -299,14 +299,14 @@ public class EnemySelectionController : MonoBehaviour
 		
 		// All Used flags start cleared here. Start sets the attack and stamina ones back to true
 		// when the profile says those potions were already drunk.
-		_itemHealthPotion.ItemData.Used = false;
-		_itemAttackPotion.ItemData.Used = false;
-		_itemStaminaPotion.ItemData.Used = false;
+		((ItemPotion)_itemHealthPotion.ItemData).Used = false;
+		((ItemPotion)_itemAttackPotion.ItemData).Used = false;
+		((ItemPotion)_itemStaminaPotion.ItemData).Used = false;
 		
 		InitializePotionButtons();
 		
 		//Check Health
-		if (tournamentProgression.CurrentCombat == 0 && _tier.Combats[0].Status == TournamentData.Combat.State.INIT)
+		if (tournamentProgression.CurrentCombat == 0 && _tier.Combats[0].Status == TournamentData.CombatData.CombatStatus.INIT)
 		{
 			// We're starting the whole tournament. Heal the player
 			_playerProfile.PlayerConfig.Stats.Hp = _playerProfile.PlayerConfig.Stats.BaseHp;
@@ -674,7 +674,7 @@ public class EnemySelectionController : MonoBehaviour
 		// until the icon is hidden again.
 		if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP && !_buffAttackPotionIcon.renderer.enabled)
 		{
-			_itemAttackPotion.ItemData.Used = true;
+			((ItemPotion)_itemAttackPotion.ItemData).Used = true;
 			_playerProfile.AttackPotionUsed = true;
 			_buffAttackPotionIcon.renderer.enabled = true;
 			_potionTextFeedback.SetText(_attackPowerPotionId);
@@ -695,7 +695,7 @@ public class EnemySelectionController : MonoBehaviour
 		// This uses the same once-only guard as the attack potion, keyed on the stamina buff icon.
 		if (inf.evt == POINTER_INFO.INPUT_EVENT.TAP && !_buffStaminaPotionIcon.renderer.enabled)
 		{
-			_itemStaminaPotion.ItemData.Used = true;
+			((ItemPotion)_itemStaminaPotion.ItemData).Used = true;
 			_playerProfile.StaminaPotionUsed = true;
 			_buffStaminaPotionIcon.renderer.enabled = true;
 			_buffStaminaPotionIcon.GetComponent<Animation>().Play("defenseBuffBounce");

@@ -3,7 +3,6 @@ using System.Collections;
 
 using System.Collections.Generic;
 
-using ExitGames.Client.Photon;
 
 public class ItemInventory {
 	

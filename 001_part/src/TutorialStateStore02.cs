@@ -85,7 +85,7 @@ public class TutorialStateStore02 : TutorialManager.TutorialState {
 	public void ProcessWaitItemBuy(StoreData storeData, BuyHelper.BuyResult buyResult) {
 		// Purchases of other items, or results other than Completed, leave the step waiting.
 		if(storeData.ItemData.Id == _storeItemId) {
-			if(buyResult == BuyHelper.BuyResult.Completed) {
+			if(buyResult == BuyHelper.BuyResult.Success) {
 				_owner.StoreControllerWrapper.MoveCardBuyButton(_storeItemId, -_buyButtonColliderOffset);
 				
 				(GameObject.Find("StoreInputBlocker").GetComponent(typeof(BoxCollider)) as BoxCollider).enabled = false;

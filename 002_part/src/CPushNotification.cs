@@ -1,6 +1,8 @@
 using System.Runtime.InteropServices;
 using UnityEngine;
 
+namespace SparkCore;
+
 public class CPushNotification
 {
 	#if UNITY_ANDROID && !UNITY_EDITOR

@@ -1,0 +1,47 @@
+using UnityEngine;
+
+/// <summary>
+/// The fight's clock. It stands still while paused, so timers driven by DeltaTime stop with the
+/// pause menu.
+/// </summary>
+public class CombatTime : MonoBehaviour
+{
+	private float _time;
+	private bool _paused;
+
+	public float DeltaTime
+	{
+		get { return _paused ? 0f : Time.deltaTime; }
+	}
+
+	public float CurrentTime
+	{
+		get { return _time; }
+	}
+
+	public bool IsPaused
+	{
+		get { return _paused; }
+	}
+
+	private void Update()
+	{
+		_time += DeltaTime;
+	}
+
+	public void Pause()
+	{
+		_paused = true;
+	}
+
+	public void Resume()
+	{
+		_paused = false;
+	}
+
+	public void Restart()
+	{
+		_time = 0f;
+		_paused = false;
+	}
+}

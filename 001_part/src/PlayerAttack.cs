@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// One player strike as the enemy sees it; the counterpart of EnemyAttack.
+/// </summary>
+public class PlayerAttack
+{
+	public float							AttackPower;
+	public bool								LastAttack;
+	public bool								CriticalAttack;
+	public int								ComboIndex;
+
+	public CombatEnums.AttackType			AttackType;
+	public CombatEnums.Direction			AttackDir				= CombatEnums.Direction.None;
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using SparkCore;
+
+/// <summary>
+/// Switches the device's push notifications on and off through the push plugin.
+/// </summary>
+public class PushNotificationManager : MonoBehaviour
+{
+	static private PushNotificationManager _instance;
+	static public PushNotificationManager Instance
+	{
+		get
+		{
+			if ((_instance == null) || (!_instance))
+			{
+				_instance = FindObjectOfType(typeof(PushNotificationManager)) as PushNotificationManager;
+			}
+			return _instance;
+		}
+	}
+
+	public void RegisterForPushNotification()
+	{
+		CPushNotification.ToggleEnable(true);
+	}
+
+	public void UnRegisterForPushNotification()
+	{
+		CPushNotification.ToggleEnable(false);
+	}
+}

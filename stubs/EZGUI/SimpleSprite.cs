@@ -1,0 +1,4 @@
+// Stands in for EZGUI's SimpleSprite: a single-image sprite.
+public class SimpleSprite : SpriteRoot
+{
+}

@@ -1,0 +1,60 @@
+// Engine stand-in: AudioClip and AudioSource (nothing is heard; clip and play state are kept).
+namespace UnityEngine
+{
+	public class AudioClip : Object
+	{
+		public float length = 1f;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public float volume = 1f;
+		public float pitch = 1f;
+		public bool loop;
+		public bool mute;
+		public bool playOnAwake = true;
+		public float time;
+		private bool _playing;
+
+		public bool isPlaying { get { return _playing; } }
+
+		public void Play()
+		{
+			_playing = clip != null;
+			time = 0f;
+		}
+
+		public void Stop()
+		{
+			_playing = false;
+		}
+
+		public void Pause()
+		{
+			_playing = false;
+		}
+
+		public void PlayOneShot(AudioClip clip)
+		{
+		}
+
+		internal override void Awaken()
+		{
+			if (playOnAwake)
+				Play();
+		}
+
+		internal override void Tick()
+		{
+			if (!_playing)
+				return;
+			time += Time.deltaTime * pitch;
+			if (time >= clip.length)
+			{
+				time = loop ? time - clip.length : 0f;
+				_playing = loop;
+			}
+		}
+	}
+}

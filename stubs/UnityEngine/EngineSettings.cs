@@ -1,0 +1,26 @@
+// Engine stand-in: the player's settings, read from the environment (not part of the real engine).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public static class EngineSettings
+	{
+		// The shipped content folder (data/ next to the binaries).
+		public static string DataFolder { get { return Path.Combine(AppContext.BaseDirectory, "data"); } }
+
+		// PLAYER_DATA: the app's storage (save file, PlayerPrefs, downloads); default ./player_data.
+		public static string PlayerData
+		{
+			get
+			{
+				string dir = Path.GetFullPath(Environment.GetEnvironmentVariable("PLAYER_DATA") ?? "player_data");
+				Directory.CreateDirectory(dir);
+				return dir;
+			}
+		}
+
+		// CONTENT_SERVER: a file:// URL of the content server; default the shipped data folder.
+		public static string ContentServer { get { return Environment.GetEnvironmentVariable("CONTENT_SERVER") ?? new Uri(DataFolder + "/").AbsoluteUri; } }
+	}
+}

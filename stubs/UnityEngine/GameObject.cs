@@ -1,0 +1,164 @@
+// Engine stand-in: UnityEngine.GameObject, an object holding a Transform and components.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> _components = new List<Component>();
+		internal bool _activeSelf = true;
+		internal bool _live;
+		internal bool _keepOnLoad;
+		internal Transform _transform;
+
+		public string tag = "Untagged";
+		public int layer;
+
+		public GameObject() : this("New Game Object")
+		{
+		}
+
+		public GameObject(string name)
+		{
+			this.name = name;
+			_live = !Engine.BuildingAsset;
+			_transform = new Transform();
+			Attach(_transform);
+			if (_live)
+				Engine.Register(this);
+		}
+
+		internal void Attach(Component c)
+		{
+			c._gameObject = this;
+			_components.Add(c);
+		}
+
+		public Transform transform { get { return _transform; } }
+
+		public GameObject gameObject { get { return this; } }
+
+		public Renderer renderer { get { return GetComponent<Renderer>(); } }
+
+		public bool active
+		{
+			get { return _activeSelf; }
+			set { SetActive(value); }
+		}
+
+		public bool activeSelf { get { return _activeSelf; } }
+
+		public bool activeInHierarchy { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); } }
+
+		public void SetActive(bool value)
+		{
+			if (_activeSelf == value)
+				return;
+			_activeSelf = value;
+			Engine.Refresh(this);
+		}
+
+		public void SetActiveRecursively(bool state)
+		{
+			SetAll(this, state);
+			Engine.Refresh(this);
+		}
+
+		private static void SetAll(GameObject go, bool state)
+		{
+			go._activeSelf = state;
+			foreach (Transform child in go._transform._children)
+				SetAll(child.gameObject, state);
+		}
+
+		public T AddComponent<T>() where T : Component
+		{
+			return (T)AddComponent(typeof(T));
+		}
+
+		public Component AddComponent(Type type)
+		{
+			Component c = (Component)Activator.CreateInstance(type);
+			Attach(c);
+			Engine.Refresh(this);
+			return c;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (Component c in _components)
+				if (c is T t)
+					return t;
+			return default(T);
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (Component c in _components)
+				if (type.IsInstanceOfType(c))
+					return c;
+			return null;
+		}
+
+		public T GetComponentInChildren<T>()
+		{
+			foreach (T t in GetComponentsInChildren<T>(false))
+				return t;
+			return default(T);
+		}
+
+		public T[] GetComponentsInChildren<T>()
+		{
+			return GetComponentsInChildren<T>(false);
+		}
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			List<T> found = new List<T>();
+			Collect(this, includeInactive, found);
+			return found.ToArray();
+		}
+
+		private static void Collect<T>(GameObject go, bool includeInactive, List<T> found)
+		{
+			if (!includeInactive && !go.activeInHierarchy)
+				return;
+			foreach (Component c in go._components)
+				if (c is T t)
+					found.Add(t);
+			foreach (Transform child in go._transform._children)
+				Collect(child.gameObject, includeInactive, found);
+		}
+
+		public void SendMessage(string methodName)
+		{
+			Engine.Send(this, methodName, null, false);
+		}
+
+		public void SendMessage(string methodName, object value)
+		{
+			Engine.Send(this, methodName, new[] { value }, false);
+		}
+
+		public static GameObject Find(string name)
+		{
+			// A name with '/' is a path; a leading '/' starts it at the root.
+			foreach (GameObject go in Engine.Objects())
+			{
+				string path = "/" + go._transform.Path;
+				if (go.activeInHierarchy && (!name.Contains("/") ? go.name == name : name[0] == '/' ? path == name : path.EndsWith("/" + name, StringComparison.Ordinal)))
+					return go;
+			}
+			return null;
+		}
+
+		public static GameObject FindGameObjectWithTag(string tag)
+		{
+			foreach (GameObject go in Engine.Objects())
+				if (go.activeInHierarchy && go.tag == tag)
+					return go;
+			return null;
+		}
+	}
+}

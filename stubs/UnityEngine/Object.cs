@@ -1,0 +1,102 @@
+// Engine stand-in: UnityEngine.Object, the base of every engine object (null when destroyed).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Object
+	{
+		private static int _nextId;
+		private readonly int _id = ++_nextId;
+		private string _name = "";
+		internal bool _destroyed;
+
+		public virtual string name
+		{
+			get { return _name; }
+			set { _name = value ?? ""; }
+		}
+
+		private static bool IsNull(Object o)
+		{
+			return ReferenceEquals(o, null) || o._destroyed;
+		}
+
+		public static bool operator ==(Object a, Object b)
+		{
+			bool an = IsNull(a), bn = IsNull(b);
+			return an || bn ? an && bn : ReferenceEquals(a, b);
+		}
+
+		public static bool operator !=(Object a, Object b)
+		{
+			return !(a == b);
+		}
+
+		public static implicit operator bool(Object o)
+		{
+			return !IsNull(o);
+		}
+
+		public override bool Equals(object other)
+		{
+			return other is Object o ? this == o : other == null && IsNull(this);
+		}
+
+		public override int GetHashCode()
+		{
+			return _id;
+		}
+
+		public override string ToString()
+		{
+			return name + " (" + GetType().Name + ")";
+		}
+
+		public static Object Instantiate(Object original)
+		{
+			return Engine.Clone(original);
+		}
+
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object copy = Engine.Clone(original);
+			Transform t = copy is GameObject g ? g.transform : copy is Component c ? c.transform : null;
+			if (t != null)
+			{
+				t.position = position;
+				t.rotation = rotation;
+			}
+			return copy;
+		}
+
+		public static void Destroy(Object obj)
+		{
+			Engine.Destroy(obj, 0f);
+		}
+
+		public static void Destroy(Object obj, float t)
+		{
+			Engine.Destroy(obj, t);
+		}
+
+		public static void DestroyObject(Object obj)
+		{
+			Engine.Destroy(obj, 0f);
+		}
+
+		public static void DontDestroyOnLoad(Object target)
+		{
+			GameObject go = target is GameObject g ? g : target is Component c ? c.gameObject : null;
+			if (go != null)
+				go.transform.root.gameObject._keepOnLoad = true;
+		}
+
+		public static Object FindObjectOfType(Type type)
+		{
+			foreach (Object o in Engine.FindAll(type))
+				return o;
+			return null;
+		}
+	}
+}

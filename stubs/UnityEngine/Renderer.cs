@@ -1,0 +1,60 @@
+// Engine stand-in: Renderer, MeshRenderer, Collider, Material, Shader, Texture and Texture2D (nothing is drawn).
+namespace UnityEngine
+{
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material material;
+	}
+
+	public class MeshRenderer : Renderer
+	{
+	}
+
+	public class Collider : Component
+	{
+		public bool enabled = true;
+	}
+
+	public class BoxCollider : Collider
+	{
+	}
+
+	public class Material : Object
+	{
+		public Color color = Color.white;
+		public Texture mainTexture;
+		public Vector2 mainTextureScale = Vector2.one;
+	}
+
+	public class Shader : Object
+	{
+		public static int globalMaximumLOD;
+	}
+
+	public enum TextureWrapMode
+	{
+		Repeat,
+		Clamp
+	}
+
+	public class Texture : Object
+	{
+		public TextureWrapMode wrapMode;
+		public int width;
+		public int height;
+	}
+
+	public class Texture2D : Texture
+	{
+		private Texture2D()
+		{
+		}
+
+		public Texture2D(int width, int height)
+		{
+			this.width = width;
+			this.height = height;
+		}
+	}
+}
