@@ -41,7 +41,11 @@ namespace UnityEngine
 		public T Get<T>(string fieldName)
 		{
 			if (_class == "android.content.res.Configuration")
-				return (T)Convert.ChangeType(0, typeof(T));
+			{
+				// With the slide-out gamepad: navigation has the dpad bit, navigationHidden says "open" (1).
+				int value = !EngineSettings.DeviceGamepad ? 0 : fieldName == "navigation" ? 2 : fieldName == "navigationHidden" ? 1 : 0;
+				return (T)Convert.ChangeType(value, typeof(T));
+			}
 			throw Unknown(fieldName);
 		}
 

@@ -22,5 +22,11 @@ namespace UnityEngine
 
 		// CONTENT_SERVER: a file:// URL of the content server; default the shipped data folder.
 		public static string ContentServer { get { return Environment.GetEnvironmentVariable("CONTENT_SERVER") ?? new Uri(DataFolder + "/").AbsoluteUri; } }
+
+		// DEVICE_NETWORK: the device's reachability, "wifi" (default), "3g" or "none".
+		public static string DeviceNetwork { get { return (Environment.GetEnvironmentVariable("DEVICE_NETWORK") ?? "wifi").ToLowerInvariant(); } }
+
+		// DEVICE_GAMEPAD: "open" makes the device a phone with a slide-out gamepad, slid open.
+		public static bool DeviceGamepad { get { return Environment.GetEnvironmentVariable("DEVICE_GAMEPAD") == "open"; } }
 	}
 }

@@ -18,8 +18,28 @@ namespace UnityEngine
 		LandscapeRight
 	}
 
+	public enum NetworkReachability
+	{
+		NotReachable,
+		ReachableViaCarrierDataNetwork,
+		ReachableViaLocalAreaNetwork
+	}
+
 	public static class Application
 	{
+		public static NetworkReachability internetReachability
+		{
+			get
+			{
+				switch (EngineSettings.DeviceNetwork)
+				{
+					case "3g": return NetworkReachability.ReachableViaCarrierDataNetwork;
+					case "none": return NetworkReachability.NotReachable;
+					default: return NetworkReachability.ReachableViaLocalAreaNetwork;
+				}
+			}
+		}
+
 		internal static bool _quit;
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
@@ -58,7 +78,7 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceName { get { return "stand-in"; } }
-		public static string deviceModel { get { return "Stand-in Phone"; } }
+		public static string deviceModel { get { return EngineSettings.DeviceGamepad ? "Sony Ericsson R800i" : "Stand-in Phone"; } }
 		public static string operatingSystem { get { return "Android OS 2.3.4 / API-10"; } }
 		public static string graphicsDeviceName { get { return "Stand-in GPU"; } }
 	}
