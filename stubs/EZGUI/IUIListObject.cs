@@ -4,4 +4,5 @@ using UnityEngine;
 public interface IUIListObject
 {
 	GameObject gameObject { get; }
+	Transform transform { get; }
 }

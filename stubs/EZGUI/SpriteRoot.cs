@@ -1,6 +1,7 @@
 // Stands in for EZGUI's SpriteRoot: a flat sprite's size and colour.
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteRoot : MonoBehaviour
 {
 	public float width;

@@ -1,7 +1,7 @@
 // Stands in for EZGUI's UIProgressBar: a bar with a 0..1 value and its fill sprites.
 using UnityEngine;
 
-public class UIProgressBar : SpriteRoot
+public class UIProgressBar : SpriteRoot, IPlayerText
 {
 	public SpriteRoot[] filledLayers;
 
@@ -11,6 +11,11 @@ public class UIProgressBar : SpriteRoot
 	{
 		get { return _value; }
 		set { _value = Mathf.Clamp01(value); }
+	}
+
+	public string ShownText
+	{
+		get { return Mathf.RoundToInt(_value * 100f) + "%"; }
 	}
 
 	// Corners of the filled part, in local space from the bar's left middle: top-left, bottom-left, bottom-right, top-right.

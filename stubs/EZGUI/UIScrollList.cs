@@ -1,4 +1,4 @@
-// Stands in for EZGUI's UIScrollList: an ordered list of items (the items stay where they are in the hierarchy).
+// Stands in for EZGUI's UIScrollList: an ordered list of items, held as children of the list's object.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -14,6 +14,7 @@ public class UIScrollList : MonoBehaviour
 	public void AddItem(UIListItemContainer item)
 	{
 		_items.Add(item);
+		item.transform.parent = transform;
 	}
 
 	public IUIListObject GetItem(int index)
@@ -23,9 +24,12 @@ public class UIScrollList : MonoBehaviour
 
 	public void ClearList(bool destroy)
 	{
-		if (destroy)
-			foreach (IUIListObject item in _items)
+		foreach (IUIListObject item in _items)
+		{
+			item.transform.parent = null;
+			if (destroy)
 				Destroy(item.gameObject);
+		}
 		_items.Clear();
 	}
 }

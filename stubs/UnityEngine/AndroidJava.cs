@@ -12,6 +12,7 @@ namespace UnityEngine
 		public AndroidJavaObject(string className, params object[] args)
 		{
 			_class = className;
+			_value = args.Length > 0 ? args[0] : null;
 		}
 
 		private AndroidJavaObject()
@@ -61,6 +62,10 @@ namespace UnityEngine
 					return Of("java.io.File", dir);
 				case "java.io.File.getPath":
 					return _value;
+				case "android.os.StatFs.getBlockSize":
+					return 4096;
+				case "android.os.StatFs.getAvailableBlocks":
+					return (int)Math.Min(int.MaxValue, EngineSettings.DeviceFreeSpace / 4096);
 				case "android.app.Activity.getResources":
 					return Of("android.content.res.Resources", null);
 				case "android.content.res.Resources.getConfiguration":

@@ -13,6 +13,7 @@ namespace UnityEngine
 	{
 		private static readonly Dictionary<string, Object> _cache = new Dictionary<string, Object>();
 		private static readonly Dictionary<string, Type> _types = new Dictionary<string, Type>();
+		private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>> _nulls = new System.Runtime.CompilerServices.ConditionalWeakTable<object, HashSet<string>>();
 
 		internal static void Reset()
 		{
@@ -48,11 +49,12 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static Object Load(string id, Type type)
+		// An asset by id from data/assets, or from another folder of asset files (a content bundle).
+		internal static Object Load(string id, Type type, string folder = null)
 		{
 			if (_cache.TryGetValue(id, out Object cached))
 				return type.IsInstanceOfType(cached) ? cached : null;
-			string file = Path.Combine(EngineSettings.DataFolder, "assets", id + ".json");
+			string file = Path.Combine(folder ?? Path.Combine(EngineSettings.DataFolder, "assets"), id + ".json");
 			bool was = Engine.BuildingAsset;
 			Engine.BuildingAsset = true;
 			try
@@ -121,6 +123,8 @@ namespace UnityEngine
 					Debug.LogWarning(where + ": " + target.GetType().Name + " has no field " + p.Name);
 					continue;
 				}
+				if (p.Value.ValueKind == JsonValueKind.Null)
+					_nulls.GetOrCreateValue(target).Add(f.Name);
 				try
 				{
 					f.SetValue(target, Convert(p.Value, f.FieldType, resolve));
@@ -205,7 +209,7 @@ namespace UnityEngine
 				return;
 			foreach (FieldInfo f in Engine.Fields(target.GetType()))
 			{
-				if (!Inspector(f) || f.GetValue(target) != null)
+				if (!Inspector(f) || f.GetValue(target) != null || (_nulls.TryGetValue(target, out HashSet<string> nulls) && nulls.Contains(f.Name)))
 					continue;
 				Type t = f.FieldType;
 				object value = null;
@@ -228,7 +232,7 @@ namespace UnityEngine
 					else if (t != typeof(GameObject))
 					{
 						Component c = (Component)Activator.CreateInstance(t);
-						go.Attach(c);
+						go.AttachRequiring(c);
 						value = c;
 					}
 				}

@@ -359,11 +359,11 @@ namespace UnityEngine
 			Object result;
 			if (original is GameObject go)
 			{
-				bool was = BuildingAsset;
+				bool was = BuildingAsset, loading = Loading;
 				BuildingAsset = false;
 				Loading = true;
 				GameObject root = CopyTree(go, map);
-				Loading = false;
+				Loading = loading;
 				BuildingAsset = was;
 				foreach (KeyValuePair<object, object> pair in map)
 					if (pair.Key is Component from && !(from is Transform))

@@ -15,30 +15,53 @@ namespace UnityEngine
 		// Runs the game from its first scene (data/scenes/scenes.txt) with commands one a line; returns at `quit` or end of input.
 		public static void Run(TextReader commands)
 		{
-			Engine.Reset();
-			Application.LoadLevel(0);
-			Scenes.LoadPending();
+			Begin(null);
 			string line;
-			while (!Application._quit && (line = commands.ReadLine()) != null)
+			while ((line = commands.ReadLine()) != null && Do(line))
 			{
-				line = line.Trim();
-				if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal))
-					continue;
-				Console.WriteLine("> " + line);
-				int space = line.IndexOf(' ');
-				string verb = space < 0 ? line : line.Substring(0, space);
-				string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
-				if (verb == "quit")
-					break;
-				try
-				{
-					Execute(verb, arg);
-				}
-				catch (Exception e) when (e is ArgumentException || e is FormatException)
-				{
-					Console.WriteLine("player: " + e.Message);
-				}
 			}
+			End();
+		}
+
+		// Starts a fresh world from the named scene, or from the first scene when null (tests start screens this way).
+		public static void Begin(string scene)
+		{
+			Engine.Reset();
+			if (scene == null)
+				Application.LoadLevel(0);
+			else
+				Application.LoadLevel(scene);
+			Scenes.LoadPending();
+		}
+
+		// Runs one command line; false at `quit` or once the application has quit.
+		public static bool Do(string line)
+		{
+			line = line.Trim();
+			if (Application._quit)
+				return false;
+			if (line.Length == 0 || line.StartsWith("#", StringComparison.Ordinal))
+				return true;
+			Console.WriteLine("> " + line);
+			int space = line.IndexOf(' ');
+			string verb = space < 0 ? line : line.Substring(0, space);
+			string arg = space < 0 ? "" : line.Substring(space + 1).Trim();
+			if (verb == "quit")
+				return false;
+			try
+			{
+				Execute(verb, arg);
+			}
+			catch (Exception e) when (e is ArgumentException || e is FormatException)
+			{
+				Console.WriteLine("player: " + e.Message);
+			}
+			return !Application._quit;
+		}
+
+		// Ends the run as the app's exit does.
+		public static void End()
+		{
 			Engine.SendAll("OnApplicationQuit", null);
 			PlayerPrefs.Save();
 		}

@@ -26,6 +26,16 @@ namespace UnityEngine
 		// DEVICE_NETWORK: the device's reachability, "wifi" (default), "3g" or "none".
 		public static string DeviceNetwork { get { return (Environment.GetEnvironmentVariable("DEVICE_NETWORK") ?? "wifi").ToLowerInvariant(); } }
 
+		// DEVICE_FREE_SPACE: free bytes on the device's storage; default the real free space of PLAYER_DATA's drive.
+		public static long DeviceFreeSpace
+		{
+			get
+			{
+				string value = Environment.GetEnvironmentVariable("DEVICE_FREE_SPACE");
+				return value != null ? long.Parse(value, System.Globalization.CultureInfo.InvariantCulture) : new DriveInfo(PlayerData).AvailableFreeSpace;
+			}
+		}
+
 		// DEVICE_GAMEPAD: "open" makes the device a phone with a slide-out gamepad, slid open.
 		public static bool DeviceGamepad { get { return Environment.GetEnvironmentVariable("DEVICE_GAMEPAD") == "open"; } }
 	}

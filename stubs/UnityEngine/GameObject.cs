@@ -35,6 +35,15 @@ namespace UnityEngine
 			_components.Add(c);
 		}
 
+		// Attaches a new part, with the parts its class requires ([RequireComponent]) when they are missing.
+		internal void AttachRequiring(Component c)
+		{
+			foreach (RequireComponent r in c.GetType().GetCustomAttributes(typeof(RequireComponent), true))
+				if (GetComponent(r.Type) == null)
+					AttachRequiring((Component)Activator.CreateInstance(r.Type));
+			Attach(c);
+		}
+
 		public Transform transform { get { return _transform; } }
 
 		public GameObject gameObject { get { return this; } }
@@ -80,7 +89,7 @@ namespace UnityEngine
 		public Component AddComponent(Type type)
 		{
 			Component c = (Component)Activator.CreateInstance(type);
-			Attach(c);
+			AttachRequiring(c);
 			Engine.Refresh(this);
 			return c;
 		}

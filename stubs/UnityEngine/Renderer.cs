@@ -4,7 +4,14 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public bool enabled = true;
-		public Material material;
+		[SerializeField] private Material _material;
+
+		// The renderer's own material, made on first use when none is set.
+		public Material material
+		{
+			get { return _material ?? (_material = new Material()); }
+			set { _material = value; }
+		}
 	}
 
 	public class MeshRenderer : Renderer

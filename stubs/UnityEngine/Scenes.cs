@@ -90,9 +90,11 @@ namespace UnityEngine
 			Dictionary<string, GameObject> byPath = new Dictionary<string, GameObject>();
 			List<GameObject> made = new List<GameObject>();
 			List<KeyValuePair<Component, JsonElement>> fields = new List<KeyValuePair<Component, JsonElement>>();
+			HashSet<GameObject> fromPrefab = new HashSet<GameObject>();
 			foreach (JsonElement o in objects.EnumerateArray())
 			{
-				GameObject go = Make(o.GetProperty("name").GetString(), byPath, made);
+				string name = o.GetProperty("name").GetString();
+				GameObject go = o.TryGetProperty("prefab", out JsonElement prefab) ? Prefab(name, prefab.GetString(), byPath, made, fromPrefab) : Make(name, byPath, made);
 				foreach (JsonProperty p in o.EnumerateObject())
 					switch (p.Name)
 					{
@@ -112,9 +114,9 @@ namespace UnityEngine
 									Debug.LogError(where + ": no component class " + typeName);
 									continue;
 								}
-								Component comp = type == typeof(Transform) ? go._transform : (Component)Activator.CreateInstance(type);
-								if (comp != go._transform)
-									go.Attach(comp);
+								Component comp = type == typeof(Transform) ? go._transform : fromPrefab.Contains(go) && go.GetComponent(type) != null ? go.GetComponent(type) : (Component)Activator.CreateInstance(type);
+								if (comp._gameObject != go)
+									go.AttachRequiring(comp);
 								fields.Add(new KeyValuePair<Component, JsonElement>(comp, c));
 							}
 							break;
@@ -126,6 +128,26 @@ namespace UnityEngine
 			foreach (KeyValuePair<Component, JsonElement> f in fields)
 				Assets.Placeholders(f.Key, 0);
 			return made;
+		}
+
+		// A live copy of a prefab asset at the path (its root renamed to the path's last part); later entries may set its components' fields.
+		private static GameObject Prefab(string path, string id, Dictionary<string, GameObject> byPath, List<GameObject> made, HashSet<GameObject> fromPrefab)
+		{
+			GameObject root = (GameObject)Engine.Clone(Assets.Load(id, typeof(GameObject)));
+			int slash = path.LastIndexOf('/');
+			root.name = path.Substring(slash + 1);
+			if (slash > 0)
+				root._transform.parent = Make(path.Substring(0, slash), byPath, made)._transform;
+			List<Transform> todo = new List<Transform> { root._transform };
+			for (int i = 0; i < todo.Count; i++)
+			{
+				Transform t = todo[i];
+				byPath[path + t.Path.Substring(root._transform.Path.Length)] = t.gameObject;
+				made.Add(t.gameObject);
+				fromPrefab.Add(t.gameObject);
+				todo.AddRange(t._children);
+			}
+			return root;
 		}
 
 		private static GameObject Make(string path, Dictionary<string, GameObject> byPath, List<GameObject> made)

@@ -14,10 +14,16 @@ public static class PlayerRun
 	}
 
 	// Runs the commands with PLAYER_DATA set to playerData (a fresh folder when null); the other settings
-	// (CONTENT_SERVER, DEVICE_NETWORK, DEVICE_GAMEPAD) are taken from the pairs given, else unset.
+	// (CONTENT_SERVER, DEVICE_NETWORK, DEVICE_GAMEPAD, DEVICE_FREE_SPACE) are taken from the pairs given, else unset.
 	public static string Run(string commands, string playerData = null, params string[] settings)
 	{
-		string[] names = { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD" };
+		return RunFrom(null, commands, playerData, settings);
+	}
+
+	// The same, starting from the named scene instead of the boot scene (for screens the start can't reach yet).
+	public static string RunFrom(string scene, string commands, string playerData = null, params string[] settings)
+	{
+		string[] names = { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD", "DEVICE_FREE_SPACE" };
 		foreach (string name in names)
 			Environment.SetEnvironmentVariable(name, null);
 		for (int i = 0; i + 1 < settings.Length; i += 2)
@@ -28,7 +34,13 @@ public static class PlayerRun
 		Console.SetOut(log);
 		try
 		{
-			EnginePlayer.Run(new StringReader(commands));
+			EnginePlayer.Begin(scene);
+			StringReader reader = new StringReader(commands);
+			string line;
+			while ((line = reader.ReadLine()) != null && EnginePlayer.Do(line))
+			{
+			}
+			EnginePlayer.End();
 		}
 		finally
 		{
