@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
+[RequireComponent(typeof(MeshRenderer))]
 public class SpriteText : MonoBehaviour, IPlayerText
 {
 	public string text = "";

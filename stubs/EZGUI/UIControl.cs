@@ -1,6 +1,7 @@
 // Stands in for EZGUI's common control part: label, input delegates, methodToInvoke on tap, hiding, enabling; the player's taps reach it.
 using UnityEngine;
 
+[RequireComponent(typeof(BoxCollider))]
 public abstract class UIControl : SpriteRoot, IPlayerControl
 {
 	public MonoBehaviour scriptWithMethodToInvoke;
@@ -41,7 +42,7 @@ public abstract class UIControl : SpriteRoot, IPlayerControl
 
 	public bool Tappable
 	{
-		get { return controlIsEnabled && !_hidden && gameObject.activeInHierarchy; }
+		get { return controlIsEnabled && !_hidden && gameObject.activeInHierarchy && (collider == null || collider.enabled); }
 	}
 
 	public void AddInputDelegate(EZInputDelegate del)

@@ -52,7 +52,9 @@ namespace UnityEngine
 		internal static IEnumerable<Object> FindAll(Type type)
 		{
 			foreach (GameObject go in Objects())
-				if (go.activeInHierarchy)
+				if (go.activeInHierarchy && type.IsInstanceOfType(go))
+					yield return go;
+				else if (go.activeInHierarchy)
 					foreach (Component c in go._components.ToArray())
 						if (type.IsInstanceOfType(c))
 							yield return c;

@@ -98,5 +98,10 @@ namespace UnityEngine
 				return o;
 			return null;
 		}
+
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			return new List<Object>(Engine.FindAll(type)).ToArray();
+		}
 	}
 }

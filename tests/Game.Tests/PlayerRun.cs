@@ -1,10 +1,30 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 // Runs the player in-process on made-up commands and returns what it printed.
 public static class PlayerRun
 {
+	private static Dictionary<FieldInfo, object> _statics;
+
+	// Each run starts as a new process would: the game's static fields go back to their first values.
+	private static void ResetStatics()
+	{
+		if (_statics == null)
+		{
+			_statics = new Dictionary<FieldInfo, object>();
+			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+				if (!type.ContainsGenericParameters)
+					foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly)
+							_statics[f] = f.GetValue(null);
+		}
+		foreach (KeyValuePair<FieldInfo, object> f in _statics)
+			f.Key.SetValue(null, f.Value);
+	}
+
 	// A fresh, empty PLAYER_DATA folder.
 	public static string NewPlayerData()
 	{
@@ -29,6 +49,7 @@ public static class PlayerRun
 		for (int i = 0; i + 1 < settings.Length; i += 2)
 			Environment.SetEnvironmentVariable(settings[i], settings[i + 1]);
 		Environment.SetEnvironmentVariable("PLAYER_DATA", playerData ?? NewPlayerData());
+		ResetStatics();
 		StringWriter log = new StringWriter();
 		TextWriter console = Console.Out;
 		Console.SetOut(log);
