@@ -70,7 +70,7 @@ public class AchievementsManager : MonoBehaviour, ISaveable
 		}
 	}
 
-	// Unlocking and reporting achievements to the platform's service: issue 15.
+	// Counting against goals and showing the reached ones: issue 12.
 	public void TournamentEnd()
 	{
 		throw new NotImplementedException();

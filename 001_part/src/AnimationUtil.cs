@@ -25,6 +25,11 @@ public class AnimationUtil
 		}
 	}
 
+	public bool IsPaused
+	{
+		get { return _paused; }
+	}
+
 	public void Play(AnimationClip clip, WrapMode wrapMode)
 	{
 		Prepare(clip);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -33,5 +34,33 @@ public class AssetBundlesDatabase : ScriptableObject
 	public List<BundleData> Bundles
 	{
 		get { return _bundles; }
+	}
+
+	public BundleData Find(string bundleId)
+	{
+		return _bundles.Find(b => b.Id == bundleId);
+	}
+
+	/// <summary>
+	/// The database from its JSON text, or null when the text is not a database.
+	/// </summary>
+	public static AssetBundlesDatabase FromJson(string json)
+	{
+		Hashtable root = MiniJSON.jsonDecode(json) as Hashtable;
+		if (root == null || !(root["_bundles"] is ArrayList))
+			return null;
+		AssetBundlesDatabase database = new AssetBundlesDatabase();
+		database._id = Convert.ToString(root["_id"]);
+		database._bundles = new List<BundleData>();
+		foreach (Hashtable b in (ArrayList)root["_bundles"])
+		{
+			BundleData bundle = new BundleData();
+			bundle._id = Convert.ToString(b["_id"]);
+			bundle._version = Convert.ToInt32(b["_version"]);
+			bundle._size = Convert.ToInt32(b["_size"]);
+			bundle._assetIds = (string[])((ArrayList)b["_assetIds"]).ToArray(typeof(string));
+			database._bundles.Add(bundle);
+		}
+		return database;
 	}
 }

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Resolves a late asset reference: the direct reference when it is set, otherwise the asset
-/// loaded by its id.
+/// Resolves a late asset reference: the direct reference when it is set, otherwise the asset with
+/// that id from the loaded content, else from the shipped assets.
 /// </summary>
 public static class AssetId
 {
@@ -18,6 +18,7 @@ public static class AssetId
 	{
 		if (string.IsNullOrEmpty(id))
 			return null;
-		return Resources.Load(id, typeof(T)) as T;
+		T asset = (AppManager.Instance != null) ? AppManager.Instance.LoadAsset(id, typeof(T)) as T : null;
+		return (asset != null) ? asset : Resources.Load(id, typeof(T)) as T;
 	}
 }

@@ -481,9 +481,10 @@ public class BuyHelper
 		if (result == BuyResult.FailedCostSoftCurrency)
 		{
 			int needed = _storeData.BuyCost.SoftCurrency - _playerProfile.CurrentSoftCurrency;
-			_storeData = FindPackNeeded(result, needed);
-			if (_storeData != null)
+			StoreData pack = FindPackNeeded(result, needed);
+			if (pack != null)
 			{
+				_storeData = pack;
 				StartSugestionMode(result, needed);
 			}
 			else
@@ -499,9 +500,10 @@ public class BuyHelper
 		else if (result == BuyResult.FailedCostHardCurrency)
 		{
 			int needed = _storeData.BuyCost.HardCurrency - _playerProfile.CurrentHardCurrency;
-			_storeData = FindPackNeeded(result, needed);
-			if (_storeData != null)
+			StoreData pack = FindPackNeeded(result, needed);
+			if (pack != null)
 			{
+				_storeData = pack;
 				StartSugestionMode(result, needed);
 			}
 			else

@@ -493,9 +493,7 @@ public class CombatController : MonoBehaviour
       float currentTimerCombatHUD = _playerController.PotionSystemWrapper.HealthPotionCurrentTimmer;
       float maxTimerCombatHUD     = _playerController.PotionSystemWrapper.HealthMaxTimmer;
       
-      // This test also passes when the amount is zero, so a potion with no stock is enabled again
-      // once its timer is full.
-      if(_playerConfig.ItemHealthPotion.Amount >= 0)
+      if(_playerConfig.ItemHealthPotion.Amount > 0)
       {
           if (currentTimerCombatHUD >= maxTimerCombatHUD)
               _guiController.EnablePotion(true, PlayerPotionSystem.PotionTypes.Health);
@@ -504,7 +502,7 @@ public class CombatController : MonoBehaviour
       currentTimerCombatHUD  = _playerController.PotionSystemWrapper.AttackPowerPotionCurrentTimmer;
       maxTimerCombatHUD      = _playerController.PotionSystemWrapper.AttackPowerMaxTimmer;
       
-      if(_playerConfig.ItemAttackPotion.Amount >= 0)
+      if(_playerConfig.ItemAttackPotion.Amount > 0)
       {
           if (currentTimerCombatHUD >= maxTimerCombatHUD)
               _guiController.EnablePotion(true, PlayerPotionSystem.PotionTypes.AttackPowerBuff);
@@ -514,7 +512,7 @@ public class CombatController : MonoBehaviour
       maxTimerCombatHUD      = _playerController.PotionSystemWrapper.StaminaMaxTimmer;
       
 
-      if(_playerConfig.ItemStaminaPotion.Amount >= 0)
+      if(_playerConfig.ItemStaminaPotion.Amount > 0)
       {
           if (currentTimerCombatHUD >= maxTimerCombatHUD)
               _guiController.EnablePotion(true, PlayerPotionSystem.PotionTypes.StaminaBuff);

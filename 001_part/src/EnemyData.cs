@@ -77,7 +77,7 @@ public class EnemyData : ScriptableObject {
     {
         public EnemyStageData EnemyStage;
         /// <summary>
-        /// Stored as a percentage of HitPoints; for example 50 with HitPoints 1000 is 500 points of
+        /// Stored as a fraction of HitPoints lost; for example 0.5 with HitPoints 1000 is 500 points of
         /// damage.
         /// </summary>
         public float HitPointsLostPercentage;

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The opponent raises its guard, holds the block for its block time, then lowers it and goes back to idle.
+/// The opponent raises its guard and holds it for its block time, however the player strikes; then it
+/// counter-attacks when allowed, or lowers the guard and goes back to idle.
 /// </summary>
 public class EnemyStateBlock : EnemyController.EnemyState
 {
@@ -9,42 +10,57 @@ public class EnemyStateBlock : EnemyController.EnemyState
 	{
 		StanceIn,
 		Idle,
+		Damage,
 		StanceOut
 	}
 
 	private Phase _phase;
 	private float _time;
+	private float _blockTime;
+
+	private EnemyFightStyleData FightStyle
+	{
+		get { return _owner.EnemyDataWrapper.EnemyFightStyle; }
+	}
 
 	public override void OnEnterState()
 	{
-		EnemyFightStyleData fightStyle = _owner.EnemyDataWrapper.EnemyFightStyle;
 		_phase = Phase.StanceIn;
 		_time = 0;
-		_owner.AnimationWrapper.CrossFade(fightStyle.EnemyStateBlock.AnimBlockStanceIn, fightStyle.EnemyStateCrossFade.IdleToBlockTime, WrapMode.Once);
+		_blockTime = 0;
+		_owner.AnimationWrapper.CrossFade(FightStyle.EnemyStateBlock.AnimBlockStanceIn, FightStyle.EnemyStateCrossFade.IdleToBlockTime, WrapMode.Once);
+		_owner.SoundController.OnRaiseShield();
 	}
 
 	public override void Update()
 	{
-		EnemyFightStyleData fightStyle = _owner.EnemyDataWrapper.EnemyFightStyle;
-		EnemyFightStyleData.EnemyStateBlockData blockData = fightStyle.EnemyStateBlock;
+		EnemyFightStyleData.EnemyStateBlockData blockData = FightStyle.EnemyStateBlock;
 		_time += Time.deltaTime;
+		if (_phase != Phase.StanceIn)
+		{
+			_blockTime += Time.deltaTime;
+		}
 		switch (_phase)
 		{
 			case Phase.StanceIn:
 				if (_time >= blockData.AnimStanceInTime)
 				{
 					_phase = Phase.Idle;
-					_time = 0;
 					_owner.AnimationWrapper.Play(blockData.AnimBlockIdle, WrapMode.Loop);
 					_owner.RaiseEventEnterBlockIdle();
 				}
 				break;
-			case Phase.Idle:
-				if (_time >= blockData.BlockIdleTime)
+			case Phase.Damage:
+				if (_time >= blockData.AnimDamageTime)
 				{
-					_phase = Phase.StanceOut;
-					_time = 0;
-					_owner.AnimationWrapper.CrossFade(blockData.AnimBlockStanceOut, fightStyle.EnemyStateCrossFade.BlockIdleToBlockStanceOutTime, WrapMode.Once);
+					_phase = Phase.Idle;
+					_owner.AnimationWrapper.Play(blockData.AnimBlockIdle, WrapMode.Loop);
+				}
+				break;
+			case Phase.Idle:
+				if (_blockTime >= blockData.BlockIdleTime)
+				{
+					ExitBlock(blockData);
 				}
 				break;
 			case Phase.StanceOut:
@@ -56,8 +72,32 @@ public class EnemyStateBlock : EnemyController.EnemyState
 		}
 	}
 
+	private void ExitBlock(EnemyFightStyleData.EnemyStateBlockData blockData)
+	{
+		if (_owner.CanExitIdleToAttack)
+		{
+			_owner.RaiseEventSelectNextCombo();
+			_fsm.SetNextState(_owner.StateAttack);
+		}
+		else
+		{
+			_phase = Phase.StanceOut;
+			_time = 0;
+			_owner.AnimationWrapper.CrossFade(blockData.AnimBlockStanceOut, FightStyle.EnemyStateCrossFade.BlockIdleToBlockStanceOutTime, WrapMode.Once);
+		}
+	}
+
+	public override CombatEnums.AttackedResult PlayerStartedAttack(PlayerAttack playerAttack)
+	{
+		return CombatEnums.AttackedResult.Blocked;
+	}
+
 	public override CombatEnums.AttackedResult Attacked(PlayerAttack playerAttack)
 	{
-		throw new System.NotImplementedException();
+		_phase = Phase.Damage;
+		_time = 0;
+		_owner.AnimationWrapper.CrossFade(FightStyle.EnemyStateBlock.AnimBlockDamage, FightStyle.EnemyStateCrossFade.BlockDamageTime, WrapMode.Once);
+		_owner.SoundController.OnBlock();
+		return CombatEnums.AttackedResult.Blocked;
 	}
 }

@@ -17,6 +17,7 @@ public class EnemyStateDead : EnemyController.EnemyState
 		_fallen = false;
 		_owner.AnimationWrapper.Play(animsDead[_deadAnim], WrapMode.ClampForever);
 		_owner.LoseHead();
+		_owner.SoundController.OnScream();
 	}
 
 	public override void Update()

@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The opponent loops its idle clip for the stage's idle time, then goes to attack when allowed.
+/// The opponent loops its idle clip for the stage's idle time, then goes to attack when allowed; a
+/// player's strike makes it block.
 /// </summary>
 public class EnemyStateIdle : EnemyController.EnemyState
 {
@@ -34,6 +35,13 @@ public class EnemyStateIdle : EnemyController.EnemyState
 
 	public override CombatEnums.AttackedResult PlayerStartedAttack(PlayerAttack playerAttack)
 	{
-		throw new System.NotImplementedException();
+		_fsm.SetNextState(_owner.StateBlock);
+		return CombatEnums.AttackedResult.Blocked;
+	}
+
+	// A strike that started before the opponent was idle still meets its guard.
+	public override CombatEnums.AttackedResult Attacked(PlayerAttack playerAttack)
+	{
+		return PlayerStartedAttack(playerAttack);
 	}
 }

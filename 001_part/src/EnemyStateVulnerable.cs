@@ -1,32 +1,129 @@
 using UnityEngine;
 
 /// <summary>
-/// The opponent is open to the player's strikes, takes damage by direction and bleeds by the hit points lost.
+/// After its combo the opponent is open to the player's strikes for the stage's vulnerable time: longer
+/// when the player took no hit, its own time after a parry. Each strike deals its damage by direction and
+/// shortens the opening; the opponent bleeds by the hit points lost.
 /// </summary>
 public class EnemyStateVulnerable : EnemyController.EnemyState
 {
+	private CombatEnums.AttackedResult _opening;
+	private float _time;
+	private float _windowTime;
+	private float _subTime;
+	private float _damageTime;
+
 	private Renderer _damageRenderer;
 	private Texture _cleanTexture;
 	private Texture2D _damageTexture;
 
+	private EnemyFightStyleData.EnemyStateVulnerableData VulnerableData
+	{
+		get { return _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateVulnerable; }
+	}
+
 	public override void OnEnterState()
 	{
-		throw new System.NotImplementedException();
+		EnemyData.EnemyStageVariationData stage = _owner.EnemyDataWrapper.EnemyStageVariation[_owner.CurrentStage];
+		EnemyFightStyleData.EnemyStateCrossFadeData crossFade = _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateCrossFade;
+		_opening = _owner.StateAttack.LastResult;
+		_time = 0;
+		_damageTime = 0;
+		_windowTime = _owner.StateAttack.Perfect ? stage.VulnerablePerfectTime : stage.VulnerableNotPerfectTime;
+		_subTime = VulnerableData.VulnerableSubTime;
+		if (_opening == CombatEnums.AttackedResult.Blocked)
+		{
+			_subTime = VulnerableData.VulnerableBlockSubTime;
+			_damageTime = VulnerableData.DamageBlockAnimTime;
+			_owner.AnimationWrapper.CrossFade(VulnerableData.AnimDamageBlock, crossFade.AttackToVulnerableBlock, WrapMode.Once);
+		}
+		else if (_opening == CombatEnums.AttackedResult.Parried)
+		{
+			_windowTime = stage.VulnerableParryTime;
+			_subTime = VulnerableData.VulnerableParrySubTime;
+			_owner.AnimationWrapper.Play(VulnerableData.AnimDamageParryIdle, WrapMode.Loop);
+		}
+		else
+		{
+			_owner.AnimationWrapper.Play(VulnerableData.AnimDamageIdle, WrapMode.Loop);
+		}
 	}
 
 	public override void Update()
 	{
-		throw new System.NotImplementedException();
+		_time += Time.deltaTime;
+		if (_opening == CombatEnums.AttackedResult.Blocked)
+		{
+			_owner.RaiseEventVulnerableBlock(_time / VulnerableData.DamageBlockAnimTime);
+		}
+		else if (_opening == CombatEnums.AttackedResult.Parried)
+		{
+			_owner.RaiseEventVulnerableParry(_time / VulnerableData.DamageParryIdleAnimTime);
+		}
+		if (_damageTime > 0)
+		{
+			_damageTime -= Time.deltaTime;
+			if (_damageTime <= 0)
+			{
+				_owner.AnimationWrapper.CrossFade(VulnerableData.AnimDamageIdle, _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateCrossFade.VulnerableDamageTime, WrapMode.Loop);
+			}
+		}
+		else if (_time >= _windowTime)
+		{
+			_fsm.SetNextState(_owner.StateIdle);
+		}
 	}
 
 	public override CombatEnums.AttackedResult Attacked(PlayerAttack playerAttack)
 	{
-		throw new System.NotImplementedException();
+		bool strong = playerAttack.AttackType == CombatEnums.AttackType.Strong;
+		_owner.AnimationWrapper.CrossFade(DamageClip(playerAttack.AttackDir, strong), _owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateCrossFade.VulnerableDamageCancelTime, WrapMode.Once);
+		_damageTime = strong ? VulnerableData.DamageStrongAnimTime : VulnerableData.DamageWeakAnimTime;
+		_windowTime -= _subTime;
+		_owner.SoundController.OnDamage(playerAttack.AttackType);
+		_owner.ReduceHitPoints(playerAttack.AttackPower, playerAttack.AttackType);
+		SetDamageTexture();
+		return CombatEnums.AttackedResult.Hit;
 	}
 
+	// Left, right, up or down: the side of the strike's direction, diagonals by their sideways part.
+	private AnimationClip DamageClip(CombatEnums.Direction direction, bool strong)
+	{
+		EnemyFightStyleData.EnemyStateVulnerableData v = VulnerableData;
+		switch (direction)
+		{
+			case CombatEnums.Direction.Up:
+				return strong ? v.AnimDamageStrongUp : v.AnimDamageWeakUp;
+			case CombatEnums.Direction.Down:
+				return strong ? v.AnimDamageStrongDown : v.AnimDamageWeakDown;
+			case CombatEnums.Direction.UpLeft:
+			case CombatEnums.Direction.Left:
+			case CombatEnums.Direction.DownLeft:
+				return strong ? v.AnimDamageStrongLeft : v.AnimDamageWeakLeft;
+			default:
+				return strong ? v.AnimDamageStrongRight : v.AnimDamageWeakRight;
+		}
+	}
+
+	// One of four blood textures by the share of hit points lost, none before the first.
 	public void SetDamageTexture()
 	{
-		throw new System.NotImplementedException();
+		if (_damageRenderer == null)
+		{
+			_damageRenderer = _owner.EnemyModelSpawner.ModelInstance.GetComponentInChildren<Renderer>();
+			if (_damageRenderer == null)
+			{
+				return;
+			}
+			_cleanTexture = _damageRenderer.material.mainTexture;
+		}
+		float lost = 1 - _owner.CurrentHitPoints / _owner.InitialHitPoints;
+		Texture2D[] textures = { VulnerableData.BloodTexture0, VulnerableData.BloodTexture1, VulnerableData.BloodTexture2, VulnerableData.BloodTexture3 };
+		_damageTexture = lost > 0 ? textures[Mathf.Min(3, (int)(lost * 4))] : null;
+		if (SettingsManager.Instance.ViolenceEnabled)
+		{
+			ReEvalDamageTexture();
+		}
 	}
 
 	public void ClearDamageTexture()
@@ -41,7 +138,7 @@ public class EnemyStateVulnerable : EnemyController.EnemyState
 	{
 		if (_damageRenderer != null)
 		{
-			_damageRenderer.material.mainTexture = _damageTexture;
+			_damageRenderer.material.mainTexture = _damageTexture != null ? _damageTexture : _cleanTexture;
 		}
 	}
 }

@@ -34,6 +34,7 @@ public class FilterController : MonoBehaviour
 		for (int i = 0; i < categories.Length; i++)
 		{
 			GameObject filter = GameObject.Instantiate(_filterPrefab) as GameObject;
+			filter.name = categories[i].CategoryId;
 			Utils.SetParent(filter.transform, _filterAnchor);
 			filter.transform.localPosition = new Vector3(0.0f, -i * _filterSpacing, 0.0f);
 

@@ -584,6 +584,7 @@ public class GameManager : MonoBehaviour
     private void OnApplicationPause(bool paused) 
     {     
         Debug.Log("[TJ] GameManager.OnApplicationPause paused=" + paused + " TapjoyManagerWrapper.tapjoyInit=" + TapjoyManagerWrapper.tapjoyInit);
+        ApplicationStateChanged(paused);
         if (!paused && TapjoyManagerWrapper.tapjoyInit)
         {
             Debug.Log("[TJ] calling Tapjoy getpoints()");        
@@ -961,6 +962,7 @@ public class GameManager : MonoBehaviour
         }
         
         NewGame();
+        Save();
         return false;
     }
 

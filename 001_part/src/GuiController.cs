@@ -7,7 +7,7 @@ using UnityEngine;
 /// and the button itself is; potion buttons also need the potion menu open. The HUD buttons turn
 /// into InputController presses.
 /// </summary>
-public class GuiController : MonoBehaviour, IInputInterface
+public class GuiController : MonoBehaviour
 {
 	public LifeBar _playerLifeBar;
 	public LifeBar _enemyLifeBar;
@@ -61,6 +61,7 @@ public class GuiController : MonoBehaviour, IInputInterface
 	private CombatEnums.Buttons _pressedButton;
 	private bool[] _potionReady = new bool[3];
 	private float _potionBlinkTime;
+	private Action _hiddenBarChanges;
 	private float _blinkTimer;
 
 	private void Awake()
@@ -79,6 +80,7 @@ public class GuiController : MonoBehaviour, IInputInterface
 			}
 		}
 		ResetButtons();
+		DisableBuffIconRender();
 	}
 
 	private void Update()
@@ -132,7 +134,7 @@ public class GuiController : MonoBehaviour, IInputInterface
 			{
 				bool potion = button >= CombatEnums.Buttons.HealthPotion && button <= CombatEnums.Buttons.StaminaPotion;
 				shown = shown && _visible && (!potion || _potionMenuOpen);
-				active = active && _enabled && !(button == CombatEnums.Buttons.Block && _blockStaminaOut);
+				active = active && (_enabled || button == CombatEnums.Buttons.Pause) && !(button == CombatEnums.Buttons.Block && _blockStaminaOut);
 			}
 			_buttons[i].Hide(!shown);
 			_buttons[i].controlIsEnabled = shown && active;
@@ -156,14 +158,30 @@ public class GuiController : MonoBehaviour, IInputInterface
 	}
 
 	#region bars
+	/// <summary>
+	/// A bar change while the HUD is hidden waits until it shows again, as a hidden bar cannot
+	/// show its popups.
+	/// </summary>
+	private void BarChange(Action change)
+	{
+		if (_visible)
+		{
+			change();
+		}
+		else
+		{
+			_hiddenBarChanges += change;
+		}
+	}
+
 	public void SetupStaminaBar(float stamina)
 	{
-		_staminaBar.setFullLife(stamina);
+		BarChange(delegate { _staminaBar.setFullLife(stamina); });
 	}
 
 	public void StaminaChangedHandler(float curStamina, float maxStamina)
 	{
-		_staminaBar.ChangeLife(curStamina, maxStamina, false);
+		BarChange(delegate { _staminaBar.ChangeLife(curStamina, maxStamina, false); });
 	}
 
 	public void SpecialAttackChangedHandler(float currentPoints, float maxPoints, int level)
@@ -173,17 +191,17 @@ public class GuiController : MonoBehaviour, IInputInterface
 
 	public void PlayerLifeBarChanged(float currentHitPoints, float maxHitPoints, bool flash)
 	{
-		_playerLifeBar.ChangeLife(currentHitPoints, maxHitPoints, flash);
+		BarChange(delegate { _playerLifeBar.ChangeLife(currentHitPoints, maxHitPoints, flash); });
 	}
 
 	public void EnemyLifeBarChanged(float currentHitPoints, float maxHitPoints, bool flash)
 	{
-		_enemyLifeBar.ChangeLife(currentHitPoints, maxHitPoints, flash);
+		BarChange(delegate { _enemyLifeBar.ChangeLife(currentHitPoints, maxHitPoints, flash); });
 	}
 
 	public void SetupEnemyEnergyBar(float maxHitPoints)
 	{
-		_enemyLifeBar.setFullLife(maxHitPoints);
+		BarChange(delegate { _enemyLifeBar.setFullLife(maxHitPoints); });
 	}
 
 	public void BuffStaminaBar(bool buff)
@@ -199,11 +217,6 @@ public class GuiController : MonoBehaviour, IInputInterface
 		ApplyButtons();
 	}
 
-	public void EnableButtons(bool enable)
-	{
-		Enable(enable);
-	}
-
 	/// <summary>
 	/// Showing the bars again re-activates every child, so the special meter is set back to its
 	/// level afterwards.
@@ -215,13 +228,22 @@ public class GuiController : MonoBehaviour, IInputInterface
 		if (visible)
 		{
 			_specialAttackMeter.restoreState();
+			Action changes = _hiddenBarChanges;
+			_hiddenBarChanges = null;
+			if (changes != null)
+			{
+				changes();
+			}
 		}
 		ApplyButtons();
 	}
 
+	/// <summary>
+	/// The pause button stays usable while paused, shown pressed, and resumes the fight.
+	/// </summary>
 	public void TogglePause(bool paused)
 	{
-		SetButton(CombatEnums.Buttons.Pause, _buttonVisible, !paused);
+		ShowPressed(_pauseButton, paused);
 	}
 
 	public void CinematicsStrip(bool enable, bool showSkip)
@@ -499,16 +521,6 @@ public class GuiController : MonoBehaviour, IInputInterface
 				_inputController.Pause(false);
 				break;
 		}
-	}
-
-	public void setGestureData(Gesture.GestureData data)
-	{
-		throw new NotImplementedException();
-	}
-
-	public void handledInput(InputController.PossibleInputs input)
-	{
-		throw new NotImplementedException();
 	}
 	#endregion
 }

@@ -568,7 +568,7 @@ public class ItemCardController : MonoBehaviour
 			}
 			
 			// bonus
-			if( storeItemHelmet.XpFactor > 0.01f )
+			if( storeItemHelmet.XpFactor >= 0.01f )
 			{
 				int percent = Mathf.RoundToInt( storeItemHelmet.XpFactor * 100.0f );
 				this.SetItemBonus( "+" + percent.ToString() + "% " + LocaleManager.GetString( this._bonusXp ) );
@@ -690,7 +690,7 @@ public class ItemCardController : MonoBehaviour
 		ItemSubscription ItemSubscription = (ItemSubscription)this.StoreItemData.ItemData;
 		
 		// IAP button shows only when the subscription is not owned.
-		if( this._playerProfile.PlayerInventory.GetItemAmount( ItemSubscription ) <= 0 )
+		if( !this._playerProfile.HasSubscribed( ItemSubscription.SubscriptionID ) )
 		{
 			this._btnBuyIAP.GetComponent<ButtonCard>().Setup();
 			this._btnBuyIAP.renderer.enabled 	= true;

@@ -2,7 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The league menu: picks a league, tournament set and tournament, with the elite tournament window.
+/// The league menu: lists the current league's tournaments, marks the finished ones and starts the
+/// one tapped; an elite tournament asks first in the elite window.
 /// </summary>
 public class LeagueMenuController : MonoBehaviour
 {
@@ -11,10 +12,18 @@ public class LeagueMenuController : MonoBehaviour
 	/// </summary>
 	public Action<int, int, int> OnTournamentSelectionDelegate;
 
+	public GameObject _tournamentButtonPrefab;
+	public Transform _tournamentList;
+	public float _tournamentSpacing;
+	public GameObject _eliteWindowPrefab;
+	public PackedSprite _statsPointsBuffer;
+
 	private League[] _leagues;
 	private int _currentLeagueIndex;
 	private PlayerProfile _playerProfile;
 	private bool _eliteWindowShowed;
+	private int _eliteSetIndex;
+	private int _eliteTournamentIndex;
 
 	/// <summary>
 	/// True while the elite tournament window is open.
@@ -35,9 +44,97 @@ public class LeagueMenuController : MonoBehaviour
 		_playerProfile = playerProfile;
 	}
 
-	// Builds the menu from the leagues: issue 7.
+	// One button per tournament of the current league, set after set; nothing without Init.
 	private void Start()
 	{
-		throw new NotImplementedException();
+		if (_leagues == null)
+		{
+			return;
+		}
+
+		_statsPointsBuffer.renderer.enabled = _playerProfile.StatPointsBuffer > 0;
+
+		League.TournamentSet[] sets = _leagues[_currentLeagueIndex].TournamentSets;
+		int count = 0;
+		for (int s = 0; s < sets.Length; s++)
+		{
+			for (int t = 0; t < sets[s].Tournaments.Length; t++)
+			{
+				TournamentData tournament = sets[s].Tournaments[t];
+				GameObject entry = (GameObject)Instantiate(_tournamentButtonPrefab);
+				entry.name = "Tournament" + (count + 1);
+				Utils.SetParent(entry.transform, _tournamentList);
+				entry.transform.localPosition = new Vector3(0.0f, -_tournamentSpacing * count, 0.0f);
+				count++;
+
+				UIButton button = entry.transform.Find("Button").GetComponent<UIButton>();
+				button.Text = tournament.NameTextId;
+				// A tournament counts as finished once LeagueManager has seen its last tier won.
+				entry.transform.Find("Finished").gameObject.SetActiveRecursively(tournament.TimesCompleted > 0);
+
+				int setIndex = s;
+				int tournamentIndex = t;
+				button.AddInputDelegate(delegate(ref POINTER_INFO ptr)
+				{
+					if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP)
+					{
+						TournamentTapped(tournamentIndex, setIndex);
+					}
+				});
+			}
+		}
+	}
+
+	private void TournamentTapped(int tournamentIndex, int setIndex)
+	{
+		if (_leagues[_currentLeagueIndex].TournamentSets[setIndex].Tournaments[tournamentIndex].Elite)
+		{
+			_eliteSetIndex = setIndex;
+			_eliteTournamentIndex = tournamentIndex;
+			GameObject window = WindowManager.Instance.CreateWindow(_eliteWindowPrefab);
+			UIButton fight = window.transform.Find("Fight").GetComponent<UIButton>();
+			fight.scriptWithMethodToInvoke = this;
+			fight.methodToInvoke = "EliteConfirmed";
+			UIButton close = window.transform.Find("Close").GetComponent<UIButton>();
+			close.scriptWithMethodToInvoke = this;
+			close.methodToInvoke = "EliteClosed";
+			_eliteWindowShowed = true;
+		}
+		else
+		{
+			SelectTournament(tournamentIndex, setIndex);
+		}
+	}
+
+	private void EliteConfirmed()
+	{
+		EliteClosed();
+		SelectTournament(_eliteTournamentIndex, _eliteSetIndex);
+	}
+
+	private void EliteClosed()
+	{
+		WindowManager.Instance.CloseAllWindows();
+		_eliteWindowShowed = false;
+	}
+
+	private void SelectTournament(int tournamentIndex, int setIndex)
+	{
+		if (OnTournamentSelectionDelegate != null)
+		{
+			OnTournamentSelectionDelegate(tournamentIndex, _currentLeagueIndex, setIndex);
+		}
+	}
+
+	///! Handler for the store button
+	public void GoToStore()
+	{
+		GameManager.Instance.GotoState(GameManager.State.STORE);
+	}
+
+	///! Handler for the player stats button
+	public void GoToStats()
+	{
+		GameManager.Instance.GotoState(GameManager.State.PLAYER_STATUS);
 	}
 }

@@ -312,5 +312,6 @@ public class LifeBar : MonoBehaviour
     {
         _myBar.Value = 1;
         _myYellowBar.Value = 1;
+        _amountOfLife = maxHitPoints;
     }
 }

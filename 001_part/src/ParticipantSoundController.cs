@@ -34,6 +34,36 @@ public class ParticipantSoundController : MonoBehaviour
 		System.Array.Copy(voices, _voicesOver, count);
 	}
 
+	public void OnBlock()
+	{
+		PlayRandom(_blockClip);
+	}
+
+	public void OnRaiseShield()
+	{
+		PlayRandom(_raiseShieldClip);
+	}
+
+	public void OnDamage(CombatEnums.AttackType attackType)
+	{
+		PlayRandom(attackType == CombatEnums.AttackType.Strong ? _damageStrongClip : _damageWeakClip);
+	}
+
+	public void OnSlowDown()
+	{
+		PlayRandom(_slowDownClip);
+	}
+
+	public void OnScream()
+	{
+		PlayRandom(_screams);
+	}
+
+	protected void PlayRandom(AudioClip[] bank)
+	{
+		SoundManager.Instance.PlaySoundEffect(GetRandomSFXFromBank(bank));
+	}
+
 	// Null for an empty or missing bank.
 	protected AudioClip GetRandomSFXFromBank(AudioClip[] bank)
 	{

@@ -2,21 +2,29 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The player's side of a fight, the mirror of EnemyController: input, hit points, stamina,
-/// special points and potions, and the events the HUD, text feedback, crowd and analytics listen
-/// to. Hit points and stamina live in PlayerConfig.Stats. Init must run before the enemy's Start,
-/// which opens the first stage transition.
+/// The player's side of a fight, the mirror of EnemyController: input, strikes and combos, block,
+/// dodge, parry, the special attack, potions, hit points, stamina and special points, and the
+/// events the HUD, text feedback, crowd and analytics listen to. Hit points and stamina live in
+/// PlayerConfig.Stats. Init must run before the enemy's Start, which opens the first stage
+/// transition. Timers run on the combat clock and stop while CanUpdate is off.
 /// </summary>
 public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 {
 	public delegate void ReduceHitPointsHandler(ref float amount);
 
-	public PlayerCombatData _playerCombatData;
 	/// <summary>
-	/// A full level of special points allows a special attack of that level.
+	/// What the player's sword is doing: nothing, a strike before its hit, the blend after it (open
+	/// to the next strike of the combo), or the special attack.
 	/// </summary>
-	public float _specialAttackPointsPerLevel = 100f;
-	public int _specialAttackLevels = 3;
+	private enum Swing
+	{
+		Idle,
+		Strike,
+		Blend,
+		Special
+	}
+
+	public PlayerCombatData _playerCombatData;
 
 	private IEnemyController _enemy;
 	private ICombatCamera _combatCamera;
@@ -34,8 +42,21 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	private bool _hudRefreshPending;
 	private bool _paused;
 	private bool _combatEnded;
+
+	private Swing _swing;
+	private float _swingTimer;
+	private PlayerAttack _attack;
+	private int _comboIndex;
+	private CombatEnums.Direction _queuedDirection = CombatEnums.Direction.None;
+	private float _queuedAngle;
+	private int _specialLevel;
+	private bool _specialDamageDone;
+	private bool _parryWindow;
+
 	private bool _blocking;
+	private bool _outOfStamina;
 	private CombatEnums.DodgeDirection _dodgeDirection = CombatEnums.DodgeDirection.None;
+	private float _dodgeTimer;
 	private bool _attackPowerBuffActive;
 	private float _attackPowerBuff;
 	private bool _staminaBuffActive;
@@ -132,7 +153,6 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	public Action<int> EventSpecialAttack;
 	public Action<int, bool> EventSpecialAttackResult;
 	#endregion
-
 	#region properties
 	public PlayerConfig PlayerConfig
 	{
@@ -162,22 +182,29 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
 	public int SpecialAttackLevel
 	{
-		get { return (int)(_specialAttackPoints / _specialAttackPointsPerLevel); }
+		get { return (int)(_specialAttackPoints / _playerCombatData.SpecialAttack.PointsPerLevel); }
 	}
 
 	/// <summary>
-	/// Kept between 0 and a full last level; every change is shown on the special meter.
+	/// Kept between 0 and a full last level; every change is shown on the special meter, and the
+	/// special button is enabled from the first full level.
 	/// </summary>
 	public float SpecialAttackPoints
 	{
 		get { return _specialAttackPoints; }
 		set
 		{
-			float maxPoints = _specialAttackPointsPerLevel * _specialAttackLevels;
+			PlayerCombatData.SpecialAttackData special = _playerCombatData.SpecialAttack;
+			float maxPoints = special.PointsPerLevel * special.Levels;
+			int oldLevel = SpecialAttackLevel;
 			_specialAttackPoints = Mathf.Clamp(value, 0f, maxPoints);
 			if (EventSpecialAttackPointsChangedHandler != null)
 			{
 				EventSpecialAttackPointsChangedHandler(_specialAttackPoints, maxPoints, SpecialAttackLevel);
+			}
+			if ((oldLevel == 0) != (SpecialAttackLevel == 0))
+			{
+				Raise(EventEnableSpecialAttack, _canHandleSpecialAttack && SpecialAttackLevel > 0);
 			}
 		}
 	}
@@ -218,6 +245,9 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		set { _canHandleSpecialAttack = value; }
 	}
 
+	/// <summary>
+	/// Lets a swipe made during a strike start the next strike once this one has hit.
+	/// </summary>
 	public bool CanQueueAttack
 	{
 		get { return _canQueueAttack; }
@@ -286,13 +316,14 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_playerConfig.Stats.Stamina = _playerConfig.Stats.BaseStamina;
 		_potionSystem.Init(PotionCooldown(PlayerPotionSystem.PotionTypes.Health), PotionCooldown(PlayerPotionSystem.PotionTypes.AttackPowerBuff),
 			PotionCooldown(PlayerPotionSystem.PotionTypes.StaminaBuff));
+		_statistics.Init(_playerCombatData.Statistics);
 		_specialAttackPoints = 0f;
 		_currentStage = 0;
 		_stageTransition = false;
 		_combatEnded = false;
 		_paused = false;
-		_blocking = false;
-		_dodgeDirection = CombatEnums.DodgeDirection.None;
+		StopActions();
+		_outOfStamina = false;
 		_attackPowerBuffActive = false;
 		_staminaBuffActive = false;
 		_hudRefreshPending = true;
@@ -304,6 +335,20 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		{
 			UseStaminaPotion(true);
 		}
+	}
+
+	/// <summary>
+	/// Ends any strike, special attack, block, dodge and parry at once.
+	/// </summary>
+	private void StopActions()
+	{
+		_swing = Swing.Idle;
+		_comboIndex = 0;
+		_queuedDirection = CombatEnums.Direction.None;
+		_parryWindow = false;
+		_blocking = false;
+		_dodgeDirection = CombatEnums.DodgeDirection.None;
+		_dodgeTimer = 0f;
 	}
 
 	public void Restart()
@@ -320,10 +365,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		{
 			EventHitPointsChanged(_playerConfig.Stats.Hp, _playerConfig.Stats.BaseHp, CombatEnums.AttackType.Weak);
 		}
-		if (EventDisableBuffIcons != null)
-		{
-			EventDisableBuffIcons();
-		}
+		Raise(EventDisableBuffIcons);
 		RefreshHud();
 	}
 
@@ -336,6 +378,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_hudRefreshPending = false;
 		RaiseStaminaChanged();
 		SpecialAttackPoints = _specialAttackPoints;
+		Raise(EventEnableSpecialAttack, _canHandleSpecialAttack && SpecialAttackLevel > 0);
 		for (int i = 0; i < 3; i++)
 		{
 			RaisePotionState((PlayerPotionSystem.PotionTypes)i);
@@ -363,8 +406,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	public void ForceIdle()
 	{
 		_stageTransition = false;
-		_blocking = false;
-		_dodgeDirection = CombatEnums.DodgeDirection.None;
+		StopActions();
 		if (_hudRefreshPending)
 		{
 			RefreshHud();
@@ -387,8 +429,54 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 				FinishStageTransition();
 			}
 		}
+		if (_combatEnded)
+		{
+			return;
+		}
+		UpdateStamina(deltaTime);
+		if (_dodgeTimer > 0f)
+		{
+			_dodgeTimer -= deltaTime;
+			if (_dodgeTimer <= 0f)
+			{
+				_combatCamera.ExecuteDodgeBack();
+			}
+		}
+		if (_swing != Swing.Idle)
+		{
+			_swingTimer += deltaTime;
+			UpdateSwing();
+		}
 	}
 
+	private void UpdateSwing()
+	{
+		PlayerCombatData.AttackData attackData = _playerCombatData.Attack;
+		switch (_swing)
+		{
+			case Swing.Strike:
+				if (_swingTimer >= attackData.HitTime)
+				{
+					StrikeHits();
+				}
+				break;
+			case Swing.Blend:
+				if (_swingTimer >= attackData.BlendTime)
+				{
+					_swing = Swing.Idle;
+					_comboIndex = 0;
+				}
+				break;
+			case Swing.Special:
+				UpdateSpecialAttack();
+				break;
+		}
+	}
+
+	/// <summary>
+	/// Input counts only in the fight itself: not paused, not in a stage transition, not after the
+	/// end.
+	/// </summary>
 	private bool AcceptsInput
 	{
 		get { return !_paused && !_combatEnded && !_stageTransition; }
@@ -463,9 +551,137 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	#endregion
 
 	#region IPlayerController
+	/// <summary>
+	/// An enemy strike lands. A dodge in progress avoids it, a held block takes a share of it for
+	/// the attack's stamina, and anything else takes it whole. A dodge or block the attack does not
+	/// allow, or a block without the stamina for it, fails.
+	/// </summary>
 	public CombatEnums.AttackedResult Attacked(EnemyAttack enemyAttack)
 	{
-		throw new NotImplementedException();
+		if (_combatEnded)
+		{
+			return CombatEnums.AttackedResult.None;
+		}
+		_parryWindow = false;
+		bool last = enemyAttack.EnemyLastAttack;
+		float damage = enemyAttack.AttackPower;
+		if (_dodgeTimer > 0f)
+		{
+			if (enemyAttack.PlayerCanDodge)
+			{
+				Raise(last ? EventLastAttackDodgeSuccessful : EventRegularDodgeSuccessful);
+				GoodDefence(last);
+				return CombatEnums.AttackedResult.Dodged;
+			}
+			Raise(last ? EventLastAttackDodgeFailed : EventRegularDodgeFailed);
+		}
+		else if (_blocking)
+		{
+			bool blocked = enemyAttack.PlayerCanBlock && DrainStamina(enemyAttack.StaminaDrain);
+			if (blocked)
+			{
+				Raise(EventBlockDamage);
+				Raise(last ? EventLastAttackBlockSuccessful : EventRegularBlockSuccessful);
+				_combatCamera.ExecuteShake(ShakeCameraBehaviour.ShakeConfig.WEAK);
+				GoodDefence(last);
+			}
+			else
+			{
+				Raise(last ? EventLastAttackBlockFailed : EventRegularBlockFailed);
+			}
+			if (_outOfStamina)
+			{
+				_blocking = false;
+				Raise(EventBlockPressed, false);
+				Raise(EventOutOfStamina, true);
+			}
+			if (blocked)
+			{
+				ReduceHitPoints(damage * _playerCombatData.Defence.BlockDamageFactor, enemyAttack.AttackType);
+				return CombatEnums.AttackedResult.Blocked;
+			}
+		}
+		_swing = Swing.Idle;
+		_comboIndex = 0;
+		_queuedDirection = CombatEnums.Direction.None;
+		_combatCamera.ExecuteDamage(enemyAttack.AttackType == CombatEnums.AttackType.Strong ? DamageCameraBehaiour.DamageConfig.STRONG : DamageCameraBehaiour.DamageConfig.WEAK);
+		_statistics.AddCrowdPoints(-1f);
+		ReduceHitPoints(damage, enemyAttack.AttackType);
+		return CombatEnums.AttackedResult.Hit;
+	}
+
+	private void GoodDefence(bool lastAttack)
+	{
+		_statistics.AddCrowdPoints(lastAttack ? 3f : 1f);
+		SpecialAttackPoints += _playerCombatData.SpecialAttack.PointsPerDefence;
+	}
+
+	/// <summary>
+	/// False, with the stamina emptied, when the drain is more than what is left. Empty stamina
+	/// locks the block until it has regenerated.
+	/// </summary>
+	private bool DrainStamina(float drain)
+	{
+		if (_staminaBuffActive && _staminaBuffFactor > 0f)
+		{
+			drain /= _staminaBuffFactor;
+		}
+		PlayerConfig.PlayerStats stats = _playerConfig.Stats;
+		bool enough = stats.Stamina >= drain;
+		stats.Stamina = enough ? stats.Stamina - drain : 0f;
+		_outOfStamina = stats.Stamina <= 0f;
+		RaiseStaminaChanged();
+		return enough;
+	}
+
+	/// <summary>
+	/// Stamina comes back while the player is not blocking; out of stamina the block returns once
+	/// the recovered ratio is reached.
+	/// </summary>
+	private void UpdateStamina(float deltaTime)
+	{
+		PlayerConfig.PlayerStats stats = _playerConfig.Stats;
+		if (_blocking || stats.Stamina >= stats.BaseStamina)
+		{
+			return;
+		}
+		stats.Stamina = Mathf.Min(stats.Stamina + _playerCombatData.Defence.StaminaRegenPerSecond * deltaTime, stats.BaseStamina);
+		RaiseStaminaChanged();
+		if (_outOfStamina && stats.Stamina >= stats.BaseStamina * _playerCombatData.Defence.StaminaRecoveredRatio)
+		{
+			_outOfStamina = false;
+			Raise(EventOutOfStamina, false);
+		}
+	}
+
+	/// <summary>
+	/// Listeners of EventReduceHitPoints may change the amount first. At no hit points left the
+	/// player loses.
+	/// </summary>
+	private void ReduceHitPoints(float amount, CombatEnums.AttackType attackType)
+	{
+		if (EventReduceHitPoints != null)
+		{
+			EventReduceHitPoints(ref amount);
+		}
+		PlayerConfig.PlayerStats stats = _playerConfig.Stats;
+		stats.Hp = Mathf.Max(0f, stats.Hp - amount);
+		if (EventHitPointsChanged != null)
+		{
+			EventHitPointsChanged(stats.Hp, stats.BaseHp, attackType);
+		}
+		if (stats.Hp < 1f)
+		{
+			stats.Hp = 0f;
+			_combatEnded = true;
+			StopActions();
+			_enemy.PlayerDied();
+			PlayerLostStageData[] stages = _playerCombatData.Lost.LostStageData;
+			if (EventLost != null)
+			{
+				EventLost(stages[Mathf.Min(_currentStage, stages.Length - 1)]);
+			}
+		}
 	}
 
 	/// <summary>
@@ -478,8 +694,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			return;
 		}
 		_combatEnded = true;
-		_blocking = false;
-		_dodgeDirection = CombatEnums.DodgeDirection.None;
+		StopActions();
 		PlayerVictoryStageData[] stages = _playerCombatData.Victory.VictoryStageData;
 		if (EventVictory != null)
 		{
@@ -487,9 +702,12 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		}
 	}
 
+	/// <summary>
+	/// The enemy's parry window opens; it closes when that attack lands.
+	/// </summary>
 	public void StartParry()
 	{
-		throw new NotImplementedException();
+		_parryWindow = true;
 	}
 
 	/// <summary>
@@ -501,8 +719,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_currentStage = nextStageIndex;
 		_stageTransition = true;
 		_stageTransitionTimer = _playerCombatData.StageTransition.TransitionTime;
-		_blocking = false;
-		_dodgeDirection = CombatEnums.DodgeDirection.None;
+		StopActions();
 	}
 
 	private void FinishStageTransition()
@@ -525,43 +742,226 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	}
 	#endregion
 
-	#region IPlayerInput
-	public void HandleSpecialAttack()
+	#region strikes
+	/// <summary>
+	/// The enemy hears of a strike at once, so it can block it, or take it as a parry inside its
+	/// parry window; a strike made there that is no parry is a failed parry.
+	/// </summary>
+	private void StartStrike(CombatEnums.Direction direction, float angle)
 	{
-		if (!_canHandleSpecialAttack || !AcceptsInput || SpecialAttackLevel < 1)
+		PlayerCombatData.AttackData attackData = _playerCombatData.Attack;
+		_comboIndex = _swing == Swing.Blend ? (_comboIndex + 1) % attackData.ComboLength : 0;
+		PlayerAttack attack = new PlayerAttack();
+		attack.AttackDir = direction;
+		attack.ComboIndex = _comboIndex;
+		attack.LastAttack = _comboIndex == attackData.ComboLength - 1;
+		attack.AttackType = attack.LastAttack ? CombatEnums.AttackType.Strong : CombatEnums.AttackType.Weak;
+		attack.CriticalAttack = UnityEngine.Random.value < _playerConfig.Stats.CriticalAttackChanceFactor;
+		attack.AttackPower = AttackPower * (attack.CriticalAttack ? attackData.CriticalFactor : 1f) * (attack.LastAttack ? attackData.LastAttackFactor : 1f);
+		_attack = attack;
+		_swing = Swing.Strike;
+		_swingTimer = 0f;
+		_combatCamera.ExecuteAttack(angle, direction, attack.LastAttack ? AttackCameraBehaviour.AttackConfig.STRONG : AttackCameraBehaviour.AttackConfig.WEAK);
+		bool parryWindow = _parryWindow;
+		_parryWindow = false;
+		if (_enemy.PlayerStartedAttack(attack) == CombatEnums.AttackedResult.Parried)
 		{
-			return;
+			Parried();
 		}
-		throw new NotImplementedException();
+		else if (parryWindow)
+		{
+			Raise(_enemy.IsEnemyLastAttack() ? EventLastAttackParryFailed : EventRegularParryFailed);
+		}
+	}
+
+	private float AttackPower
+	{
+		get { return _playerConfig.Stats.AttackPower + (_attackPowerBuffActive ? _attackPowerBuff : 0f); }
+	}
+
+	private void Parried()
+	{
+		bool last = _enemy.IsEnemyLastAttack();
+		Raise(last ? EventLastAttackParrySuccessful : EventRegularParrySuccessful);
+		_statistics.AddCrowdPoints(last ? 4f : 2f);
+		SpecialAttackPoints += _playerCombatData.SpecialAttack.PointsPerParry;
+		StartBlend();
+		_comboIndex = _playerCombatData.Attack.ComboLength - 1;
 	}
 
 	/// <summary>
-	/// A release always gets through, so a block held while the button was locked still ends.
+	/// The strike reaches the enemy, which answers how it took it. The combo goes on only after a
+	/// hit; a queued swipe starts the next strike at once.
+	/// </summary>
+	private void StrikeHits()
+	{
+		PlayerAttack attack = _attack;
+		CombatEnums.AttackedResult result = _enemy.Attacked(attack);
+		if (_combatEnded && result != CombatEnums.AttackedResult.Hit)
+		{
+			return;
+		}
+		switch (result)
+		{
+			case CombatEnums.AttackedResult.Hit:
+				if (attack.LastAttack)
+				{
+					if (EventLastAttack != null)
+					{
+						EventLastAttack(attack.ComboIndex + 1, (int)attack.AttackPower);
+					}
+					_statistics.AddCrowdPoints(3f);
+					SpecialAttackPoints += _playerCombatData.SpecialAttack.PointsPerLastAttack;
+				}
+				else
+				{
+					if (EventRegularAttack != null)
+					{
+						EventRegularAttack(attack.AttackPower, attack.CriticalAttack);
+					}
+					_statistics.AddCrowdPoints(attack.CriticalAttack ? 2f : 1f);
+					SpecialAttackPoints += _playerCombatData.SpecialAttack.PointsPerHit;
+				}
+				break;
+			case CombatEnums.AttackedResult.Parried:
+				Parried();
+				return;
+			case CombatEnums.AttackedResult.Blocked:
+				Raise(EventAttackBlocked);
+				break;
+			case CombatEnums.AttackedResult.Missed:
+				Raise(EventScratch);
+				break;
+			default:
+				Raise(EventAttackMissed);
+				break;
+		}
+		if (_combatEnded)
+		{
+			return;
+		}
+		StartBlend();
+		if (result != CombatEnums.AttackedResult.Hit || attack.LastAttack)
+		{
+			_comboIndex = _playerCombatData.Attack.ComboLength - 1;
+		}
+		if (_queuedDirection != CombatEnums.Direction.None)
+		{
+			CombatEnums.Direction direction = _queuedDirection;
+			_queuedDirection = CombatEnums.Direction.None;
+			StartStrike(direction, _queuedAngle);
+		}
+	}
+
+	private void StartBlend()
+	{
+		_swing = Swing.Blend;
+		_swingTimer = 0f;
+		Raise(EventStartAttackBlend);
+	}
+	#endregion
+
+	#region special attack
+	/// <summary>
+	/// Spends every full level of special points on one special attack of that level; the buttons
+	/// are off while it runs.
+	/// </summary>
+	public void HandleSpecialAttack()
+	{
+		int level = SpecialAttackLevel;
+		if (!_canHandleSpecialAttack || !AcceptsInput || level < 1 || _swing == Swing.Strike || _swing == Swing.Special || _blocking || _dodgeTimer > 0f)
+		{
+			return;
+		}
+		_specialLevel = level;
+		_specialDamageDone = false;
+		_swing = Swing.Special;
+		_swingTimer = 0f;
+		_comboIndex = 0;
+		_queuedDirection = CombatEnums.Direction.None;
+		_parryWindow = false;
+		SpecialAttackPoints -= level * _playerCombatData.SpecialAttack.PointsPerLevel;
+		if (EventSpecialAttack != null)
+		{
+			EventSpecialAttack(level);
+		}
+		_statistics.AddCrowdPoints(level * 3f);
+		Raise(EventEnableButtons, false);
+		_combatCamera.ExecuteSpecial(SpecialAttackCameraBehaviour.SpecialAttackConfig.NORMAL);
+		_enemy.PlayerStartedSpecialAttack((CombatEnums.SpecialAttackType)(level - 1));
+	}
+
+	private void UpdateSpecialAttack()
+	{
+		PlayerCombatData.SpecialAttackData special = _playerCombatData.SpecialAttack;
+		if (!_specialDamageDone && _swingTimer >= special.DamageTime)
+		{
+			_specialDamageDone = true;
+			PlayerAttack attack = new PlayerAttack();
+			attack.AttackType = CombatEnums.AttackType.Strong;
+			attack.AttackPower = AttackPower * special.DamageFactors[_specialLevel - 1];
+			_enemy.PlayerSpecialAttackApplyDamage(attack);
+			if (EventSpecialAttackResult != null)
+			{
+				EventSpecialAttackResult(_specialLevel, !_enemy.IsEnemyAlive());
+			}
+		}
+		if (!_combatEnded && _swingTimer >= special.Duration)
+		{
+			_swing = Swing.Idle;
+			Raise(EventEnableButtons, true);
+			_combatCamera.ExecuteSpecialStop();
+			_enemy.PlayerFinishedSpecialAttack();
+		}
+	}
+	#endregion
+
+	#region IPlayerInput
+	/// <summary>
+	/// A release of a held block always gets through, so a block held while the button was locked
+	/// still ends. No block while striking or out of stamina.
 	/// </summary>
 	public void HandleBlock(bool pressed)
 	{
-		if (pressed && (!_canHandleBlock || !AcceptsInput))
+		if (pressed ? !_canHandleBlock || !AcceptsInput || _outOfStamina || _swing == Swing.Strike || _swing == Swing.Special : !_blocking)
 		{
 			return;
+		}
+		if (pressed)
+		{
+			_swing = Swing.Idle;
+			_queuedDirection = CombatEnums.Direction.None;
 		}
 		_blocking = pressed;
 		Raise(EventHandleBlock, pressed);
 		Raise(EventBlockPressed, pressed);
 	}
 
+	/// <summary>
+	/// A press starts a dodge that lasts the dodge time, whatever the release.
+	/// </summary>
 	public void HandleDodge(CombatEnums.DodgeDirection dodgeDirection, bool pressed)
 	{
 		if (pressed)
 		{
 			bool filtered = _dodgeDirectionFilter != CombatEnums.DodgeDirection.None && dodgeDirection != _dodgeDirectionFilter;
-			if (!_canHandleDodge || !AcceptsInput || filtered)
+			if (!_canHandleDodge || !AcceptsInput || filtered || _dodgeTimer > 0f || _swing == Swing.Strike || _swing == Swing.Special)
 			{
 				return;
 			}
+			_swing = Swing.Idle;
+			_queuedDirection = CombatEnums.Direction.None;
+			_blocking = false;
 			_dodgeDirection = dodgeDirection;
+			_dodgeTimer = _playerCombatData.Defence.DodgeTime;
+			_combatCamera.ExecuteDodge(dodgeDirection == CombatEnums.DodgeDirection.Left ? -90f : 90f, DodgeCameraBehaviour.DodgeConfig.NORMAL);
 		}
-		else if (_dodgeDirection == dodgeDirection)
+		else
 		{
+			if (_dodgeDirection != dodgeDirection)
+			{
+				return;
+			}
 			_dodgeDirection = CombatEnums.DodgeDirection.None;
 		}
 		if (EventHandleDodge != null)
@@ -575,20 +975,33 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	}
 
 	/// <summary>
-	/// A tap is no strike. A swipe the filter lets through is reported, then struck.
+	/// A tap is no strike. A swipe the filter lets through strikes, during the blend as the next
+	/// strike of the combo; during a strike it waits for that strike's hit when queuing is allowed.
 	/// </summary>
 	public void HandleGesture(Gesture.GestureData data)
 	{
 		bool filtered = _attackDirectionFilter != CombatEnums.Direction.None && data.Direction != _attackDirectionFilter;
-		if (!_canHandleGesture || !AcceptsInput || data.Direction == CombatEnums.Direction.None || filtered)
+		if (!_canHandleGesture || !AcceptsInput || data.Direction == CombatEnums.Direction.None || filtered || _blocking || _dodgeTimer > 0f || _swing == Swing.Special)
 		{
 			return;
+		}
+		if (_swing == Swing.Strike)
+		{
+			if (!_canQueueAttack || _queuedDirection != CombatEnums.Direction.None)
+			{
+				return;
+			}
+			_queuedDirection = data.Direction;
+			_queuedAngle = data.Angle;
 		}
 		if (EventHandleGesture != null)
 		{
 			EventHandleGesture(data.Direction);
 		}
-		throw new NotImplementedException();
+		if (_swing != Swing.Strike)
+		{
+			StartStrike(data.Direction, data.Angle);
+		}
 	}
 
 	public void HandlePotionMenu()

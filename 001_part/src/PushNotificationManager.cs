@@ -1,19 +1,18 @@
-using UnityEngine;
 using SparkCore;
 
 /// <summary>
 /// Switches the device's push notifications on and off through the push plugin.
 /// </summary>
-public class PushNotificationManager : MonoBehaviour
+public class PushNotificationManager
 {
 	static private PushNotificationManager _instance;
 	static public PushNotificationManager Instance
 	{
 		get
 		{
-			if ((_instance == null) || (!_instance))
+			if (_instance == null)
 			{
-				_instance = FindObjectOfType(typeof(PushNotificationManager)) as PushNotificationManager;
+				_instance = new PushNotificationManager();
 			}
 			return _instance;
 		}
@@ -21,6 +20,7 @@ public class PushNotificationManager : MonoBehaviour
 
 	public void RegisterForPushNotification()
 	{
+		CPushNotification.Init();
 		CPushNotification.ToggleEnable(true);
 	}
 

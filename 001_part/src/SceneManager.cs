@@ -30,6 +30,14 @@ public class SceneManager : MonoBehaviour
 
 	private bool _loading;
 	private int _scenesToRequest;
+	private GameObject _loadingIndication;
+	private string[] _additionalScenes;
+
+	// The main scene's managers, loading indications included, live as long as the game.
+	private void Awake()
+	{
+		DontDestroyOnLoad(gameObject);
+	}
 
 	/// <summary>
 	/// True until the last scene of the chain has loaded, so that OnLevelWasLoaded of an earlier
@@ -49,19 +57,20 @@ public class SceneManager : MonoBehaviour
 	{
 		_loading = true;
 		_scenesToRequest = 1 + additionalScenes.Length;
-		StartCoroutine(LoadScenes(indication == LoadingIndication.FULL_LOAD ? _fullLoading : _quickLoading, mode, scene, additionalScenes));
-	}
-
-	private IEnumerator LoadScenes(GameObject loading, LoadingMode mode, string scene, string[] additionalScenes)
-	{
-		loading.SetActiveRecursively(true);
+		_additionalScenes = additionalScenes;
+		_loadingIndication = indication == LoadingIndication.FULL_LOAD ? _fullLoading : _quickLoading;
+		_loadingIndication.SetActiveRecursively(true);
 		if (EventPrepareLoading != null)
 		{
-			EventPrepareLoading(loading);
+			EventPrepareLoading(_loadingIndication);
 		}
+		StartCoroutine(LoadScene(mode, scene));
+	}
+
+	private IEnumerator LoadScene(LoadingMode mode, string scene)
+	{
 		// One frame for the indication to show
 		yield return null;
-
 		_scenesToRequest--;
 		if (mode == LoadingMode.UNLOAD_CURRENT)
 		{
@@ -71,24 +80,24 @@ public class SceneManager : MonoBehaviour
 		{
 			Application.LoadLevelAdditive(scene);
 		}
+	}
 
-		foreach (string additional in additionalScenes)
+	// Each extra scene is requested as the one before it arrives, so all of them are in before any
+	// of their objects starts.
+	private void OnLevelWasLoaded(int level)
+	{
+		if (!_loading || _scenesToRequest == 1 + _additionalScenes.Length)
 		{
-			do
-			{
-				yield return null;
-			}
-			while (Application.isLoadingLevel);
-			_scenesToRequest--;
-			Application.LoadLevelAdditive(additional);
+			return;
 		}
-
-		do
+		if (_scenesToRequest > 0)
 		{
-			yield return null;
+			Application.LoadLevelAdditive(_additionalScenes[_additionalScenes.Length - _scenesToRequest--]);
 		}
-		while (Application.isLoadingLevel);
-		loading.SetActiveRecursively(false);
-		_loading = false;
+		else
+		{
+			_loadingIndication.SetActiveRecursively(false);
+			_loading = false;
+		}
 	}
 }

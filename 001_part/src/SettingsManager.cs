@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// The user's settings, kept in PlayerPrefs across starts. Each is on until switched off.
 /// </summary>
-public class SettingsManager : MonoBehaviour
+public class SettingsManager
 {
 	private const string PREF_BGM = "BGMEnabled";
 	private const string PREF_CROWD = "CrowdFeedback";
@@ -17,9 +17,9 @@ public class SettingsManager : MonoBehaviour
 	{
 		get
 		{
-			if ((_instance == null) || (!_instance))
+			if (_instance == null)
 			{
-				_instance = FindObjectOfType(typeof(SettingsManager)) as SettingsManager;
+				_instance = new SettingsManager();
 			}
 			return _instance;
 		}

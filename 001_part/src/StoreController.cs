@@ -219,6 +219,8 @@ public class StoreController : MonoBehaviour
 			
 			if( newOfferTag != null )
 			{
+				if (_btnOffer != null)
+					Destroy(_btnOffer.gameObject);
 				// Instantiate offer tag under the offer anchor transform
 				newOfferTag = (GameObject)GameObject.Instantiate( newOfferTag );
 				Utils.SetParent(newOfferTag.transform, _storeNewOfferAnchor);
@@ -270,6 +272,8 @@ public class StoreController : MonoBehaviour
 			}
 	
 			_buyHelper.EventBuyProcessCompleted += BuyResult;
+			PlayerStatsChanged();
+			StatPointsChanged();
 		}
 		
 		GGNNotification = 0;
@@ -334,7 +338,7 @@ public class StoreController : MonoBehaviour
 			else if (Input.GetKeyUp(KeyCode.UpArrow) == true && _filterController.FilterActive == true)
 			{
 				_filterSeletedIndex--;
-				if (_filterSeletedIndex <= 0)
+				if (_filterSeletedIndex < 0)
 					_filterSeletedIndex = _filterController._filters.Count() - 1;
 			}
 			else if ((Input.GetKeyUp("joystick button 3") == true || Input.GetKeyUp(KeyCode.O) == true))

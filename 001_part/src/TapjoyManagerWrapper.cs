@@ -33,6 +33,8 @@ public class TapjoyManagerWrapper : MonoBehaviour
 	
 	void OnDestroy()
 	{
+		TapjoyAndroidManager.earnedTapPointsEvent -= TapPointsReceived;
+		TapjoyAndroidManager.getSpendPointsResponseFailedEvent -= SpendTapPointsFailed;
 	}
 	
 	public void ShowOffers() 

@@ -59,11 +59,13 @@ public class TournamentData : ScriptableObject
 		public int TotalCombats { get { return _totalCombats; } }
 	}
 
+	[TextId] [SerializeField] private string _nameTextId;
 	[SerializeField] private Tier[] _tiers;
 	[SerializeField] private Reward _tournamentReward;
 	[SerializeField] private bool _elite;
 	private int _timesCompleted;
 
+	public string NameTextId { get { return _nameTextId; } }
 	public Tier[] Tiers { get { return _tiers; } }
 	public Reward TournamentReward { get { return _tournamentReward; } }
 	public bool Elite { get { return _elite; } }

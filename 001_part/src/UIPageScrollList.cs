@@ -57,6 +57,7 @@ public class UIPageScrollList : MonoBehaviour
 			for (int i = 0; i < _visibleItems; i++)
 			{
 				GameObject card = GameObject.Instantiate(_itemPrefab) as GameObject;
+				card.name = "Card" + i;
 				Utils.SetParent(card.transform, transform);
 				card.transform.localPosition = new Vector3(i * _itemSpacing, 0.0f, 0.0f);
 				card.SetActiveRecursively(false);

@@ -9,13 +9,17 @@ public static class PlayerRun
 {
 	private static Dictionary<FieldInfo, object> _statics;
 
-	// Each run starts as a new process would: the game's static fields go back to their first values.
+	// Each run starts as a new process would: the static fields of the game and of the plugin stand-ins go back to their first values.
 	private static void ResetStatics()
 	{
 		if (_statics == null)
 		{
 			_statics = new Dictionary<FieldInfo, object>();
-			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+			List<Type> types = new List<Type>(typeof(GameManager).Assembly.GetTypes());
+			foreach (Type type in typeof(IABAndroidManager).Assembly.GetTypes())
+				if (type.Namespace != "UnityEngine")
+					types.Add(type);
+			foreach (Type type in types)
 				if (!type.ContainsGenericParameters)
 					foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 						if (!f.IsLiteral && !f.IsInitOnly)

@@ -1,0 +1,104 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+// The league menu and the player stats screen, reached from a save past the tutorial.
+public class MenusTests
+{
+	// A save past the tutorial, then changed.
+	private static string PastTutorial(Action<SaveObject> change)
+	{
+		string data = PlayerRun.NewPlayerData();
+		SaveTests.WritePastTutorialSave(data);
+		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
+		change(doc.Root);
+		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		return data;
+	}
+
+	private static string WithStats(int statPoints, int spentHp)
+	{
+		return PastTutorial(root =>
+		{
+			SaveObject profile = (SaveObject)root["PlayerProfile"];
+			profile["StatPointBuffer"] = statPoints;
+			profile["StatHP"] = spentHp;
+		});
+	}
+
+	private static GameManager.State State
+	{
+		get { return GameManager.Instance.CurrentState; }
+	}
+
+	[Fact]
+	public void LeagueMenuListsTournamentsAndStartsTheTappedOne()
+	{
+		string log = PlayerRun.Run("wait 3\nlook\ntap Bronze Cup\nwait 3\n", PastTutorial(root => { }));
+		Assert.Contains("[Training Grounds] LeagueMenu/Tournaments/Tournament1/Button", log);
+		Assert.Contains("\"Finished\" LeagueMenu/Tournaments/Tournament1/Finished", log);
+		Assert.Contains("[Bronze Cup] LeagueMenu/Tournaments/Tournament2/Button", log);
+		Assert.DoesNotContain("Tournament2/Finished", log);
+		Assert.Equal(GameManager.State.ENEMY_SELECT, State);
+		LeagueManager league = GameObject.Find("LeagueManager").GetComponent<LeagueManager>();
+		Assert.Equal(1, league.CurrentTournamentIndex);
+		Assert.Equal(0, league.CurrentTierIndex);
+		Assert.NotNull(GameObject.Find("EnemySelectionController"));
+	}
+
+	[Fact]
+	public void StatsPlusSpendsOnePointUntilNoneIsLeft()
+	{
+		string log = PlayerRun.Run("wait 3\ntap Stats\nwait 2\ntap +HP\nwait 0.2\nlook\ntap +HP\nwait 0.2\nlook\n", WithStats(1, 0));
+		string[] screens = log.Split("screen:");
+		Assert.Contains("\"1000\" StatsController/Hp", screens[1]);
+		Assert.Contains("\"0\" StatsController/Points", screens[1]);
+		Assert.Contains("\"1000\" StatsController/Hp", screens[2]);
+		Assert.Contains("\"0\" StatsController/Points", screens[2]);
+		Assert.Equal(0, GameManager.Instance.PlayerProfile.StatPointsBuffer);
+	}
+
+	[Fact]
+	public void StatsPointTheProfileRefusesStaysUnspent()
+	{
+		// (784 spent + 1 + 16 base) * 50 is over the 40000 HP maximum.
+		string log = PlayerRun.Run("wait 3\ntap Stats\nwait 2\nlook\ntap +HP\nwait 0.2\nlook\n", WithStats(1, 784));
+		string[] screens = log.Split("screen:");
+		Assert.Contains("\"40150\" StatsController/Hp", screens[1]);
+		Assert.Contains("\"40150\" StatsController/Hp", screens[2]);
+		Assert.Contains("\"1\" StatsController/Points", screens[2]);
+	}
+
+	[Fact]
+	public void LeagueMenuStoreButtonAndBackKey()
+	{
+		string log = PlayerRun.Run("wait 3\nkey Escape\nwait 0.5\nlook\n", PastTutorial(root => { }));
+		Assert.Contains("Are you sure?", log);
+		Assert.Equal(GameManager.State.LEAGUE_SELECT, State);
+
+		PlayerRun.Run("wait 3\ntap Store\nwait 3\n", PastTutorial(root => { }));
+		Assert.Equal(GameManager.State.STORE, State);
+	}
+
+	[Fact]
+	public void StatsBackKeyFollowsTournamentEnd()
+	{
+		PlayerRun.Run("wait 3\ntap Stats\nwait 2\nkey Escape\nwait 3\n", PastTutorial(root => { }));
+		Assert.Equal(GameManager.State.ENEMY_SELECT, State);
+
+		string data = PastTutorial(root => ((SaveObject)root["Tournament"])["TournamentEnd"] = true);
+		PlayerRun.Run("wait 3\ntap Stats\nwait 2\nkey Escape\nwait 3\n", data);
+		Assert.Equal(GameManager.State.LEAGUE_SELECT, State);
+	}
+
+	[Fact]
+	public void StatsStoreAndEquipmentButtons()
+	{
+		PlayerRun.Run("wait 3\ntap Stats\nwait 2\ntap Store\nwait 3\n", PastTutorial(root => { }));
+		Assert.Equal(GameManager.State.STORE, State);
+
+		PlayerRun.Run("wait 3\ntap Stats\nwait 2\ntap StatsController/Equipment/Weapon\nwait 3\n", PastTutorial(root => { }));
+		Assert.Equal(GameManager.State.STORE, State);
+		Assert.Equal("WeaponGladius", typeof(GameManager).GetField("_storeInitialItemId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameManager.Instance));
+	}
+}

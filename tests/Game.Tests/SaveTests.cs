@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+public class SaveTests
+{
+	// Kept for the other tests that call it; PlayerRun.Run now starts every run afresh.
+	internal static string Run(string commands, string playerData)
+	{
+		return PlayerRun.Run(commands, playerData);
+	}
+
+	// Where the game keeps its save: the device's "etc" folder under PLAYER_DATA.
+	internal static string SavePath(string playerData)
+	{
+		return Path.Combine(playerData, "app_etc", "savegame");
+	}
+
+	// Writes the initial save (data/assets/flowInitialSave.json), changed by `change`, as the game's save file.
+	internal static void WriteSave(string playerData, Action<SaveObject> change)
+	{
+		string asset = File.ReadAllText(Path.Combine(EngineSettings.DataFolder, "assets", "flowInitialSave.json"));
+		using (JsonDocument json = JsonDocument.Parse(asset))
+		{
+			SaveDocument doc = SaveDocument.Parse(json.RootElement.GetProperty("_saveData").GetRawText());
+			change(doc.Root);
+			Directory.CreateDirectory(Path.GetDirectoryName(SavePath(playerData)));
+			Assert.True(doc.Save(SavePath(playerData)));
+		}
+	}
+
+	// A save past the tutorial (its tournament won once, no tournament in progress): the start goes to the league menu.
+	internal static void WritePastTutorialSave(string playerData)
+	{
+		WriteSave(playerData, root =>
+		{
+			SaveObject tutorial = (SaveObject)root["Tutorial"];
+			tutorial["FirstPlay"] = false;
+			tutorial["FinishedCombatBeforeStoreTutorial"] = true;
+			tutorial["FinishedStoreTutorial"] = true;
+			SaveArray completed = new SaveArray();
+			SaveArray entry = new SaveArray();
+			foreach (int i in new[] { 0, 0, 0, 1 })
+				entry.Add(i);
+			completed.Add(entry);
+			((SaveObject)root["Tournament"])["Completed"] = completed;
+		});
+	}
+
+	// Past the tutorial, in the second tournament with its first tier won: the start goes to enemy selection.
+	internal static void WriteInTournamentSave(string playerData)
+	{
+		WritePastTutorialSave(playerData);
+		SaveDocument doc = SaveDocument.Load(SavePath(playerData));
+		SaveObject tournament = (SaveObject)doc.Root["Tournament"];
+		tournament["Tournament"] = 1;
+		tournament["Tier"] = 1;
+		tournament["InProgress"] = true;
+		SaveArray statuses = new SaveArray();
+		SaveArray won = new SaveArray();
+		foreach (int i in new[] { 0, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED })
+			won.Add(i);
+		statuses.Add(won);
+		tournament["Statuses"] = statuses;
+		Assert.True(doc.Save(SavePath(playerData)));
+	}
+
+	private static SaveObject Profile(SaveDocument doc)
+	{
+		return (SaveObject)doc.Root["PlayerProfile"];
+	}
+
+	[Fact]
+	public void NewPlayerStartsFromTheInitialSaveAndWritesIt()
+	{
+		string data = PlayerRun.NewPlayerData();
+		string log = PlayerRun.Run("wait 2\n", data);
+		Assert.Contains("Loading Initial save", log);
+		Assert.True(GameObject.Find("TutorialManager").GetComponent<TutorialManager>().FirstPlay);
+		Assert.Same(GameManager.Instance._achievementsManager, AchievementsManager.Instance);
+		SaveDocument saved = SaveDocument.Load(SavePath(data));
+		Assert.NotNull(saved);
+		Assert.Equal(500, (int)Profile(saved)["CurrentSoftCurrency"]);
+		Assert.Equal("WeaponGladius", (string)((SaveArray)Profile(saved)["PlayerEquipment"])[3]);
+	}
+
+	[Fact]
+	public void ChangedProfileSurvivesSaveAndNextStart()
+	{
+		string data = PlayerRun.NewPlayerData();
+		WritePastTutorialSave(data);
+		PlayerRun.Run("wait 2\n", data);
+		PlayerProfile profile = GameManager.Instance.PlayerProfile;
+		profile.AddSoftCurrency(700);
+		profile.AddXP(150);
+		ItemData drusus = GameManager.Instance.ItemDatabase["WeaponDrusus"];
+		profile.AddItem(drusus);
+		profile.EquipItem((ItemEquippable)drusus);
+		profile.AddItem(GameManager.Instance.StoreDatabase["HealthPotion_store"]);
+		Assert.True(GameManager.Instance.SaveImmediately());
+
+		string log = PlayerRun.Run("wait 2\n", data);
+		Assert.DoesNotContain("Loading Initial save", log);
+		profile = GameManager.Instance.PlayerProfile;
+		Assert.Equal(1200, profile.CurrentSoftCurrency);
+		Assert.Equal(2, profile.CurrentLevel);
+		Assert.Equal(50, profile.CurrentXp);
+		Assert.Equal(3, profile.StatPointsBuffer);
+		Assert.Equal("WeaponDrusus", profile.PlayerEquipment.Weapon.Id);
+		Assert.Equal(1, profile.PlayerInventory.GetItemAmount(drusus));
+		Assert.Equal(4, profile.PlayerConfig.ItemHealthPotion.Amount);
+		Assert.Equal(18, profile.PlayerConfig.Stats.AttackPower);
+		Assert.Equal(1, (int)((SaveObject)SaveDocument.Load(SavePath(data)).Root["Achievements"])["LevelUps"]);
+	}
+
+	[Fact]
+	public void APotionAndACombatResultAreSavedAtOnce()
+	{
+		string data = PlayerRun.NewPlayerData();
+		WriteInTournamentSave(data);
+		PlayerRun.Run("wait 1\ntap Attack potion\n", data);
+		SaveObject profile = Profile(SaveDocument.Load(SavePath(data)));
+		Assert.True(profile["AttackPotionUsed"]);
+		Assert.Equal(6, ((SaveArray)((SaveObject)profile["Inventory"])["Items"]).Count());
+
+		EnginePlayer.Do("wait 3");
+		EnginePlayer.Do("tap Fight");
+		EnginePlayer.Do("wait 3");
+		GameObject.Find("CombatController").GetComponent<CombatController>().EventOnCombatEnd(true, false, false);
+		SaveDocument saved = SaveDocument.Load(SavePath(data));
+		Assert.False(Profile(saved)["AttackPotionUsed"]);
+		Assert.Equal(2, (int)((SaveObject)saved.Root["Tournament"])["Tier"]);
+	}
+
+	[Fact]
+	public void UnreadableSaveFallsBackToANewGame()
+	{
+		string data = PlayerRun.NewPlayerData();
+		Directory.CreateDirectory(Path.GetDirectoryName(SavePath(data)));
+		File.WriteAllText(SavePath(data), "not a save");
+		string log = PlayerRun.Run("wait 2\n", data);
+		Assert.Contains("Save unreadable", log);
+		Assert.Contains("Loading Initial save", log);
+		Assert.Equal(500, GameManager.Instance.PlayerProfile.CurrentSoftCurrency);
+		Assert.NotNull(SaveDocument.Load(SavePath(data)));
+	}
+
+	[Fact]
+	public void SaveFileReadsBackWhatItWroteMissingValuesReadAsDefaultsAndFailuresDontThrow()
+	{
+		string path = Path.Combine(PlayerRun.NewPlayerData(), "savegame");
+		SaveDocument doc = new SaveDocument();
+		doc.Version = 3;
+		SaveArray array = new SaveArray();
+		array.Add("a");
+		array.Add(7);
+		doc.Root["Text"] = "x";
+		doc.Root["Hp"] = 812.6f;
+		doc.Root["On"] = true;
+		doc.Root["List"] = array;
+		doc.Root["Child"] = new SaveObject();
+		Assert.True(doc.Save(path));
+
+		SaveDocument back = SaveDocument.Load(path);
+		Assert.Equal(3, back.Version);
+		Assert.Equal("x", (string)back.Root["Text"]);
+		Assert.Equal(812, (int)back.Root["Hp"]);
+		Assert.True(back.Root["On"]);
+		Assert.Equal(7, (int)((SaveArray)back.Root["List"])[1]);
+		Assert.IsType<SaveObject>(back.Root["Child"]);
+
+		// A missing key or index is null, and every conversion takes null.
+		Assert.Null(back.Root["Missing"]);
+		Assert.Null((SaveArray)back.Root["Missing"]);
+		Assert.Equal(0, (int)back.Root["Missing"]);
+		Assert.False(back.Root["Missing"]);
+		Assert.Null((string)back.Root["Missing"]);
+		Assert.Null(((SaveArray)back.Root["List"])[5]);
+
+		// A save that can't be written is false, a missing file null.
+		Assert.False(new SaveDocument().Save(Path.Combine(path, "no-such-folder", "savegame")));
+		Assert.Null(SaveDocument.Load(path + "2"));
+	}
+}

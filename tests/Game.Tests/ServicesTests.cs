@@ -1,0 +1,275 @@
+using System;
+using System.Collections;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+// Outside services: the review request, the offer wall, placements, push restart, background and foreground,
+// and the welcome-back image.
+public class ServicesTests
+{
+	// A save past the tutorial in the last fight of tournament 0/0/1: the start enters enemy selection.
+	private static string LastFightOfTournament1()
+	{
+		string data = PlayerRun.NewPlayerData();
+		SaveTests.WritePastTutorialSave(data);
+		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
+		SaveObject tournament = (SaveObject)doc.Root["Tournament"];
+		foreach (string tag in new[] { "League", "TournamentSet", "Combat" })
+			tournament[tag] = 0;
+		tournament["Tournament"] = 1;
+		tournament["Tier"] = 2;
+		tournament["InProgress"] = true;
+		tournament["TournamentEnd"] = false;
+		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		return data;
+	}
+
+	// Wins that fight through the player (the enemy's hit points taken at once, as the combat tests do), then goes
+	// to the league menu by the event the victory window raises.
+	private static void WinAndGoToLeagueMenu(string data)
+	{
+		SaveTests.Run("wait 6\ntap Fight\nwait 4\n", data);
+		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
+		combat.EnemyControllerWrapper.ReduceHitPoints(100000);
+		Do("wait 6");
+		Assert.True(GameObject.Find("LeagueManager").GetComponent<LeagueManager>().TournamentEnd);
+		combat.EventOnGoToLeagueMenu();
+		Do("wait 3");
+	}
+
+	// Runs commands in the world a run left behind.
+	private static string Do(string commands)
+	{
+		return Log(() =>
+		{
+			foreach (string line in commands.Split('\n'))
+				EnginePlayer.Do(line);
+		});
+	}
+
+	private static string PastTutorial()
+	{
+		string data = PlayerRun.NewPlayerData();
+		SaveTests.WritePastTutorialSave(data);
+		return data;
+	}
+
+	// What the game prints while `act` runs in the world a run left behind.
+	private static string Log(Action act)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			act();
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
+		return log.ToString();
+	}
+
+	private static int HardCurrency
+	{
+		get { return GameManager.Instance.PlayerProfile.CurrentHardCurrency; }
+	}
+
+	private static int SavedHardCurrency(string data)
+	{
+		SaveObject profile = (SaveObject)SaveDocument.Load(SaveTests.SavePath(data)).Root["PlayerProfile"];
+		return (int)profile["CurrentHardCurrency"];
+	}
+
+	private static Hashtable Push(bool restart)
+	{
+		Hashtable payload = new Hashtable { { "aps", new Hashtable { { "alert", "New content" } } } };
+		if (restart)
+			payload["restart"] = 1;
+		return payload;
+	}
+
+	[Fact]
+	public void ReviewAfterTournament1WonRateAwardsFiveCreditsAfterTwoSecondsAndNeverAsksAgain()
+	{
+		string data = LastFightOfTournament1();
+		WinAndGoToLeagueMenu(data);
+		int before = HardCurrency;
+		string log = Do("look\ntap Rate\nwait 1.5\nlook");
+		string[] screens = log.Split("screen:");
+		Assert.Contains("[Rate] flowPopup(Clone)/ButtonOne", screens[1]);
+		Assert.Contains("[Cancel] flowPopup(Clone)/ButtonTwo", screens[1]);
+		Assert.Contains("Application.OpenURL market://details?id=", log);
+		Assert.DoesNotContain("flowPopup", screens[2]);
+		Assert.Equal(before, HardCurrency);
+		Do("wait 1");
+		Assert.Equal(before + 5, HardCurrency);
+		Assert.Equal(before + 5, SavedHardCurrency(data));
+		Assert.Equal(2, PlayerPrefs.GetInt("RateGame"));
+
+		log = SaveTests.Run("wait 3\nlook\n", data);
+		Assert.Contains("[Bronze Cup]", log);
+		Assert.DoesNotContain("[Rate]", log);
+		Assert.Equal(before + 5, HardCurrency);
+	}
+
+	[Fact]
+	public void ReviewLaterOnlyClosesThePopupSoTheNextStartAsksAgain()
+	{
+		string data = LastFightOfTournament1();
+		WinAndGoToLeagueMenu(data);
+		int before = HardCurrency;
+		string log = Do("tap Cancel\nwait 3\nlook");
+		Assert.DoesNotContain("flowPopup", log.Split("screen:")[1]);
+		Assert.DoesNotContain("Application.OpenURL", log);
+		Assert.Equal(before, HardCurrency);
+		Assert.Equal(0, PlayerPrefs.GetInt("RateGame"));
+
+		Assert.Contains("[Rate] flowPopup(Clone)/ButtonOne", SaveTests.Run("wait 3\nlook\n", data));
+	}
+
+	[Fact]
+	public void OfferWallPointsBecomeHardCurrencyOnceAndAreSpentOnlyAfterASave()
+	{
+		string data = PastTutorial();
+		SaveTests.Run("wait 3\n", data);
+		string log = Log(() =>
+		{
+			TapjoyAndroidManager.RaiseEarnedTapPoints("50");
+			TapjoyAndroidManager.RaiseEarnedTapPoints("50");
+		});
+		Assert.Equal(70, HardCurrency);
+		Assert.Equal(70, SavedHardCurrency(data));
+		Assert.Contains("TapjoyAndroid.spendTapPoints: 50", log);
+
+		EnginePlayer.Do("wait 1");
+		TapjoyAndroidManager.RaiseEarnedTapPoints("50");
+		Assert.Equal(120, HardCurrency);
+		TapjoyAndroidManager.RaiseSpendPointsFailed("50");
+		Assert.Equal(70, HardCurrency);
+		Assert.Equal(70, SavedHardCurrency(data));
+
+		Directory.CreateDirectory(SaveTests.SavePath(data) + ".tmp");
+		log = Log(() => TapjoyAndroidManager.RaiseEarnedTapPoints("30"));
+		Assert.DoesNotContain("spendTapPoints", log);
+		Assert.Equal(70, SavedHardCurrency(data));
+	}
+
+	[Fact]
+	public void BackgroundOutsideCombatRestartsOnlyAfterMoreThanSixtySeconds()
+	{
+		string log = SaveTests.Run("wait 3\nbackground 5\nwait 1\nbackground 70\nwait 3\n", PastTutorial());
+		string[] parts = log.Split("> background 70");
+		Assert.Contains("TapjoyAndroid.getTapPoints", parts[0].Split("> background 5")[1]);
+		Assert.DoesNotContain("AppManager: restart", parts[0]);
+		Assert.Contains("AppManager: restart", parts[1]);
+		Assert.Contains("AppManager: starting mainScene", parts[1]);
+		Assert.Equal(GameManager.State.LEAGUE_SELECT, GameManager.Instance.CurrentState);
+	}
+
+	[Fact]
+	public void PushWithRestartKeyRestartsTheApp()
+	{
+		SaveTests.Run("wait 3\n", PastTutorial());
+		string log = Log(() =>
+		{
+			EtceteraManager.RaiseRemoteNotificationReceived(Push(false));
+			EnginePlayer.Do("wait 1");
+		});
+		Assert.Contains("Received push notification: New content", log);
+		Assert.DoesNotContain("AppManager: restart", log);
+
+		log = Log(() =>
+		{
+			EtceteraManager.RaiseRemoteNotificationReceived(Push(true));
+			EnginePlayer.Do("wait 3");
+		});
+		Assert.Contains("AppManager: restart", log);
+		Assert.Contains("AppManager: starting mainScene", log);
+		TapjoyAndroidManager.RaiseEarnedTapPoints("50");
+		Assert.Equal(70, HardCurrency);
+	}
+
+	[Fact]
+	public void InCombatNeitherBackgroundNorPushRestarts()
+	{
+		string log = SaveTests.Run("wait 3\nbackground 70\nwait 1\n", PlayerRun.NewPlayerData());
+		Assert.Equal(GameManager.State.COMBAT, GameManager.Instance.CurrentState);
+		log += Log(() =>
+		{
+			EtceteraManager.RaiseRemoteNotificationReceived(Push(true));
+			EnginePlayer.Do("wait 1");
+		});
+		Assert.DoesNotContain("AppManager: restart", log);
+		Assert.DoesNotContain("Received push notification", log);
+	}
+
+	[Fact]
+	public void LaunchPlacementAsksForTheFeaturedAppOnceAndMoreGamesOpensTheOfferWall()
+	{
+		string log = SaveTests.Run("wait 3\ntap Bronze Cup\nwait 1\ntap Fight\nwait 3\ntap More games\nwait 0.5\n", PastTutorial());
+		string[] parts = log.Split("> tap Bronze Cup");
+		Assert.Contains("TapjoyAndroid.getFeaturedApp", parts[0]);
+		Assert.DoesNotContain("TapjoyAndroid.getFeaturedApp", parts[1]);
+		Assert.Contains("TapjoyAndroid.showOffers", parts[1]);
+	}
+
+	// Loses a tutorial fight after the given number of earlier defeats, then goes to enemy selection.
+	private static string LoseTutorialFight(int defeatsBefore)
+	{
+		string data = PlayerRun.NewPlayerData();
+		SaveTests.WriteSave(data, root => ((SaveObject)root["PlayerProfile"])["DefeatedTimesTutorial"] = defeatsBefore);
+		SaveTests.Run("wait 3\n", data);
+		return Log(() =>
+		{
+			CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
+			combat.EventOnCombatEnd(false, false, false);
+			combat.EventOnGoToEnemySelection();
+			EnginePlayer.Do("wait 3");
+		});
+	}
+
+	[Fact]
+	public void TutorialDefeatPlacementComesAfterTheThirdDefeat()
+	{
+		Assert.DoesNotContain("TapjoyAndroid.getFeaturedApp", LoseTutorialFight(1));
+		Assert.Contains("TapjoyAndroid.getFeaturedApp", LoseTutorialFight(2));
+	}
+
+	private static WelcomeBackController WelcomeBack(string url)
+	{
+		GameObject go = new GameObject("WelcomeBack");
+		WelcomeBackController welcome = go.AddComponent<WelcomeBackController>();
+		welcome._urlImage = url;
+		welcome._displayImage = go.AddComponent<SimpleSprite>();
+		welcome._fallBackTexture = new Texture2D(2, 2) { name = "fallback" };
+		return welcome;
+	}
+
+	private static Texture Shown(WelcomeBackController welcome)
+	{
+		return welcome._displayImage.renderer.material.mainTexture;
+	}
+
+	[Fact]
+	public void WelcomeBackImageLoadsFromAFileAndAMissingOneFallsBackAfterFourTries()
+	{
+		string image = Path.Combine(PlayerRun.NewPlayerData(), "welcome.png");
+		File.WriteAllBytes(image, new byte[] { 1 });
+		EnginePlayer.Begin("arena01");
+		WelcomeBackController found = WelcomeBack(image);
+		WelcomeBackController missing = WelcomeBack("file://" + image + ".missing");
+		// One try a frame: the file is shown after the first; the missing one is still blank after its fourth
+		// try has started and falls back once that try fails.
+		EnginePlayer.Do("wait 0.06");
+		Assert.Equal("welcome.png", Shown(found).name);
+		Assert.Equal(TextureWrapMode.Repeat, Shown(found).wrapMode);
+		EnginePlayer.Do("wait 0.06");
+		Assert.Null(Shown(missing));
+		EnginePlayer.Do("wait 0.03");
+		Assert.Same(missing._fallBackTexture, Shown(missing));
+		Assert.Equal("welcome.png", Shown(found).name);
+	}
+}
