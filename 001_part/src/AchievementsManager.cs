@@ -1,23 +1,25 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Counts what the achievements are judged on: this combat's last attacks and special attacks,
-/// and the victories, defeats and level-ups so far.
+/// Counts what happened (victories, defeats, level-ups, combos, special attacks, tournaments,
+/// tournament groups and leagues won) against the goals, keeps the counts and the goals reached in
+/// the save, and shows the goals newly reached. A fight's combos and special attacks count once
+/// the fight ends; a restart drops them.
 /// </summary>
 public class AchievementsManager : MonoBehaviour, ISaveable
 {
-	private const string SAVE_TAG_VICTORIES = "Victories";
-	private const string SAVE_TAG_DEFEATS = "Defeats";
-	private const string SAVE_TAG_LEVEL_UPS = "LevelUps";
+	private const string SAVE_TAG_REACHED = "Reached";
 
-	private int _victories;
-	private int _defeats;
-	private int _levelUps;
+	[SerializeField] private AchievementGoal[] _goals = new AchievementGoal[0];
+	[TextId] [SerializeField] private string _titleTextId = "FIGHTWRAP_ACHIEVEMENT";
+
+	private int[] _counts = new int[Enum.GetValues(typeof(AchievementGoal.Counter)).Length];
+	private List<string> _reached = new List<string>();
 
 	private int _lastAttacks;
 	private int _specialAttacks;
-	private int _specialAttacksSucceeded;
 
 	static private AchievementsManager _instance;
 	static public AchievementsManager Instance
@@ -32,79 +34,155 @@ public class AchievementsManager : MonoBehaviour, ISaveable
 		}
 	}
 
+	private int Count(AchievementGoal.Counter counter)
+	{
+		return _counts[(int)counter];
+	}
+
 	public void ResetCombatValues()
 	{
 		_lastAttacks = 0;
 		_specialAttacks = 0;
-		_specialAttacksSucceeded = 0;
 	}
 
-	public void LastAttack(int value1, int value2)
+	public void LastAttack(int hits, int damage)
 	{
 		_lastAttacks++;
 	}
 
-	public void SpecialAttack(int value, bool success)
+	public void SpecialAttack(int level, bool success)
 	{
-		_specialAttacks++;
 		if (success)
 		{
-			_specialAttacksSucceeded++;
+			_specialAttacks++;
 		}
 	}
 
 	public void LevelUp()
 	{
-		_levelUps++;
+		_counts[(int)AchievementGoal.Counter.LevelUps]++;
 	}
 
 	public void CombatEnd(bool victory, CombatEnums.FightStyles fightStyle, RewardInfo rewardInfo)
 	{
-		if (victory)
-		{
-			_victories++;
-		}
-		else
-		{
-			_defeats++;
-		}
+		_counts[(int)(victory ? AchievementGoal.Counter.Victories : AchievementGoal.Counter.Defeats)]++;
+		_counts[(int)AchievementGoal.Counter.LastAttacks] += _lastAttacks;
+		_counts[(int)AchievementGoal.Counter.SpecialAttacks] += _specialAttacks;
+		ResetCombatValues();
 	}
 
-	// Counting against goals and showing the reached ones: issue 12.
+	/// <summary>
+	/// Called after every victory; counts only when that victory ended the tournament.
+	/// </summary>
 	public void TournamentEnd()
 	{
-		throw new NotImplementedException();
+		if (LeagueProgress.TournamentEnd)
+		{
+			_counts[(int)AchievementGoal.Counter.Tournaments]++;
+		}
 	}
 
+	/// <summary>
+	/// A group (tournament set) counts when the victory completed its last tournament not yet won.
+	/// </summary>
 	public void TournamentGroupEnd()
 	{
-		throw new NotImplementedException();
+		if (FirstCompletion() && Completed(LeagueProgress.GetCurrentLeague().TournamentSets[LeagueProgress.CurrentTournamentSetIndex]))
+		{
+			_counts[(int)AchievementGoal.Counter.TournamentGroups]++;
+		}
 	}
 
 	public void LeagueEnd()
 	{
-		throw new NotImplementedException();
+		if (!FirstCompletion())
+		{
+			return;
+		}
+		foreach (League.TournamentSet set in LeagueProgress.GetCurrentLeague().TournamentSets)
+		{
+			if (!Completed(set))
+			{
+				return;
+			}
+		}
+		_counts[(int)AchievementGoal.Counter.Leagues]++;
 	}
 
+	/// <summary>
+	/// One popup names every goal reached since the last call.
+	/// </summary>
 	public void ShowAchievements()
 	{
-		throw new NotImplementedException();
+		string names = null;
+		foreach (AchievementGoal goal in _goals)
+		{
+			if (!_reached.Contains(goal.name) && Count(goal.CounterId) >= goal.Target)
+			{
+				_reached.Add(goal.name);
+				names = (names == null ? "" : names + "\n") + LocaleManager.GetString(goal.NameTextId);
+			}
+		}
+		if (names != null)
+		{
+			PopupManager.Instance.ShowSimplePopup(_titleTextId, names, PopupManager.PopupType.Small);
+		}
 	}
 
 	public void Save(SaveObject saveObject, SaveDocument document)
 	{
-		saveObject[SAVE_TAG_VICTORIES] = _victories;
-		saveObject[SAVE_TAG_DEFEATS] = _defeats;
-		saveObject[SAVE_TAG_LEVEL_UPS] = _levelUps;
+		foreach (AchievementGoal.Counter counter in Enum.GetValues(typeof(AchievementGoal.Counter)))
+		{
+			saveObject[counter.ToString()] = _counts[(int)counter];
+		}
+		SaveArray reached = new SaveArray();
+		foreach (string goal in _reached)
+		{
+			reached.Add(goal);
+		}
+		saveObject[SAVE_TAG_REACHED] = reached;
 	}
 
 	/// <summary>
-	/// A null saveObject (no "Achievements" section) starts from zero.
+	/// A null saveObject (no "Achievements" section) or a missing entry starts from zero.
 	/// </summary>
 	public void Load(SaveObject saveObject, SaveDocument document)
 	{
-		_victories = saveObject == null ? 0 : (int)saveObject[SAVE_TAG_VICTORIES];
-		_defeats = saveObject == null ? 0 : (int)saveObject[SAVE_TAG_DEFEATS];
-		_levelUps = saveObject == null ? 0 : (int)saveObject[SAVE_TAG_LEVEL_UPS];
+		_reached.Clear();
+		foreach (AchievementGoal.Counter counter in Enum.GetValues(typeof(AchievementGoal.Counter)))
+		{
+			_counts[(int)counter] = saveObject == null ? 0 : (int)saveObject[counter.ToString()];
+		}
+		SaveArray reached = saveObject == null ? null : saveObject[SAVE_TAG_REACHED] as SaveArray;
+		if (reached != null)
+		{
+			foreach (SaveValue goal in reached)
+			{
+				_reached.Add((string)goal);
+			}
+		}
+	}
+
+	private static LeagueManager LeagueProgress
+	{
+		get { return GameManager.Instance._leagueManager; }
+	}
+
+	// The tournament just won was won for the first time.
+	private static bool FirstCompletion()
+	{
+		return LeagueProgress.TournamentEnd && LeagueProgress.GetCurrentTournament().TimesCompleted == 1;
+	}
+
+	private static bool Completed(League.TournamentSet set)
+	{
+		foreach (TournamentData tournament in set.Tournaments)
+		{
+			if (tournament.TimesCompleted == 0)
+			{
+				return false;
+			}
+		}
+		return true;
 	}
 }

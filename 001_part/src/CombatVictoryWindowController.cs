@@ -527,6 +527,7 @@ public class CombatVictoryWindowController : CombatWindowController
     
 	private void GoToResultTournament()
     {
+    	HideWindow();
     	ShowResultTournamentWindow(_resultTournamentWindow);
     }
 	

@@ -144,13 +144,13 @@ public abstract class CombatWindowController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows the level reached (counted from 1), the stat points and hard currency it gave; its
-	/// button leads to the stats screen to spend the points.
+	/// Shows the level reached (numbered as the stats screen numbers it), the stat points and hard
+	/// currency it gave; its button leads to the stats screen to spend the points.
 	/// </summary>
 	protected void ShowLevelUp(int level, int statsRewarded, int hardCurrencyRewarded)
 	{
 		GameObject window = WindowManager.Instance.CreateWindow(_levelUpWindowPrefab);
-		window.transform.Find("LevelLabel").GetComponent<SpriteText>().Text = (level + 1).ToString();
+		window.transform.Find("LevelLabel").GetComponent<SpriteText>().Text = level.ToString();
 		window.transform.Find("StatPointsLabel").GetComponent<SpriteText>().Text = "+" + statsRewarded;
 		window.transform.Find("HardCurrencyLabel").GetComponent<SpriteText>().Text = "+" + hardCurrencyRewarded;
 		window.transform.Find("buttonBackAnchor/buttonBack").GetComponent<UIButton>().AddInputDelegate(GoToStatsMenu);

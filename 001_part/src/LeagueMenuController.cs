@@ -11,6 +11,8 @@ public class LeagueMenuController : MonoBehaviour
 	/// (tournamentIndex, leagueIndex, setIndex), in that order.
 	/// </summary>
 	public Action<int, int, int> OnTournamentSelectionDelegate;
+	public Action EventOnGoToStore;
+	public Action EventPlayerStats;
 
 	public GameObject _tournamentButtonPrefab;
 	public Transform _tournamentList;
@@ -129,12 +131,18 @@ public class LeagueMenuController : MonoBehaviour
 	///! Handler for the store button
 	public void GoToStore()
 	{
-		GameManager.Instance.GotoState(GameManager.State.STORE);
+		if (EventOnGoToStore != null)
+		{
+			EventOnGoToStore();
+		}
 	}
 
 	///! Handler for the player stats button
 	public void GoToStats()
 	{
-		GameManager.Instance.GotoState(GameManager.State.PLAYER_STATUS);
+		if (EventPlayerStats != null)
+		{
+			EventPlayerStats();
+		}
 	}
 }

@@ -239,10 +239,17 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		set { _canHandleGesture = value; }
 	}
 
+	/// <summary>
+	/// The special button follows: enabled while allowed and charged to a level.
+	/// </summary>
 	public bool CanHandleSpecialAttack
 	{
 		get { return _canHandleSpecialAttack; }
-		set { _canHandleSpecialAttack = value; }
+		set
+		{
+			_canHandleSpecialAttack = value;
+			Raise(EventEnableSpecialAttack, value && SpecialAttackLevel > 0);
+		}
 	}
 
 	/// <summary>
@@ -569,6 +576,9 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		{
 			if (enemyAttack.PlayerCanDodge)
 			{
+				// The dodged blow has passed, so the dodge ends and a strike back is allowed at once.
+				_dodgeTimer = 0f;
+				_combatCamera.ExecuteDodgeBack();
 				Raise(last ? EventLastAttackDodgeSuccessful : EventRegularDodgeSuccessful);
 				GoodDefence(last);
 				return CombatEnums.AttackedResult.Dodged;

@@ -220,8 +220,8 @@ public class PlayerProfile
             }
         }
 
-        // Get the required xp to level up from the last level and add it to the temporal xp
-        _currentXp = tempXp + levelXp;
+        // A short level gives its required xp back to the temporal xp; a level reached exactly leaves none
+        _currentXp = tempXp < 0 ? tempXp + levelXp : tempXp;
     }
 
     #region PUBLIC FUNCTIONS

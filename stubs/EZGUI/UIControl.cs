@@ -71,14 +71,16 @@ public abstract class UIControl : SpriteRoot, IPlayerControl
 		Send(POINTER_INFO.INPUT_EVENT.PRESS);
 	}
 
-	// The finger lifted over the control: a release, then a tap, which also invokes methodToInvoke.
+	// The finger lifted over the control: a release, then, while it still takes input, a tap, which also invokes methodToInvoke.
 	public void Release()
 	{
-		if (!Tappable || !_pressed)
+		if (!_pressed)
 			return;
 		_pressed = false;
 		OnPress(false);
 		Send(POINTER_INFO.INPUT_EVENT.RELEASE);
+		if (!Tappable)
+			return;
 		OnTap();
 		Send(POINTER_INFO.INPUT_EVENT.TAP);
 		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke))

@@ -17,7 +17,9 @@ namespace UnityEngine
 		public float time;
 		private bool _playing;
 
-		public bool isPlaying { get { return _playing; } }
+		private float _oneShot;
+
+		public bool isPlaying { get { return _playing || _oneShot > 0f; } }
 
 		public void Play()
 		{
@@ -28,6 +30,7 @@ namespace UnityEngine
 		public void Stop()
 		{
 			_playing = false;
+			_oneShot = 0f;
 		}
 
 		public void Pause()
@@ -35,8 +38,11 @@ namespace UnityEngine
 			_playing = false;
 		}
 
+		// A one-shot plays beside the source's clip; the source counts as playing until the longest one-shot ends.
 		public void PlayOneShot(AudioClip clip)
 		{
+			if (clip != null)
+				_oneShot = Mathf.Max(_oneShot, clip.length);
 		}
 
 		internal override void Awaken()
@@ -47,6 +53,7 @@ namespace UnityEngine
 
 		internal override void Tick()
 		{
+			_oneShot = Mathf.Max(0f, _oneShot - Time.deltaTime);
 			if (!_playing)
 				return;
 			time += Time.deltaTime * pitch;

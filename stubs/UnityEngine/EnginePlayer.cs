@@ -52,9 +52,18 @@ namespace UnityEngine
 			{
 				Execute(verb, arg);
 			}
-			catch (Exception e) when (e is ArgumentException || e is FormatException)
+			catch (PlayerError e)
 			{
 				Console.WriteLine("player: " + e.Message);
+			}
+			catch (FormatException e)
+			{
+				Console.WriteLine("player: " + e.Message);
+			}
+			catch (Exception e)
+			{
+				// A script's exception in a handler the command reached (a tap's input delegate): logged, and the run goes on.
+				Debug.LogException(e);
 			}
 			return !Application._quit;
 		}
@@ -88,7 +97,7 @@ namespace UnityEngine
 					Finger(TouchPhase.Began, Vector2.zero);
 					break;
 				case "release":
-					Control(arg).Release();
+					Control(arg, true).Release();
 					Finger(TouchPhase.Ended, Vector2.zero);
 					break;
 				case "swipe":
@@ -99,9 +108,18 @@ namespace UnityEngine
 					Finger(TouchPhase.Ended, Vector2.zero);
 					break;
 				case "key":
-					_down.Add(Input.Key(arg));
+					KeyCode key;
+					try
+					{
+						key = Input.Key(arg);
+					}
+					catch (ArgumentException e)
+					{
+						throw new PlayerError(e.Message);
+					}
+					_down.Add(key);
 					Frame();
-					_up.Add(Input.Key(arg));
+					_up.Add(key);
 					Frame();
 					break;
 				case "background":
@@ -114,7 +132,7 @@ namespace UnityEngine
 					Look();
 					break;
 				default:
-					throw new ArgumentException("unknown command " + verb);
+					throw new PlayerError("unknown command " + verb);
 			}
 		}
 
@@ -154,7 +172,7 @@ namespace UnityEngine
 				case "downleft": return new Vector2(-1, -1).normalized;
 				case "downright": return new Vector2(1, -1).normalized;
 			}
-			throw new ArgumentException("no swipe direction " + name);
+			throw new PlayerError("no swipe direction " + name);
 		}
 
 		private static IEnumerable<KeyValuePair<string, Component>> Shown()
@@ -166,8 +184,8 @@ namespace UnityEngine
 							yield return new KeyValuePair<string, Component>(go._transform.Path, c);
 		}
 
-		// A control by path, by the end of its path, by name, then by its shown text; a tappable one first.
-		private static IPlayerControl Control(string name)
+		// A control by path, by the end of its path, by name, then by its shown text; a tappable one first (a finger lifting finds it even when it no longer takes input).
+		private static IPlayerControl Control(string name, bool lifting = false)
 		{
 			List<KeyValuePair<string, Component>> all = Shown().Where(p => p.Value is IPlayerControl).ToList();
 			Func<KeyValuePair<string, Component>, bool>[] tests =
@@ -180,12 +198,12 @@ namespace UnityEngine
 			foreach (Func<KeyValuePair<string, Component>, bool> test in tests)
 			{
 				IPlayerControl[] found = all.Where(test).Select(p => (IPlayerControl)p.Value).OrderBy(c => c.Tappable ? 0 : 1).ToArray();
-				if (found.Length > 0 && found[0].Tappable)
+				if (found.Length > 0 && (found[0].Tappable || lifting))
 					return found[0];
 				if (found.Length > 0)
-					throw new ArgumentException("control '" + name + "' cannot be tapped now");
+					throw new PlayerError("control '" + name + "' cannot be tapped now");
 			}
-			throw new ArgumentException("no control '" + name + "' on screen");
+			throw new PlayerError("no control '" + name + "' on screen");
 		}
 
 		private static void Look()
@@ -201,6 +219,14 @@ namespace UnityEngine
 				else if (p.Value is IPlayerText text && !string.IsNullOrEmpty(text.ShownText))
 					Console.WriteLine("  \"" + text.ShownText + "\" " + p.Key);
 			}
+		}
+	}
+
+	// A command the player can't carry out (unknown command, no such control).
+	internal class PlayerError : Exception
+	{
+		internal PlayerError(string message) : base(message)
+		{
 		}
 	}
 }

@@ -34,9 +34,9 @@ public class OptionsTests
 		return Run(commands, data).Split("screen:").Skip(1).ToArray();
 	}
 
-	private static AudioSource Music
+	private static AudioSource Source(bool music)
 	{
-		get { return SoundManager.Instance.GetComponentsInChildren<AudioSource>().Single(s => s.loop); }
+		return SoundManager.Instance.GetComponentsInChildren<AudioSource>().Single(s => s.loop == music);
 	}
 
 	[Fact]
@@ -62,13 +62,23 @@ public class OptionsTests
 	{
 		string data = Data();
 		Screens("tap Options\nwait 0.2\ntap Music/Button\ntap PushNotifications/Button\n", data);
-		Assert.True(Music.mute);
+		Assert.True(Source(true).mute);
 		string screen = Screens("tap Options\nwait 0.2\nlook\n", data)[0];
 		Assert.Contains("[Off] " + Settings + "Music/Button", screen);
 		Assert.Contains("[Off] " + Settings + "PushNotifications/Button", screen);
 		Assert.Contains("[On] " + Settings + "Sound/Button", screen);
-		Assert.Equal("flowBgmEnemySelection", Music.clip.name);
-		Assert.True(Music.mute);
+		Assert.Equal("flowBgmEnemySelection", Source(true).clip.name);
+		Assert.True(Source(true).mute);
+	}
+
+	[Fact]
+	public void SoundEffectsPlayOnlyWhileSwitchedOn()
+	{
+		string data = Data();
+		Run("tap Options\nwait 0.2\ntap Sound/Button\ntap OK\ntap Attack potion\n", data);
+		Assert.False(Source(false).isPlaying);
+		Run("tap Options\nwait 0.2\ntap Sound/Button\ntap OK\ntap Stamina potion\n", data);
+		Assert.True(Source(false).isPlaying);
 	}
 
 	[Fact]
@@ -168,5 +178,17 @@ public class OptionsTests
 		Assert.True(screens.Length >= 11);
 		foreach (string screen in screens)
 			Assert.DoesNotMatch("\n  [\\[\"][^\n]*\\b[A-Z][A-Z0-9]*_[A-Z0-9_]+\\b", screen);
+	}
+
+	[Fact]
+	public void CrowdSwitchedOffInThePauseMenuIsSilentFromTheRestartedFight()
+	{
+		Run("tap Fight\nwait 4\n", Data());
+		AudioSource ambience = GameObject.Find("Crowd/Ambience").GetComponent<AudioSource>();
+		Assert.True(ambience.isPlaying);
+		foreach (string line in "key Escape\nwait 0.2\ntap Settings\nwait 0.2\ntap Crowd/Button\ntap OK\ntap Restart\nwait 0.3\ntap OK\nwait 4".Split('\n'))
+			EnginePlayer.Do(line);
+		Assert.True(GameObject.Find("CombatController").GetComponent<CombatController>().IsNotPaused());
+		Assert.False(ambience.isPlaying);
 	}
 }

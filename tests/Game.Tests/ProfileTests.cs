@@ -28,6 +28,11 @@ public class ProfileTests
 		Assert.Equal(20 + 2 * 2, profile.CurrentHardCurrency);
 		Assert.Equal(2 * 3, profile.StatPointsBuffer);
 		Assert.Equal(profile.PlayerConfig.Stats.BaseHp, profile.PlayerConfig.Stats.Hp);
+
+		// Level 3 needs 350: reaching level 4 exactly leaves no XP over.
+		profile.AddXP(300);
+		Assert.Equal(4, profile.CurrentLevel);
+		Assert.Equal(0, profile.CurrentXp);
 	}
 
 	[Fact]
