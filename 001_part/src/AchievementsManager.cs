@@ -69,6 +69,8 @@ public class AchievementsManager : MonoBehaviour, ISaveable
 		_counts[(int)AchievementGoal.Counter.LastAttacks] += _lastAttacks;
 		_counts[(int)AchievementGoal.Counter.SpecialAttacks] += _specialAttacks;
 		ResetCombatValues();
+		// Written once this frame's calls (the tournament ends, the goals shown) are done.
+		GameManager.Instance.Save();
 	}
 
 	/// <summary>

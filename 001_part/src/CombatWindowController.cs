@@ -80,31 +80,9 @@ public abstract class CombatWindowController : MonoBehaviour
 
 	protected IEnumerator AnimateSoftCurrency(int firstSlot, int slotCount)
 	{
-		int[] start = new int[REWARD_SLOTS];
 		for (int i = 0; i < REWARD_SLOTS; i++)
-		{
 			_scAnimationFinished[i] = i < firstSlot || i >= firstSlot + slotCount;
-			start[i] = _scPartial[i];
-		}
-		float time = 0.0f;
-		bool done = false;
-		while (!done)
-		{
-			yield return null;
-			time += Time.deltaTime;
-			float progress = _animateProgressBar ? Mathf.Clamp01(time / _countUpTime) : 1.0f;
-			done = progress >= 1.0f;
-			for (int i = firstSlot; i < firstSlot + slotCount; i++)
-			{
-				if (_scReward[i] == 0)
-					continue;
-				int value = start[i] + (int)(_scReward[i] * progress);
-				_scTotal += value - _scPartial[i];
-				_scPartial[i] = value;
-				_txtScReward[i].Text = "+" + value;
-			}
-			_txtTotalSc.Text = _scTotal.ToString();
-		}
+		yield return StartCoroutine(CountUp(_scReward, _scPartial, _txtScReward, firstSlot, slotCount, AddSc, () => _txtTotalSc.Text = _scTotal.ToString()));
 		for (int i = firstSlot; i < firstSlot + slotCount; i++)
 			_scAnimationFinished[i] = true;
 		CheckAnimationsFinished();
@@ -113,28 +91,36 @@ public abstract class CombatWindowController : MonoBehaviour
 	protected IEnumerator AnimateXpBar(int firstSlot, int slotCount)
 	{
 		_xpAnimationFinished = false;
-		int[] start = (int[])_xpPartial.Clone();
+		yield return StartCoroutine(CountUp(_xpReward, _xpPartial, _txtXpReward, firstSlot, slotCount, AddXp, UpdateXpBar));
+		_xpAnimationFinished = true;
+		CheckAnimationsFinished();
+	}
+
+	/// <summary>
+	/// Each frame, every slot with a reward shows its start amount plus the share of the reward for
+	/// the time passed (all of it once skipped); add takes the slot's increase, refresh runs after.
+	/// </summary>
+	private IEnumerator CountUp(int[] reward, int[] partial, SpriteText[] labels, int firstSlot, int slotCount, Action<int> add, Action refresh)
+	{
+		int[] start = (int[])partial.Clone();
 		float time = 0.0f;
-		bool done = false;
-		while (!done)
+		float progress = 0.0f;
+		while (progress < 1.0f)
 		{
 			yield return null;
 			time += Time.deltaTime;
-			float progress = _animateProgressBar ? Mathf.Clamp01(time / _countUpTime) : 1.0f;
-			done = progress >= 1.0f;
+			progress = _animateProgressBar ? Mathf.Clamp01(time / _countUpTime) : 1.0f;
 			for (int i = firstSlot; i < firstSlot + slotCount; i++)
 			{
-				if (_xpReward[i] == 0)
+				if (reward[i] == 0)
 					continue;
-				int value = start[i] + (int)(_xpReward[i] * progress);
-				AddXp(value - _xpPartial[i]);
-				_xpPartial[i] = value;
-				_txtXpReward[i].Text = "+" + value;
+				int value = start[i] + (int)(reward[i] * progress);
+				add(value - partial[i]);
+				partial[i] = value;
+				labels[i].Text = "+" + value;
 			}
-			UpdateXpBar();
+			refresh();
 		}
-		_xpAnimationFinished = true;
-		CheckAnimationsFinished();
 	}
 
 	protected void MoreGames(ref POINTER_INFO inf)
@@ -163,6 +149,11 @@ public abstract class CombatWindowController : MonoBehaviour
 			WindowManager.Instance.CloseAllWindows();
 			EventGoToStatsMenu();
 		}
+	}
+
+	private void AddSc(int sc)
+	{
+		_scTotal += sc;
 	}
 
 	/// <summary>

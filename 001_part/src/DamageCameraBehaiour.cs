@@ -4,7 +4,7 @@ using UnityEngine;
 /// The camera is knocked back when the player is hit, and comes back.
 /// </summary>
 [System.Serializable]
-public class DamageCameraBehaiour
+public class DamageCameraBehaiour : TimedCameraBehaviour
 {
 	public enum DamageConfig
 	{
@@ -18,35 +18,17 @@ public class DamageCameraBehaiour
 	[SerializeField] private float[] _durations = { 0.25f, 0.4f };
 
 	private int _config;
-	private float _time;
-	private bool _active;
 
 	public void Start(DamageConfig id)
 	{
 		_config = (int)id;
-		_time = 0;
-		_active = true;
+		Begin(_durations[_config]);
 	}
 
-	public void Update(CameraTransform localTransform)
+	protected override void Apply(CameraTransform localTransform, float progress)
 	{
-		if (!_active)
-		{
-			return;
-		}
-		_time += Time.deltaTime;
-		if (_time >= _durations[_config])
-		{
-			_active = false;
-			return;
-		}
-		float weight = Mathf.Sin(Mathf.PI * _time / _durations[_config]);
+		float weight = Mathf.Sin(Mathf.PI * progress);
 		localTransform.Position += new Vector3(0, 0, -_distances[_config] * weight);
 		localTransform.Rotation += new Vector3(-_pitches[_config] * weight, 0, 0);
-	}
-
-	public void StopBehaviour()
-	{
-		_active = false;
 	}
 }

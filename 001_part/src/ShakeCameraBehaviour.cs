@@ -4,7 +4,7 @@ using UnityEngine;
 /// A random shake of the camera that fades out.
 /// </summary>
 [System.Serializable]
-public class ShakeCameraBehaviour
+public class ShakeCameraBehaviour : TimedCameraBehaviour
 {
 	public enum ShakeConfig
 	{
@@ -17,34 +17,16 @@ public class ShakeCameraBehaviour
 	[SerializeField] private float[] _durations = { 0.2f, 0.35f };
 
 	private int _config;
-	private float _time;
-	private bool _active;
 
 	public void Start(ShakeConfig id)
 	{
 		_config = (int)id;
-		_time = 0;
-		_active = true;
+		Begin(_durations[_config]);
 	}
 
-	public void Update(CameraTransform localTransform)
+	protected override void Apply(CameraTransform localTransform, float progress)
 	{
-		if (!_active)
-		{
-			return;
-		}
-		_time += Time.deltaTime;
-		if (_time >= _durations[_config])
-		{
-			_active = false;
-			return;
-		}
-		float amplitude = _amplitudes[_config] * (1 - _time / _durations[_config]);
+		float amplitude = _amplitudes[_config] * (1 - progress);
 		localTransform.Position += new Vector3(Random.Range(-amplitude, amplitude), Random.Range(-amplitude, amplitude), 0);
-	}
-
-	public void StopBehaviour()
-	{
-		_active = false;
 	}
 }

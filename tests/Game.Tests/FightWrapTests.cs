@@ -1,42 +1,193 @@
 using System;
 using System.IO;
+using System.Text;
+using UnityEngine;
 using Xunit;
 
+// Around the fight, through the player from a save in the second tournament's second fight (enemy02, 110 XP and
+// 100 coins; level 1, 0 XP, 500 coins): the opening cinematic and its skip, the pause menu, the victory, tournament,
+// level-up and defeat windows, the reward boost and the achievements.
 public class FightWrapTests
 {
-	[Fact]
-	public void Scratch()
+	private const string Fight = "wait 6\ntap Fight\n";
+	private const string Skipped = Fight + "wait 1.5\ntap Skip\nwait 0.5\n";
+
+	// 50 swipes win; the victory window is counted up 12 s later.
+	private static readonly string Win = Fight + "wait 6\n" + new StringBuilder().Insert(0, "swipe right\nwait 0.3\n", 50) + "wait 12\nlook\n";
+
+	private static string Run(string commands, Action<SaveObject> change = null)
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
-		string cmds = File.ReadAllText("/tmp/fw/cmds.txt");
-		if (cmds.StartsWith("TIER2\n"))
+		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
+		if (change != null)
+			change(doc.Root);
+		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		return PlayerRun.Run(commands, data);
+	}
+
+	// More commands in the world the last run left.
+	private static string More(string commands)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		foreach (string line in commands.Split('\n'))
+			EnginePlayer.Do(line);
+		Console.SetOut(console);
+		return log.ToString();
+	}
+
+	private static SaveObject Profile(SaveObject root)
+	{
+		return (SaveObject)root["PlayerProfile"];
+	}
+
+	private static PlayerProfile Player
+	{
+		get { return GameManager.Instance.PlayerProfile; }
+	}
+
+	// An achievement counter as saved.
+	private static int Achieved(string counter)
+	{
+		return (int)((SaveObject)SaveDocument.Load(SaveTests.SavePath(EngineSettings.PlayerData)).Root["Achievements"])[counter];
+	}
+
+	[Fact]
+	public void OpeningCinematicMovesTheCameraAndSkipStartsTheFightAtOnce()
+	{
+		Run(Fight + "wait 1.5\n");
+		Transform camera = Camera.main.transform, stage = GameObject.Find("CombatPosition").transform;
+		EnemyCameraAndLightData cameras = (EnemyCameraAndLightData)Resources.Load("enemyCamera0", typeof(EnemyCameraAndLightData));
+		Assert.True((stage.TransformPoint(cameras.StageCameraFrom.Position) - camera.position).magnitude < 0.1f);
+		Assert.DoesNotContain("Flurry event: Combat (timed)", More("wait 2"));
+		Assert.Contains("Flurry event: Combat (timed)", More("wait 2"));
+		Assert.True((stage.TransformPoint(cameras.StageCameraTo.Position) - camera.position).magnitude < 0.1f);
+
+		string log = Run(Fight + "wait 1.5\nlook\ntap Skip\nlook\n");
+		string[] screens = log.Split("screen:");
+		Assert.DoesNotContain("Buttons/Block", screens[1]);
+		Assert.Contains("[Skip] Buttons/Skip", screens[1]);
+		Assert.Contains("Flurry event: Combat (timed)", screens[1]);
+		Assert.Contains("[Block] Buttons/Block", screens[2]);
+	}
+
+	// Resume, restart, surrender, quit tournament, settings and the mini-store.
+	[Fact]
+	public void PauseMenuPaths()
+	{
+		string paused = Skipped + "tap Pause\nwait 0.5\n";
+		string log = Run(paused + "look\ntap PauseOverlay/Resume\nwait 0.5\nlook\nwait 6\n");
+		string[] screens = log.Split("screen:");
+		Assert.Contains("[Restart] PauseOverlay/Restart", screens[1]);
+		Assert.DoesNotContain("[Block]", screens[1]);
+		Assert.Contains("[Block] Buttons/Block", screens[2]);
+		Assert.DoesNotContain("PauseOverlay", screens[2]);
+		Assert.Contains("Flurry event: PlayerReduceHitPoints", screens[2]);
+
+		log = Run(paused + "tap PauseOverlay/Restart\nwait 0.5\ntap ButtonOne\nwait 1.5\nlook\n");
+		Assert.Contains("Flurry event: CombatEnd {Victory=False, Invictus=False, Quit=False}", log);
+		Assert.Contains("[Skip] Buttons/Skip", log.Substring(log.LastIndexOf("screen:")));
+
+		log = Run(paused + "tap PauseOverlay/Surrender\nwait 0.5\ntap ButtonOne\nwait 3\nlook\n");
+		Assert.Contains("Flurry event: CombatEnd {Victory=False, Invictus=False, Quit=False}", log);
+		Assert.Contains("[Fight] EnemySelectionUI/Fight", log);
+
+		log = Run(paused + "tap PauseOverlay/Quit\nwait 0.5\ntap ButtonOne\nwait 3\nlook\n");
+		Assert.Contains("Flurry event: CombatEnd {Victory=False, Invictus=False, Quit=True}", log);
+		screens = log.Split("screen:");
+		Assert.Contains("LeagueMenu/Title", screens[1]);
+		Assert.DoesNotContain("Pause", screens[1]);
+
+		log = Run(paused + "tap PauseOverlay/Settings\nwait 0.5\nlook\ntap OptionsWindow/Window/OK\nwait 0.5\nlook\n");
+		screens = log.Split("screen:");
+		Assert.Contains("OptionsWindow/Window/OK", screens[1]);
+		Assert.DoesNotContain("PauseOverlay/Restart", screens[1]);
+		Assert.Contains("[Restart] PauseOverlay/Restart", screens[2]);
+
+		log = Run(paused + "tap PauseOverlay/Cards/Card0/BtnBuy\nwait 0.5\ntap ButtonOne\nwait 0.5\nlook\n");
+		Assert.Contains("BuyProcessCompleted {Item=HealthPotion, Result=Success, Screen=MiniStore}", log);
+		Assert.Contains("\"4\" HUD/HealthPotionAmount", log);
+	}
+
+	// With the bronze helmet (5% XP bonus) the rows are: winner's prize 110 XP 100 coins, equipment 5 XP, crowd
+	// 55 XP 50 coins. The profile gets their sums and crosses level 1 (100 XP); the first win is an achievement.
+	[Fact]
+	public void VictoryWindowCountsTheRewardsIntoTheProfileAndLevelsUp()
+	{
+		string log = Run(Win, root =>
 		{
-			cmds = cmds.Substring(6);
-			SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-			SaveObject t = (SaveObject)doc.Root["Tournament"];
-			t["Tier"] = 2;
-			SaveArray statuses = (SaveArray)t["Statuses"];
+			SaveArray helmet = new SaveArray(), equipment = new SaveArray();
+			helmet.Add("HelmetBronze");
+			helmet.Add(1);
+			((SaveArray)((SaveObject)Profile(root)["Inventory"])["Items"]).Add(helmet);
+			foreach (string item in new[] { "ArmorLeather", "HelmetBronze", "ShieldWood", "WeaponGladius" })
+				equipment.Add(item);
+			Profile(root)["PlayerEquipment"] = equipment;
+		});
+		foreach (string row in new[] { "\"+110\" VictoryWindow(Clone)/WinnerPrizeLabel/iconXP", "\"+100\" VictoryWindow(Clone)/WinnerPrizeLabel/iconCoin",
+			"\"+5\" VictoryWindow(Clone)/EquipmentBonusLabel/iconXP", "\"+0\" VictoryWindow(Clone)/EquipmentBonusLabel/iconCoin",
+			"\"+55\" VictoryWindow(Clone)/CrowdHappinessLabel/iconXP", "\"+50\" VictoryWindow(Clone)/CrowdHappinessLabel/iconCoin",
+			"\"650\" VictoryWindow(Clone)/iconXP/coinLabel", "\"35%\" VictoryWindow(Clone)/XpBar", "\"First blood: win a fight\" flowPopup(Clone)/Text" })
+			Assert.Contains(row, log);
+		Assert.Equal(650, Player.CurrentSoftCurrency);
+		Assert.Equal(2, Player.CurrentLevel);
+		Assert.Equal(170 - 100, Player.CurrentXp);
+		Assert.Equal(1, Achieved("Victories"));
+
+		IABAndroidManager.ApproveNextPurchase();
+		log = More("tap buttonBoost\nwait 2\nlook\ntap buttonBack\nwait 0.5\nlook");
+		Assert.Contains("\"+150\" VictoryWindow(Clone)/WinnerPrizeLabel/iconCoin", log);
+		Assert.Contains("\"+82\" VictoryWindow(Clone)/CrowdHappinessLabel/iconXP", log);
+		Assert.Equal(650 + 75, Player.CurrentSoftCurrency);
+		Assert.Equal(170 - 100 + 55 + 2 + 27, Player.CurrentXp);
+		Assert.Contains("\"2\" LevelUpWindow(Clone)/LevelLabel", log);
+		Assert.Contains("\"Stat points\" StatsController/PointsCaption", More("tap LevelUpWindow(Clone)/buttonBackAnchor/buttonBack\nwait 3\nlook"));
+	}
+
+	// The last tier (enemy03, level 5 so no level-up): the tournament window shows its 300 XP, 400 coins and
+	// shield, then the league menu follows; the tournament, its group and the league count as won.
+	[Fact]
+	public void LastTierWinShowsTheTournamentPrizeThenTheLeagueMenu()
+	{
+		string log = Run(Win + "tap buttonBack\nwait 3\nlook\ntap buttonBack\nwait 3\nlook\n", root =>
+		{
+			SaveObject tournament = (SaveObject)root["Tournament"];
+			tournament["Tier"] = 2;
 			SaveArray won = new SaveArray();
 			foreach (int i in new[] { 1, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED })
 				won.Add(i);
-			statuses.Add(won);
-			doc.Save(SaveTests.SavePath(data));
-		}
-		if (cmds.StartsWith("HP "))
-		{
-			int hp = int.Parse(cmds.Substring(3, cmds.IndexOf('\n') - 3));
-			cmds = cmds.Substring(cmds.IndexOf('\n') + 1);
-			SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-			((SaveObject)doc.Root["PlayerProfile"])["CurrentHP"] = hp;
-			doc.Save(SaveTests.SavePath(data));
-		}
-		if (cmds.Contains("WIN"))
-		{
-			System.Text.StringBuilder c = new System.Text.StringBuilder();
-			for (int i = 0; i < 50; i++) c.Append("swipe right\nwait 0.3\n");
-			cmds = cmds.Replace("WIN\n", c.ToString());
-		}
-		File.WriteAllText("/tmp/fw/out.txt", SaveTests.Run("wait 6\ntap Fight\n" + cmds, data));
+			((SaveArray)tournament["Statuses"]).Add(won);
+			Profile(root)["CurrentLevel"] = 5;
+		});
+		string[] screens = log.Split("screen:");
+		Assert.Contains("\"+400\" TournamentWindow(Clone)/FinalPrizeLabel/CardSC/PrizeNumberLabel", screens[2]);
+		Assert.Contains("\"+300\" TournamentWindow(Clone)/FinalPrizeLabel/CardXP/PrizeNumberLabel", screens[2]);
+		Assert.Contains("\"Bronze Shield\" TournamentWindow(Clone)/FinalPrizeLabel/ItemPosition/SimplifiedCard/Name", screens[2]);
+		Assert.DoesNotContain("VictoryWindow", screens[2]);
+		Assert.Contains("LeagueMenu/Title", screens[3]);
+		Assert.Equal(500 + 180 + 400, Player.CurrentSoftCurrency);
+		Assert.NotNull(Player.PlayerInventory["ShieldBronze"]);
+		Assert.Equal(1, Achieved("Tournaments"));
+		Assert.Equal(1, Achieved("TournamentGroups"));
+		Assert.Equal(1, Achieved("Leagues"));
+	}
+
+	// Lost with 200 HP: the consolation prize (a quarter of the rewards plus the crowd's), restart begins the same
+	// fight again, and after the second defeat Quit tournament, Yes reaches the league menu; each defeat counts once.
+	[Fact]
+	public void DefeatWindowRestartsTheFightAndQuitsTheTournament()
+	{
+		string log = Run(Fight + "wait 24\nlook\ntap Restart battle\nwait 1.5\nlook\ntap Skip\nwait 20\ntap Quit tournament\nwait 0.5\ntap ButtonOne\nwait 3\nlook\n",
+			root => Profile(root)["CurrentHP"] = 200);
+		string[] screens = log.Split("screen:");
+		Assert.Contains("\"+25\" DefeatWindow(Clone)/ConsolationPrizeLabel/iconCoin/rewardCoinLabel", screens[1]);
+		Assert.Contains("\"+27\" DefeatWindow(Clone)/ConsolationPrizeLabel/iconXP/rewardXPLabel", screens[1]);
+		Assert.Contains("[Skip] Buttons/Skip", screens[2]);
+		Assert.Contains("LeagueMenu/Title", screens[3]);
+		Assert.Single(log.Split("Quit=True")[1..]);
+		Assert.Equal(2, Achieved("Defeats"));
+		Assert.Equal(500 + 25 + 25, Player.CurrentSoftCurrency);
 	}
 }

@@ -42,8 +42,7 @@ public class OptionsTests
 	[Fact]
 	public void OptionsOpenOnTheSettingsTabWithEachToggleState()
 	{
-		string[] log = Run("tap Options\nwait 0.2\nlook\ntap Content/Button\n", Data("{\"CrowdFeedback\":0}")).Split("screen:");
-		string screen = log[1];
+		string screen = Run("tap Options\nwait 0.2\nlook\ntap Content/Button\n", Data("{\"CrowdFeedback\":0}")).Split("screen:")[1];
 		Assert.Contains("\"Music\" " + Settings + "Music/Title", screen);
 		Assert.Contains("[Off] " + Settings + "Crowd/Button", screen);
 		Assert.Contains("\"Off\" " + Settings + "Crowd/Button/Switch/Label", screen);
@@ -54,7 +53,7 @@ public class OptionsTests
 		Assert.DoesNotContain("SocialTitle", screen);
 		Assert.DoesNotContain("OptionsWindow/Panels", screen);
 		Assert.False(Camera.main.enabled);
-		Assert.Contains("TapjoyAndroid.showOffers", log[1].Substring(log[1].IndexOf("> tap Content")));
+		Assert.Contains("TapjoyAndroid.showOffers", screen.Substring(screen.IndexOf("> tap Content")));
 	}
 
 	[Fact]
@@ -172,10 +171,19 @@ public class OptionsTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WritePastTutorialSave(data);
-		string[] screens = Screens("look\ntap Stats\nwait 1\nlook\nkey Escape\nwait 1\ntap Store\nwait 1\nlook\ntap Card1/BtnBuy\nwait 0.3\nlook\n", data)
-			.Concat(Screens("look\ntap Options\nwait 0.2\ntap Help\nlook\ntap Combos\nlook\ntap Credits\nlook\ntap About\nlook\ntap OK\n"
-			+ "tap Fight\nwait 4\nlook\nkey Escape\nwait 0.3\nlook\n", Data())).ToArray();
-		Assert.True(screens.Length >= 11);
+		string log = Run("look\ntap Stats\nwait 1\nlook\nkey Escape\nwait 1\ntap Store\nwait 1\nlook\ntap Card1/BtnBuy\nwait 0.3\nlook\n", data)
+			+ Run("look\ntap Options\nwait 0.2\ntap Help\nlook\ntap Combos\nlook\ntap Credits\nlook\ntap About\nlook\ntap OK\n"
+			+ "tap Fight\nwait 4\nlook\nkey Escape\nwait 0.3\nlook\nkey Escape\n", Data());
+		GameObject.Find("CombatController").GetComponent<CombatController>().EnemyControllerWrapper.ReduceHitPoints(100000);
+		TextWriter console = Console.Out;
+		StringWriter victory = new StringWriter();
+		Console.SetOut(victory);
+		EnginePlayer.Do("wait 8");
+		EnginePlayer.Do("look");
+		Console.SetOut(console);
+		string[] screens = (log + victory + PlayerRun.Run("wait 5\nlook\n")).Split("screen:").Skip(1).ToArray();
+		Assert.Contains("VictoryWindow", screens[screens.Length - 2]);
+		Assert.Contains("Tutorial", screens[screens.Length - 1]);
 		foreach (string screen in screens)
 			Assert.DoesNotMatch("\n  [\\[\"][^\n]*\\b[A-Z][A-Z0-9]*_[A-Z0-9_]+\\b", screen);
 	}

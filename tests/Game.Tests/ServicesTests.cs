@@ -21,6 +21,8 @@ public class ServicesTests
 		tournament["Tier"] = 2;
 		tournament["InProgress"] = true;
 		tournament["TournamentEnd"] = false;
+		// Past level 5 the win's XP crosses no level, so no level-up window comes between.
+		((SaveObject)doc.Root["PlayerProfile"])["CurrentLevel"] = 5;
 		Assert.True(doc.Save(SaveTests.SavePath(data)));
 		return data;
 	}
@@ -32,10 +34,10 @@ public class ServicesTests
 		SaveTests.Run("wait 6\ntap Fight\nwait 4\n", data);
 		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
 		combat.EnemyControllerWrapper.ReduceHitPoints(100000);
-		Do("wait 6");
+		Do("wait 14");
 		Assert.True(GameObject.Find("LeagueManager").GetComponent<LeagueManager>().TournamentEnd);
-		combat.EventOnGoToLeagueMenu();
-		Do("wait 3");
+		// The victory window's Continue, then the tournament window's, lead to the league menu.
+		Do("tap buttonBack\nwait 2\ntap buttonBack\nwait 3");
 	}
 
 	// Runs commands in the world a run left behind.
