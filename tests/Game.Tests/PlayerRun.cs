@@ -10,7 +10,7 @@ public static class PlayerRun
 	private static Dictionary<FieldInfo, object> _statics;
 
 	// Each run starts as a new process would: the static fields of the game and of the plugin stand-ins go back to their first values.
-	private static void ResetStatics()
+	public static void ResetStatics()
 	{
 		if (_statics == null)
 		{

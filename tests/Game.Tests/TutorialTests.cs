@@ -23,7 +23,7 @@ public class TutorialTests : IDisposable
 		foreach (string name in new[] { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD", "DEVICE_FREE_SPACE" })
 			Environment.SetEnvironmentVariable(name, null);
 		Environment.SetEnvironmentVariable("PLAYER_DATA", data);
-		typeof(PlayerRun).GetMethod("ResetStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+		PlayerRun.ResetStatics();
 		Console.SetOut(_log);
 		EnginePlayer.Begin(null);
 	}
