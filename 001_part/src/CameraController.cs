@@ -16,7 +16,6 @@ public class CameraController : MonoBehaviour
 
 	public Transform GlobalOffset
 	{
-		get { return _globalOffset; }
 		set { _globalOffset = value; }
 	}
 

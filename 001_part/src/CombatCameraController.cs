@@ -12,7 +12,6 @@ public class CombatCameraController : MonoBehaviour, ICombatCamera
 
 	public bool CanUpdate
 	{
-		get { return _canUpdate; }
 		set { _canUpdate = value; }
 	}
 

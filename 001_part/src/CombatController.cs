@@ -239,7 +239,7 @@ public class CombatController : MonoBehaviour
       // These events are forwarded as their current delegate values. Handlers must therefore be
       // assigned to EventOnGoTo* and EventOnCombatEnd before Start runs, or nothing is forwarded.
       this._pauseOverlay.EventSurrender += EventOnGoToEnemySelection;
-      this._pauseOverlay.EventGoToLeagueMenu += new Action(this.LeaveToLeagueMenu);
+      this._pauseOverlay.EventGoToLeagueMenu += EventOnGoToLeagueMenu;
       this._pauseOverlay.EventCombatEnd += EventOnCombatEnd;
       this._pauseOverlay.EventUpdateInventory += new Action<ItemPotion>(this._playerController.UpdateInventory);
       this._pauseOverlay.EventUpdatePotionImages += new Action(this.UpdatePotionImages);
@@ -249,8 +249,8 @@ public class CombatController : MonoBehaviour
       this._guiController.PlayerLifeBarChanged(this._playerConfig.Stats.Hp, this._playerConfig.Stats.BaseHp, false);
       this._guiController.EnemyLifeBarChanged(this._enemyData.EnemyStats.HitPoints, this._enemyData.EnemyStats.HitPoints, false);
 
-      // Potions with no stock start disabled. UpdatePotionImages later re-enables them once their
-      // cooldown timers are full.
+      // Potions with no stock start disabled. UpdatePotionImages later re-enables one once it has
+      // stock and its cooldown timer is full.
       if (_playerConfig.ItemHealthPotion.Amount <= 0)
         this._guiController.EnablePotion(false, PlayerPotionSystem.PotionTypes.Health);
 
@@ -608,15 +608,6 @@ public class CombatController : MonoBehaviour
         this._resumeCombatFlag = true;
         this._pauseDelayTimer = 0.1f;
       }
-    }
-
-    // The league menu loads over this scene, which stays: its HUD and the overlay are hidden first.
-    private void LeaveToLeagueMenu()
-    {
-      this.HideAll();
-      this._pauseOverlayObject.SetActiveRecursively(false);
-      if (EventOnGoToLeagueMenu != null)
-        EventOnGoToLeagueMenu();
     }
 
     private void OnRestartFromPause()

@@ -83,8 +83,6 @@ public static class CombatEnums
 
 	public enum FightStyles
 	{
-		Sword,
-		Mace,
-		Axe
+		Sword
 	}
 }

@@ -6,27 +6,11 @@ using UnityEngine;
 /// </summary>
 public class CombatTime : MonoBehaviour
 {
-	private float _time;
 	private bool _paused;
 
 	public float DeltaTime
 	{
 		get { return _paused ? 0f : Time.deltaTime; }
-	}
-
-	public float CurrentTime
-	{
-		get { return _time; }
-	}
-
-	public bool IsPaused
-	{
-		get { return _paused; }
-	}
-
-	private void Update()
-	{
-		_time += DeltaTime;
 	}
 
 	public void Pause()
@@ -41,7 +25,6 @@ public class CombatTime : MonoBehaviour
 
 	public void Restart()
 	{
-		_time = 0f;
 		_paused = false;
 	}
 }

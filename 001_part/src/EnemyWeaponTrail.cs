@@ -10,11 +10,6 @@ public class EnemyWeaponTrail : MonoBehaviour
 	private AnimationUtil _animationUtil;
 	private bool _effectEnabled;
 
-	public bool EffectEnabled
-	{
-		get { return _effectEnabled; }
-	}
-
 	// Either node may be null when the weapon model has none; the trail then stays off.
 	public void Init(GameObject edgeNode, GameObject baseNode, AnimationUtil animationUtil)
 	{

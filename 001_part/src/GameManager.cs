@@ -964,7 +964,6 @@ public class GameManager : MonoBehaviour
         }
         
         NewGame();
-        Save();
         return false;
     }
 

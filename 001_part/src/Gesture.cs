@@ -16,12 +16,10 @@ public class Gesture
 		/// Degrees clockwise from up.
 		/// </summary>
 		public float Angle;
-		public float Duration;
 	}
 
 	private float _minSwipeDistance;
 	private Vector2 _startPosition;
-	private float _startTime;
 	private bool _started;
 
 	public bool Started
@@ -34,10 +32,9 @@ public class Gesture
 		_minSwipeDistance = minSwipeDistance;
 	}
 
-	public void Begin(Vector2 position, float time)
+	public void Begin(Vector2 position)
 	{
 		_startPosition = position;
-		_startTime = time;
 		_started = true;
 	}
 
@@ -46,11 +43,10 @@ public class Gesture
 		_started = false;
 	}
 
-	public GestureData End(Vector2 position, float time)
+	public GestureData End(Vector2 position)
 	{
 		_started = false;
 		GestureData data = new GestureData();
-		data.Duration = time - _startTime;
 		Vector2 delta = position - _startPosition;
 		if (delta.magnitude >= _minSwipeDistance)
 		{

@@ -461,32 +461,17 @@ public class GuiController : MonoBehaviour
 	{
 		_buttonHeld = true;
 		_pressedButton = buttonType;
-		switch (buttonType)
+		if (HoldButton(buttonType, true))
 		{
-			case CombatEnums.Buttons.Block:
-				_inputController.BlockPressed(true);
-				break;
-			case CombatEnums.Buttons.DodgeLeft:
-				_inputController.DodgePressed(CombatEnums.DodgeDirection.Left, true);
-				break;
-			case CombatEnums.Buttons.DodgeRight:
-				_inputController.DodgePressed(CombatEnums.DodgeDirection.Right, true);
-				break;
-			case CombatEnums.Buttons.SpecialAttack:
-				_inputController.SpecialAttack(true);
-				break;
-			case CombatEnums.Buttons.PotionMenu:
-				_inputController.PotionMenu(true);
-				break;
-			case CombatEnums.Buttons.Pause:
-				_inputController.Pause(true);
-				break;
-			case CombatEnums.Buttons.Skip:
-				_inputController.SkipStage();
-				break;
-			default:
-				_inputController.UsePotion((PlayerPotionSystem.PotionTypes)(buttonType - CombatEnums.Buttons.HealthPotion));
-				break;
+			return;
+		}
+		if (buttonType == CombatEnums.Buttons.Skip)
+		{
+			_inputController.SkipStage();
+		}
+		else
+		{
+			_inputController.UsePotion((PlayerPotionSystem.PotionTypes)(buttonType - CombatEnums.Buttons.HealthPotion));
 		}
 	}
 
@@ -500,26 +485,36 @@ public class GuiController : MonoBehaviour
 			return;
 		}
 		_buttonHeld = false;
-		switch (_pressedButton)
+		HoldButton(_pressedButton, false);
+	}
+
+	/// <summary>
+	/// Passes a press or a release of a button that acts while held; false for the others.
+	/// </summary>
+	private bool HoldButton(CombatEnums.Buttons button, bool pressed)
+	{
+		switch (button)
 		{
 			case CombatEnums.Buttons.Block:
-				_inputController.BlockPressed(false);
-				break;
+				_inputController.BlockPressed(pressed);
+				return true;
 			case CombatEnums.Buttons.DodgeLeft:
-				_inputController.DodgePressed(CombatEnums.DodgeDirection.Left, false);
-				break;
+				_inputController.DodgePressed(CombatEnums.DodgeDirection.Left, pressed);
+				return true;
 			case CombatEnums.Buttons.DodgeRight:
-				_inputController.DodgePressed(CombatEnums.DodgeDirection.Right, false);
-				break;
+				_inputController.DodgePressed(CombatEnums.DodgeDirection.Right, pressed);
+				return true;
 			case CombatEnums.Buttons.SpecialAttack:
-				_inputController.SpecialAttack(false);
-				break;
+				_inputController.SpecialAttack(pressed);
+				return true;
 			case CombatEnums.Buttons.PotionMenu:
-				_inputController.PotionMenu(false);
-				break;
+				_inputController.PotionMenu(pressed);
+				return true;
 			case CombatEnums.Buttons.Pause:
-				_inputController.Pause(false);
-				break;
+				_inputController.Pause(pressed);
+				return true;
+			default:
+				return false;
 		}
 	}
 	#endregion

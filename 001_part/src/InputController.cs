@@ -12,12 +12,6 @@ public class InputController : MonoBehaviour
 
 	public enum PossibleInputs
 	{
-		Gesture,
-		Block,
-		Dodge,
-		SpecialAttack,
-		PotionMenu,
-		Potion
 	}
 
 	public float _minSwipeDistance = 30f;
@@ -79,7 +73,7 @@ public class InputController : MonoBehaviour
 		Touch touch = Input.touches[0];
 		if (touch.phase == TouchPhase.Began)
 		{
-			_gesture.Begin(touch.position, Time.time);
+			_gesture.Begin(touch.position);
 		}
 		else if (touch.phase == TouchPhase.Canceled)
 		{
@@ -87,7 +81,7 @@ public class InputController : MonoBehaviour
 		}
 		else if (touch.phase == TouchPhase.Ended && _gesture.Started)
 		{
-			_playerInput.HandleGesture(_gesture.End(touch.position, Time.time));
+			_playerInput.HandleGesture(_gesture.End(touch.position));
 		}
 	}
 

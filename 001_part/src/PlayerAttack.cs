@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// One player strike as the enemy sees it; the counterpart of EnemyAttack.
 /// </summary>

@@ -217,7 +217,6 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
 	public bool CanUpdate
 	{
-		get { return _canUpdate; }
 		set { _canUpdate = value; }
 	}
 
@@ -235,7 +234,6 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
 	public bool CanHandleGesture
 	{
-		get { return _canHandleGesture; }
 		set { _canHandleGesture = value; }
 	}
 
@@ -257,31 +255,26 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	/// </summary>
 	public bool CanQueueAttack
 	{
-		get { return _canQueueAttack; }
 		set { _canQueueAttack = value; }
 	}
 
 	public bool CanHandlePotion
 	{
-		get { return _canHandlePotion; }
 		set { _canHandlePotion = value; }
 	}
 
 	public bool CanHandleHealthPotion
 	{
-		get { return _canHandleHealthPotion; }
 		set { _canHandleHealthPotion = value; }
 	}
 
 	public bool CanHandleAttackPowerPotion
 	{
-		get { return _canHandleAttackPowerPotion; }
 		set { _canHandleAttackPowerPotion = value; }
 	}
 
 	public bool CanHandleStaminaPotion
 	{
-		get { return _canHandleStaminaPotion; }
 		set { _canHandleStaminaPotion = value; }
 	}
 
@@ -290,7 +283,6 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	/// </summary>
 	public CombatEnums.DodgeDirection DodgeDirectionFilter
 	{
-		get { return _dodgeDirectionFilter; }
 		set { _dodgeDirectionFilter = value; }
 	}
 
@@ -299,7 +291,6 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	/// </summary>
 	public CombatEnums.Direction AttackDirectionFilter
 	{
-		get { return _attackDirectionFilter; }
 		set { _attackDirectionFilter = value; }
 	}
 	#endregion

@@ -186,7 +186,9 @@ public class PlayerEffectsController : MonoBehaviour, IPlayerEffectsController {
 	
 	public void CriticalAttack(float angle, Vector3 position){
 		if(_enable){
-			GetAvailableEffect(_criticalAttackEffectsPool).Start(angle, position);
+			// Draws from the last-attack pool, so it shares that pool's single slot with
+			// LastAttack.
+			GetAvailableEffect(_lastAttackEffectsPool).Start(angle, position);
 		}
 	}
 

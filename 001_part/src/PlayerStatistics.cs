@@ -10,11 +10,6 @@ public class PlayerStatistics
 	private PlayerCombatData.StatisticsData _data;
 	private float _crowdPoints;
 
-	public float CrowdPoints
-	{
-		get { return _crowdPoints; }
-	}
-
 	public void Init(PlayerCombatData.StatisticsData data)
 	{
 		_data = data;

@@ -78,7 +78,6 @@ public class RemotePurchase
 		IABAndroidManager.purchaseCancelledEvent -= 		IABAndroidPurchaseCancelled;
 		IABAndroidManager.purchaseFailedEvent -= 			IABAndroidPurchaseFail;
 		IABAndroidManager.billingSupportedEvent -= 			IABAndroidEventCanMakePaiments;		
-		IABAndroidManager.pendingRequestEvent -=			IABAndroidEventPendingRequest;
 		IABAndroidManager.transactionsRestoredEvent -= 	IABAndroidPurchaseRestored;
 		IABAndroidManager.transactionRestoreFailedEvent -= IABAndroidPurchaseFail;
 	}

@@ -16,11 +16,6 @@ public class SaveValue
 		_type = type;
 	}
 
-	public SaveValueType Type
-	{
-		get { return _type; }
-	}
-
 	public static implicit operator SaveValue(double value)
 	{
 		SaveValue v = new SaveValue(SaveValueType.Number);

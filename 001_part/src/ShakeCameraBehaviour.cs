@@ -8,13 +8,12 @@ public class ShakeCameraBehaviour : TimedCameraBehaviour
 {
 	public enum ShakeConfig
 	{
-		WEAK,
-		STRONG
+		WEAK
 	}
 
 	// Indexed by ShakeConfig.
-	[SerializeField] private float[] _amplitudes = { 0.02f, 0.05f };
-	[SerializeField] private float[] _durations = { 0.2f, 0.35f };
+	[SerializeField] private float[] _amplitudes = { 0.02f };
+	[SerializeField] private float[] _durations = { 0.2f };
 
 	private int _config;
 

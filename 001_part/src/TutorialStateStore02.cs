@@ -83,8 +83,8 @@ public class TutorialStateStore02 : TutorialManager.TutorialState {
 	}
 	
 	public void ProcessWaitItemBuy(StoreData storeData, BuyHelper.BuyResult buyResult) {
-		// Purchases of other items, or results other than Completed, leave the step waiting.
-		if(storeData != null && storeData.ItemData.Id == _storeItemId) {
+		// Purchases of other items, or results other than Success, leave the step waiting.
+		if(storeData.ItemData.Id == _storeItemId) {
 			if(buyResult == BuyHelper.BuyResult.Success) {
 				_owner.StoreControllerWrapper.MoveCardBuyButton(_storeItemId, -_buyButtonColliderOffset);
 				

@@ -12,11 +12,6 @@ namespace Flurry
 			Debug.Log("Flurry session start: " + apiKey);
 		}
 
-		public static void LogEvent(string eventName)
-		{
-			LogEvent(eventName, null, false);
-		}
-
 		public static void LogEvent(string eventName, bool timed)
 		{
 			LogEvent(eventName, null, timed);

@@ -1,5 +1,4 @@
 // Engine stand-in: Animation, AnimationClip, AnimationState and WrapMode (clips keep names, lengths, state and time).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,7 +8,6 @@ namespace UnityEngine
 		Default = 0,
 		Once = 1,
 		Loop = 2,
-		PingPong = 4,
 		ClampForever = 8
 	}
 
@@ -30,20 +28,10 @@ namespace UnityEngine
 		internal float _fadeIn;
 		internal float _fadeOut;
 
-		public AnimationClip clip { get { return _clip; } }
-
-		public string name { get { return _clip.name; } }
-
 		public float length { get { return _clip.length; } }
-
-		public float normalizedTime
-		{
-			get { return length > 0 ? time / length : 0; }
-			set { time = value * length; }
-		}
 	}
 
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		public AnimationClip clip;
 		public List<AnimationClip> _clips = new List<AnimationClip>();
@@ -155,11 +143,6 @@ namespace UnityEngine
 						return true;
 				return false;
 			}
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return new List<AnimationState>(States.Values).GetEnumerator();
 		}
 
 		internal override void Awaken()

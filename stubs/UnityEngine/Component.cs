@@ -23,11 +23,7 @@ namespace UnityEngine
 			}
 		}
 
-		public string tag
-		{
-			get { return _gameObject.tag; }
-			set { _gameObject.tag = value; }
-		}
+		public string tag { get { return _gameObject.tag; } }
 
 		public Renderer renderer { get { return _gameObject.renderer; } }
 
@@ -44,11 +40,6 @@ namespace UnityEngine
 			return _gameObject.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type)
-		{
-			return _gameObject.GetComponent(type);
-		}
-
 		public T GetComponentInChildren<T>()
 		{
 			return _gameObject.GetComponentInChildren<T>();
@@ -57,21 +48,6 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>()
 		{
 			return _gameObject.GetComponentsInChildren<T>(false);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return _gameObject.GetComponentsInChildren<T>(includeInactive);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			_gameObject.SendMessage(methodName, value);
 		}
 	}
 

@@ -11,7 +11,7 @@ namespace UnityEngine
 		private static readonly List<GameObject> _objects = new List<GameObject>();
 		private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		private static readonly List<Invocation> _invokes = new List<Invocation>();
-		private static readonly List<KeyValuePair<Object, float>> _destroys = new List<KeyValuePair<Object, float>>();
+		private static readonly List<Object> _destroys = new List<Object>();
 		private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
 		private const float Epsilon = 1e-4f;
 		internal static bool BuildingAsset;
@@ -90,7 +90,7 @@ namespace UnityEngine
 					mb._on = on;
 					Call(mb, on ? "OnEnable" : "OnDisable", null);
 					if (!go.activeInHierarchy)
-						StopCoroutines(mb, null);
+						StopCoroutines(mb);
 				}
 			}
 			foreach (Transform child in go._transform._children.ToArray())
@@ -136,17 +136,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		internal static void Send(GameObject go, string name, object[] args, bool children)
-		{
-			foreach (Component c in go._components.ToArray())
-				if (c is MonoBehaviour && !c._destroyed)
-					Call(c, name, args);
-			if (children)
-				foreach (Transform child in go._transform._children.ToArray())
-					if (child.gameObject.activeInHierarchy)
-						Send(child.gameObject, name, args, true);
-		}
-
 		internal static void SendAll(string name, object[] args)
 		{
 			foreach (MonoBehaviour mb in Behaviours())
@@ -162,7 +151,7 @@ namespace UnityEngine
 				{
 					mb._started = true;
 					if (Call(mb, "Start", null) is IEnumerator routine)
-						StartCoroutine(mb, routine, "Start");
+						StartCoroutine(mb, routine);
 				}
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb._started && Running(mb))
@@ -188,19 +177,18 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb._started && Running(mb))
 					Call(mb, "LateUpdate", null);
-			foreach (KeyValuePair<Object, float> d in _destroys.ToArray())
-				if (d.Value <= Time.time + Epsilon)
-				{
-					_destroys.Remove(d);
-					DestroyNow(d.Key);
-				}
+			foreach (Object d in _destroys.ToArray())
+			{
+				_destroys.Remove(d);
+				DestroyNow(d);
+			}
 			Scenes.LoadPending();
 			Time.Advance();
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Coroutine c = new Coroutine { _routine = routine, _owner = owner, _method = method };
+			Coroutine c = new Coroutine { _routine = routine, _owner = owner };
 			if (routine == null)
 			{
 				c._done = true;
@@ -244,7 +232,7 @@ namespace UnityEngine
 			if (y is WaitForSeconds w)
 				c._resumeAt = Time.time + w._seconds;
 			else if (y is IEnumerator nested)
-				c._waitingOn = StartCoroutine(c._owner, nested, null);
+				c._waitingOn = StartCoroutine(c._owner, nested);
 			else
 				c._waitingOn = y;
 		}
@@ -259,10 +247,10 @@ namespace UnityEngine
 					Step(waiting);
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string method)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (Coroutine c in _coroutines.ToArray())
-				if (c._owner == (object)owner && (method == null || c._method == method))
+				if (c._owner == (object)owner)
 					Finish(c);
 		}
 
@@ -271,15 +259,10 @@ namespace UnityEngine
 			_invokes.Add(new Invocation { Owner = owner, Method = method, At = Time.time + time });
 		}
 
-		internal static void CancelInvoke(MonoBehaviour owner, string method)
-		{
-			_invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-		}
-
-		internal static void Destroy(Object obj, float delay)
+		internal static void Destroy(Object obj)
 		{
 			if (obj != null)
-				_destroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+				_destroys.Add(obj);
 		}
 
 		internal static void DestroyNow(Object obj)
@@ -313,8 +296,8 @@ namespace UnityEngine
 				}
 				if (mb._awoken)
 					Call(mb, "OnDestroy", null);
-				StopCoroutines(mb, null);
-				CancelInvoke(mb, null);
+				StopCoroutines(mb);
+				_invokes.RemoveAll(i => i.Owner == (object)mb);
 			}
 			if (obj is Component comp && comp._gameObject != null)
 				comp._gameObject._components.Remove(comp);

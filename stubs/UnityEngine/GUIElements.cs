@@ -1,4 +1,4 @@
-// Engine stand-in: GUIElement, GUIText, GUITexture, ParticleEmitter and Light (nothing is drawn).
+// Engine stand-in: GUIElement, GUIText, GUITexture and ParticleEmitter (nothing is drawn).
 namespace UnityEngine
 {
 	public class GUIElement : Behaviour
@@ -8,22 +8,18 @@ namespace UnityEngine
 	public class GUIText : GUIElement, IPlayerText
 	{
 		public string text = "";
-		public Color color = Color.white;
 
 		public string ShownText { get { return text; } }
 	}
 
 	public class GUITexture : GUIElement
 	{
-		public Texture texture;
 		public Color color = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Rect pixelInset;
 	}
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit;
-
 		public void Emit()
 		{
 		}

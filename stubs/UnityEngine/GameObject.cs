@@ -15,10 +15,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -50,13 +46,7 @@ namespace UnityEngine
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
-		public bool active
-		{
-			get { return _activeSelf; }
-			set { SetActive(value); }
-		}
-
-		public bool activeSelf { get { return _activeSelf; } }
+		public bool active { get { return _activeSelf; } }
 
 		public bool activeInHierarchy { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); } }
 
@@ -138,16 +128,6 @@ namespace UnityEngine
 					found.Add(t);
 			foreach (Transform child in go._transform._children)
 				Collect(child.gameObject, includeInactive, found);
-		}
-
-		public void SendMessage(string methodName)
-		{
-			Engine.Send(this, methodName, null, false);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			Engine.Send(this, methodName, new[] { value }, false);
 		}
 
 		public static GameObject Find(string name)

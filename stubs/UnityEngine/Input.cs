@@ -6,12 +6,9 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
 		Return = 13,
 		Pause = 19,
 		Escape = 27,
-		Space = 32,
 		O = 111,
 		UpArrow = 273,
 		DownArrow = 274,

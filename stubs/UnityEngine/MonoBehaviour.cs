@@ -12,17 +12,12 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			return Engine.StartCoroutine(this, routine, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName)
-		{
-			return Engine.StartCoroutine(this, (IEnumerator)Engine.Call(this, methodName, null), methodName);
+			return Engine.StartCoroutine(this, routine);
 		}
 
 		public void StopAllCoroutines()
 		{
-			Engine.StopCoroutines(this, null);
+			Engine.StopCoroutines(this);
 		}
 
 		public void Invoke(string methodName, float time)
@@ -40,7 +35,6 @@ namespace UnityEngine
 	{
 		internal IEnumerator _routine;
 		internal MonoBehaviour _owner;
-		internal string _method;
 		internal object _waitingOn;
 		internal float _resumeAt;
 		internal int _frame;
@@ -55,9 +49,5 @@ namespace UnityEngine
 		{
 			_seconds = seconds;
 		}
-	}
-
-	public sealed class WaitForEndOfFrame
-	{
 	}
 }

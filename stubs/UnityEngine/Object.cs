@@ -72,17 +72,12 @@ namespace UnityEngine
 
 		public static void Destroy(Object obj)
 		{
-			Engine.Destroy(obj, 0f);
-		}
-
-		public static void Destroy(Object obj, float t)
-		{
-			Engine.Destroy(obj, t);
+			Engine.Destroy(obj);
 		}
 
 		public static void DestroyObject(Object obj)
 		{
-			Engine.Destroy(obj, 0f);
+			Engine.Destroy(obj);
 		}
 
 		public static void DontDestroyOnLoad(Object target)

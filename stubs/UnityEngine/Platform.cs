@@ -3,19 +3,12 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0,
-		WindowsEditor = 7,
 		IPhonePlayer = 8,
 		Android = 11
 	}
 
 	public enum ScreenOrientation
 	{
-		Unknown,
-		Portrait,
-		PortraitUpsideDown,
-		LandscapeLeft,
-		LandscapeRight
 	}
 
 	public enum NetworkReachability
@@ -44,7 +37,6 @@ namespace UnityEngine
 
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
-		public static int loadedLevel { get; internal set; }
 		public static string loadedLevelName { get; internal set; }
 
 		public static bool isLoadingLevel { get { return Scenes._pending.Count > 0; } }
@@ -87,7 +79,6 @@ namespace UnityEngine
 	{
 		public static int width { get { return 800; } }
 		public static int height { get { return 480; } }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 	}
 
 	public static class QualitySettings

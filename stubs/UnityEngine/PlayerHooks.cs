@@ -1,4 +1,4 @@
-// stubs/UnityEngine/PlayerHooks.cs — engine stand-in's hooks for the player's commands (not part of the real engine)
+// Engine stand-in: the hooks the player's commands use to find controls to tap and texts to show (not part of the real engine).
 namespace UnityEngine
 {
 	// A control the player's `tap`/`press`/`release` commands can reach, by object name/path or by its shown text.

@@ -1,6 +1,4 @@
 // Engine stand-in: UnityEngine.Quaternion, a rotation.
-using System;
-
 namespace UnityEngine
 {
 	public struct Quaternion
@@ -47,17 +45,11 @@ namespace UnityEngine
 				float ez = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
 				return new Vector3(Mathf.Repeat(ex, 360f), Mathf.Repeat(ey, 360f), Mathf.Repeat(ez, 360f));
 			}
-			set { this = Euler(value); }
 		}
 
 		public static Quaternion Inverse(Quaternion q)
 		{
 			return new Quaternion(-q.x, -q.y, -q.z, q.w);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
 		}
 
 		// The rotation whose forward is `forward` and whose up leans toward `upwards`.
@@ -77,11 +69,6 @@ namespace UnityEngine
 		private static Quaternion From(System.Numerics.Quaternion q)
 		{
 			return new Quaternion(q.X, q.Y, q.Z, q.W);
-		}
-
-		public static float Dot(Quaternion a, Quaternion b)
-		{
-			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
@@ -104,10 +91,5 @@ namespace UnityEngine
 			Vector3 t = 2f * Vector3.Cross(u, v);
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
-
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 0.999999f; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
-		public override bool Equals(object o) { return o is Quaternion q && this == q; }
-		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 	}
 }

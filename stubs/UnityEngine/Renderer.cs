@@ -7,11 +7,7 @@ namespace UnityEngine
 		[SerializeField] private Material _material;
 
 		// The renderer's own material, made on first use when none is set.
-		public Material material
-		{
-			get { return _material ?? (_material = new Material()); }
-			set { _material = value; }
-		}
+		public Material material { get { return _material ?? (_material = new Material()); } }
 	}
 
 	public class MeshRenderer : Renderer
@@ -29,7 +25,6 @@ namespace UnityEngine
 
 	public class Material : Object
 	{
-		public Color color = Color.white;
 		public Texture mainTexture;
 		public Vector2 mainTextureScale = Vector2.one;
 	}
@@ -41,8 +36,7 @@ namespace UnityEngine
 
 	public enum TextureWrapMode
 	{
-		Repeat,
-		Clamp
+		Repeat
 	}
 
 	public class Texture : Object

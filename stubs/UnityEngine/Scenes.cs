@@ -49,7 +49,6 @@ namespace UnityEngine
 				if (!next.Value)
 				{
 					Engine.Unload();
-					Application.loadedLevel = index;
 					Application.loadedLevelName = next.Key;
 				}
 				Load(next.Key);

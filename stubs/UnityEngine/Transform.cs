@@ -1,16 +1,14 @@
 // Engine stand-in: UnityEngine.Transform, position/rotation/scale in a parent-child hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	public enum Space
 	{
-		World,
 		Self
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal readonly List<Transform> _children = new List<Transform>();
 		private Transform _parent;
@@ -42,11 +40,6 @@ namespace UnityEngine
 		public Transform GetChild(int index)
 		{
 			return _children[index];
-		}
-
-		public IEnumerator GetEnumerator()
-		{
-			return new List<Transform>(_children).GetEnumerator();
 		}
 
 		internal string Path { get { return _parent == null ? name : _parent.Path + "/" + name; } }
@@ -89,11 +82,7 @@ namespace UnityEngine
 			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
 		public Vector3 localEulerAngles
 		{
@@ -113,11 +102,6 @@ namespace UnityEngine
 			return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
 		}
 
-		public void Rotate(Vector3 eulerAngles)
-		{
-			Rotate(eulerAngles, Space.Self);
-		}
-
 		public void Rotate(float xAngle, float yAngle, float zAngle)
 		{
 			Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
@@ -130,25 +114,12 @@ namespace UnityEngine
 
 		public void Rotate(Vector3 eulerAngles, Space relativeTo)
 		{
-			if (relativeTo == Space.Self)
-				localRotation = localRotation * Quaternion.Euler(eulerAngles);
-			else
-				rotation = Quaternion.Euler(eulerAngles) * rotation;
-		}
-
-		public void LookAt(Vector3 worldPosition)
-		{
-			LookAt(worldPosition, Vector3.up);
+			localRotation = localRotation * Quaternion.Euler(eulerAngles);
 		}
 
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			rotation = Quaternion.LookRotation(worldPosition - position, worldUp);
-		}
-
-		public void LookAt(Transform target)
-		{
-			LookAt(target.position);
 		}
 	}
 }

@@ -27,8 +27,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return true; } }
 
-		public float progress { get { return 1f; } }
-
 		public string error { get; private set; }
 
 		public byte[] bytes { get { return _bytes; } }

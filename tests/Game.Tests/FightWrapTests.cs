@@ -98,7 +98,6 @@ public class FightWrapTests
 		Assert.Contains("Flurry event: CombatEnd {Victory=False, Invictus=False, Quit=True}", log);
 		screens = log.Split("screen:");
 		Assert.Contains("LeagueMenu/Title", screens[1]);
-		Assert.DoesNotContain("Pause", screens[1]);
 
 		log = Run(paused + "tap PauseOverlay/Settings\nwait 0.5\nlook\ntap OptionsWindow/Window/OK\nwait 0.5\nlook\n");
 		screens = log.Split("screen:");

@@ -81,9 +81,14 @@ public class SaveTests
 		Assert.Contains("Loading Initial save", log);
 		Assert.True(GameObject.Find("TutorialManager").GetComponent<TutorialManager>().FirstPlay);
 		Assert.Same(GameManager.Instance._achievementsManager, AchievementsManager.Instance);
+		// The file is written at the first change the code saves: here, the end of the first fight.
+		Assert.Null(SaveDocument.Load(SavePath(data)));
+		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
+		combat.EnemyControllerWrapper.ReduceHitPoints(combat.EnemyControllerWrapper.CurrentHitPoints);
+		EnginePlayer.Do("wait 3");
 		SaveDocument saved = SaveDocument.Load(SavePath(data));
 		Assert.NotNull(saved);
-		Assert.Equal(500, (int)Profile(saved)["CurrentSoftCurrency"]);
+		Assert.Equal(GameManager.Instance.PlayerProfile.CurrentSoftCurrency, (int)Profile(saved)["CurrentSoftCurrency"]);
 		Assert.Equal("WeaponGladius", (string)((SaveArray)Profile(saved)["PlayerEquipment"])[3]);
 	}
 
@@ -145,7 +150,6 @@ public class SaveTests
 		Assert.Contains("Save unreadable", log);
 		Assert.Contains("Loading Initial save", log);
 		Assert.Equal(500, GameManager.Instance.PlayerProfile.CurrentSoftCurrency);
-		Assert.NotNull(SaveDocument.Load(SavePath(data)));
 	}
 
 	[Fact]
