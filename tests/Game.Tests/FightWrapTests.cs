@@ -173,20 +173,28 @@ public class FightWrapTests
 		Assert.Equal(1, Achieved("Leagues"));
 	}
 
-	// Lost with 200 HP: the consolation prize (a quarter of the rewards plus the crowd's), restart begins the same
-	// fight again, and after the second defeat Quit tournament, Yes reaches the league menu; each defeat counts once.
+	// Lost with 200 HP: the consolation prize (a quarter of the rewards plus the crowd's) and the suggested bronze
+	// helmet, whose in-app buy ends unpaid; restart begins the same fight again, and after the second defeat Quit
+	// tournament, Yes reaches the league menu; each defeat counts once.
 	[Fact]
 	public void DefeatWindowRestartsTheFightAndQuitsTheTournament()
 	{
-		string log = Run(Fight + "wait 24\nlook\ntap Restart battle\nwait 1.5\nlook\ntap Skip\nwait 20\ntap Quit tournament\nwait 0.5\ntap ButtonOne\nwait 3\nlook\n",
+		string log = Run(Fight + "wait 24\nlook\ntap TipLabel/buttonBuy\nwait 0.5\nlook\ntap Restart battle\nwait 1.5\nlook\ntap Skip\nwait 20\ntap Quit tournament\nwait 0.5\ntap ButtonOne\nwait 3\nlook\n",
 			root => Profile(root)["CurrentHP"] = 200);
 		string[] screens = log.Split("screen:");
 		Assert.Contains("\"+25\" DefeatWindow(Clone)/ConsolationPrizeLabel/iconCoin/rewardCoinLabel", screens[1]);
 		Assert.Contains("\"+27\" DefeatWindow(Clone)/ConsolationPrizeLabel/iconXP/rewardXPLabel", screens[1]);
-		Assert.Contains("[Skip] Buttons/Skip", screens[2]);
-		Assert.Contains("LeagueMenu/Title", screens[3]);
+		Assert.Contains("\"Bronze Helmet\" DefeatWindow(Clone)/TipLabel/ItemPosition/SimplifiedCard/Name", screens[1]);
+		Assert.Contains("[Buy] DefeatWindow(Clone)/TipLabel/buttonBuy", screens[1]);
+		Assert.Contains("BuyProcessCompleted {Item=HelmetBronze, Result=FailedIAPCancelled, Screen=CombatResultLost}", screens[1]);
+		Assert.Contains("\"525\" DefeatWindow(Clone)/coinLabel", screens[2]);
+		Assert.Contains("[Buy] DefeatWindow(Clone)/TipLabel/buttonBuy", screens[2]);
+		Assert.Contains("[Skip] Buttons/Skip", screens[3]);
+		Assert.Contains("LeagueMenu/Title", screens[4]);
 		Assert.Single(log.Split("Quit=True")[1..]);
 		Assert.Equal(2, Achieved("Defeats"));
 		Assert.Equal(500 + 25 + 25, Player.CurrentSoftCurrency);
+		Assert.Equal(20, Player.CurrentHardCurrency);
+		Assert.Null(Player.PlayerInventory["HelmetBronze"]);
 	}
 }
