@@ -207,9 +207,10 @@ namespace UnityEngine
 		{
 			if (depth > 2)
 				return;
+			_nulls.TryGetValue(target, out HashSet<string> nulls);
 			foreach (FieldInfo f in Engine.Fields(target.GetType()))
 			{
-				if (!Inspector(f) || f.GetValue(target) != null || (_nulls.TryGetValue(target, out HashSet<string> nulls) && nulls.Contains(f.Name)))
+				if (!Inspector(f) || f.GetValue(target) != null || (nulls != null && nulls.Contains(f.Name)))
 					continue;
 				Type t = f.FieldType;
 				object value = null;

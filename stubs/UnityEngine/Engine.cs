@@ -12,7 +12,7 @@ namespace UnityEngine
 		private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		private static readonly List<Invocation> _invokes = new List<Invocation>();
 		private static readonly List<Object> _destroys = new List<Object>();
-		private static readonly Dictionary<string, MethodInfo> _methods = new Dictionary<string, MethodInfo>();
+		private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 		private const float Epsilon = 1e-4f;
 		internal static bool BuildingAsset;
 		internal static bool Loading;
@@ -52,12 +52,16 @@ namespace UnityEngine
 		internal static IEnumerable<Object> FindAll(Type type)
 		{
 			foreach (GameObject go in Objects())
-				if (go.activeInHierarchy && type.IsInstanceOfType(go))
+			{
+				if (!go.activeInHierarchy)
+					continue;
+				if (type.IsInstanceOfType(go))
 					yield return go;
-				else if (go.activeInHierarchy)
+				else
 					foreach (Component c in go._components.ToArray())
 						if (type.IsInstanceOfType(c))
 							yield return c;
+			}
 		}
 
 		private static bool Running(MonoBehaviour mb)
@@ -99,8 +103,7 @@ namespace UnityEngine
 
 		private static MethodInfo Find(Type type, string name)
 		{
-			string key = type.FullName + ":" + name;
-			if (_methods.TryGetValue(key, out MethodInfo found))
+			if (_methods.TryGetValue((type, name), out MethodInfo found))
 				return found;
 			for (Type t = type; t != null && found == null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -109,7 +112,7 @@ namespace UnityEngine
 						found = m;
 						break;
 					}
-			_methods[key] = found;
+			_methods[(type, name)] = found;
 			return found;
 		}
 
@@ -341,7 +344,6 @@ namespace UnityEngine
 				return copy.GetComponent(c.GetType());
 			}
 			Dictionary<object, object> map = new Dictionary<object, object>();
-			Object result;
 			if (original is GameObject go)
 			{
 				bool was = BuildingAsset, loading = Loading;
@@ -357,7 +359,7 @@ namespace UnityEngine
 				Refresh(root);
 				return root;
 			}
-			result = (Object)Activator.CreateInstance(original.GetType());
+			Object result = (Object)Activator.CreateInstance(original.GetType());
 			CopyFields(original, result, map);
 			result.name = original.name + "(Clone)";
 			return result;

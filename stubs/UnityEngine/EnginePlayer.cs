@@ -80,7 +80,7 @@ namespace UnityEngine
 			switch (verb)
 			{
 				case "wait":
-					for (int n = Math.Max(1, (int)Math.Round(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) / Time.Step)); n > 0 && !Application._quit; n--)
+					for (int n = Math.Max(1, (int)Math.Round(Seconds(arg) / Time.Step)); n > 0 && !Application._quit; n--)
 						Frame();
 					break;
 				case "tap":
@@ -124,7 +124,7 @@ namespace UnityEngine
 					break;
 				case "background":
 					Engine.SendAll("OnApplicationPause", new object[] { true });
-					Time.PassReal(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+					Time.PassReal(Seconds(arg));
 					Engine.SendAll("OnApplicationPause", new object[] { false });
 					Frame();
 					break;
@@ -134,6 +134,11 @@ namespace UnityEngine
 				default:
 					throw new PlayerError("unknown command " + verb);
 			}
+		}
+
+		private static float Seconds(string arg)
+		{
+			return float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		private static void Frame()
@@ -198,10 +203,11 @@ namespace UnityEngine
 			foreach (Func<KeyValuePair<string, Component>, bool> test in tests)
 			{
 				IPlayerControl[] found = all.Where(test).Select(p => (IPlayerControl)p.Value).OrderBy(c => c.Tappable ? 0 : 1).ToArray();
-				if (found.Length > 0 && (found[0].Tappable || lifting))
+				if (found.Length == 0)
+					continue;
+				if (found[0].Tappable || lifting)
 					return found[0];
-				if (found.Length > 0)
-					throw new PlayerError("control '" + name + "' cannot be tapped now");
+				throw new PlayerError("control '" + name + "' cannot be tapped now");
 			}
 			throw new PlayerError("no control '" + name + "' on screen");
 		}

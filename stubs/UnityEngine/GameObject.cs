@@ -132,14 +132,18 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			// A name with '/' is a path; a leading '/' starts it at the root.
+			bool isPath = name.Contains("/");
 			foreach (GameObject go in Engine.Objects())
-			{
-				string path = "/" + go._transform.Path;
-				if (go.activeInHierarchy && (!name.Contains("/") ? go.name == name : name[0] == '/' ? path == name : path.EndsWith("/" + name, StringComparison.Ordinal)))
+				if (go.activeInHierarchy && (isPath ? AtPath(go, name) : go.name == name))
 					return go;
-			}
 			return null;
+		}
+
+		// A path with a leading '/' starts at the root; one without it is the end of the object's path.
+		private static bool AtPath(GameObject go, string path)
+		{
+			string full = "/" + go._transform.Path;
+			return path[0] == '/' ? full == path : full.EndsWith("/" + path, StringComparison.Ordinal);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)

@@ -61,11 +61,11 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
 			Object copy = Engine.Clone(original);
-			Transform t = copy is GameObject g ? g.transform : copy is Component c ? c.transform : null;
-			if (t != null)
+			GameObject go = Holder(copy);
+			if (go != null)
 			{
-				t.position = position;
-				t.rotation = rotation;
+				go.transform.position = position;
+				go.transform.rotation = rotation;
 			}
 			return copy;
 		}
@@ -82,9 +82,15 @@ namespace UnityEngine
 
 		public static void DontDestroyOnLoad(Object target)
 		{
-			GameObject go = target is GameObject g ? g : target is Component c ? c.gameObject : null;
+			GameObject go = Holder(target);
 			if (go != null)
 				go.transform.root.gameObject._keepOnLoad = true;
+		}
+
+		// The GameObject that is this object or holds it; null for any other object (a material, a ScriptableObject).
+		private static GameObject Holder(Object o)
+		{
+			return o is GameObject g ? g : o is Component c ? c.gameObject : null;
 		}
 
 		public static Object FindObjectOfType(Type type)

@@ -19,8 +19,11 @@ namespace UnityEngine
 				{
 					List<string> names = new List<string>();
 					foreach (string line in File.ReadAllLines(Path.Combine(EngineSettings.DataFolder, "scenes", "scenes.txt")))
-						if (line.Trim().Length > 0 && !line.TrimStart().StartsWith("#", StringComparison.Ordinal))
-							names.Add(line.Trim());
+					{
+						string scene = line.Trim();
+						if (scene.Length > 0 && !scene.StartsWith("#", StringComparison.Ordinal))
+							names.Add(scene);
+					}
 					_order = names.ToArray();
 				}
 				return _order;
@@ -113,7 +116,9 @@ namespace UnityEngine
 									Debug.LogError(where + ": no component class " + typeName);
 									continue;
 								}
-								Component comp = type == typeof(Transform) ? go._transform : fromPrefab.Contains(go) && go.GetComponent(type) != null ? go.GetComponent(type) : (Component)Activator.CreateInstance(type);
+								Component comp = type == typeof(Transform) ? go._transform : fromPrefab.Contains(go) ? go.GetComponent(type) : null;
+								if (comp == null)
+									comp = (Component)Activator.CreateInstance(type);
 								if (comp._gameObject != go)
 									go.AttachRequiring(comp);
 								fields.Add(new KeyValuePair<Component, JsonElement>(comp, c));

@@ -5,7 +5,6 @@ namespace UnityEngine
 	{
 		public const float Step = 1f / 30f;
 		private const double ExactStep = 1.0 / 30.0;
-		private static float _timeScale = 1f;
 
 		private static double _time;
 		private static double _realtime;
@@ -16,17 +15,13 @@ namespace UnityEngine
 
 		public static int frameCount { get; private set; }
 
-		public static float deltaTime { get { return Step * _timeScale; } }
+		public static float deltaTime { get { return Step * timeScale; } }
 
-		public static float timeScale
-		{
-			get { return _timeScale; }
-			set { _timeScale = value; }
-		}
+		public static float timeScale { get; set; } = 1f;
 
 		internal static void Advance()
 		{
-			_time += ExactStep * _timeScale;
+			_time += ExactStep * timeScale;
 			_realtime += ExactStep;
 			frameCount++;
 		}
@@ -36,7 +31,7 @@ namespace UnityEngine
 			_time = 0;
 			_realtime = 0;
 			frameCount = 0;
-			_timeScale = 1f;
+			timeScale = 1f;
 		}
 
 		internal static void PassReal(float seconds)
