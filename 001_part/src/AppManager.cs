@@ -118,10 +118,11 @@ public class AppManager : MonoBehaviour
 		// The download screen subscribes in its Start.
 		yield return null;
 		string localFile = Path.Combine(ContentFolder, LocalDatabaseFile);
+		// Written only once the loop is done, so one read serves every retry.
+		AssetBundlesDatabase local = File.Exists(localFile) ? AssetBundlesDatabase.FromJson(File.ReadAllText(localFile)) : null;
 		AssetBundlesDatabase database = null;
 		while (database == null)
 		{
-			AssetBundlesDatabase local = File.Exists(localFile) ? AssetBundlesDatabase.FromJson(File.ReadAllText(localFile)) : null;
 			if (Application.internetReachability == NetworkReachability.NotReachable)
 			{
 				if (local != null && Stale(local, local).Count == 0)
@@ -139,7 +140,7 @@ public class AppManager : MonoBehaviour
 			yield return Paused();
 			WWW www = new WWW(ServerUrl(_versionFile));
 			yield return www;
-			Hashtable version = (www.error == null) ? MiniJSON.jsonDecode(www.text) as Hashtable : null;
+			Hashtable version = (www.error == null) ? www.text.hashtableFromJson() : null;
 			if (version == null)
 			{
 				Debug.LogWarning("AppManager: no version file at " + www.url);
@@ -262,7 +263,7 @@ public class AppManager : MonoBehaviour
 			AssetBundlesDatabase.BundleData have = (local != null) ? local.Find(bundle.Id) : null;
 			bool missing = (have == null) || (have.Version < bundle.Version);
 			foreach (string assetId in bundle.AssetIds)
-				missing |= !File.Exists(Path.Combine(Path.Combine(ContentFolder, bundle.Id), assetId + ".json"));
+				missing = missing || !File.Exists(Path.Combine(Path.Combine(ContentFolder, bundle.Id), assetId + ".json"));
 			if (missing)
 				stale.Add(bundle);
 		}

@@ -46,7 +46,7 @@ public class AssetBundlesDatabase : ScriptableObject
 	/// </summary>
 	public static AssetBundlesDatabase FromJson(string json)
 	{
-		Hashtable root = MiniJSON.jsonDecode(json) as Hashtable;
+		Hashtable root = json.hashtableFromJson();
 		if (root == null || !(root["_bundles"] is ArrayList))
 			return null;
 		AssetBundlesDatabase database = new AssetBundlesDatabase();

@@ -146,13 +146,7 @@ public class LeagueManager : MonoBehaviour, ISaveable
 	/// </summary>
 	public void ResetCurrentTournament()
 	{
-		foreach (TournamentData.Tier tier in GetCurrentTournament().Tiers)
-		{
-			foreach (TournamentData.CombatData combat in tier.Combats)
-			{
-				combat.Status = TournamentData.CombatData.CombatStatus.INIT;
-			}
-		}
+		ResetCombatStatuses(GetCurrentTournament());
 		_currentTierIndex = 0;
 		_currentCombatIndex = 0;
 		_tournamentInProgress = false;
@@ -221,13 +215,7 @@ public class LeagueManager : MonoBehaviour, ISaveable
 				foreach (TournamentData tournament in set.Tournaments)
 				{
 					tournament.TimesCompleted = 0;
-					foreach (TournamentData.Tier tier in tournament.Tiers)
-					{
-						foreach (TournamentData.CombatData combat in tier.Combats)
-						{
-							combat.Status = TournamentData.CombatData.CombatStatus.INIT;
-						}
-					}
+					ResetCombatStatuses(tournament);
 				}
 			}
 		}
@@ -264,6 +252,17 @@ public class LeagueManager : MonoBehaviour, ISaveable
 			foreach (SaveArray entry in completed)
 			{
 				_leagues[(int)entry[0]].TournamentSets[(int)entry[1]].Tournaments[(int)entry[2]].TimesCompleted = (int)entry[3];
+			}
+		}
+	}
+
+	private static void ResetCombatStatuses(TournamentData tournament)
+	{
+		foreach (TournamentData.Tier tier in tournament.Tiers)
+		{
+			foreach (TournamentData.CombatData combat in tier.Combats)
+			{
+				combat.Status = TournamentData.CombatData.CombatStatus.INIT;
 			}
 		}
 	}
