@@ -38,11 +38,6 @@ public class GuiController : MonoBehaviour
 	public UIProgressBar[] _potionTimerBars;
 	public GameObject[] _buffIcons;
 
-	public bool _isDodgeLeftEnabled = true;
-	public bool _isDodgeRightEnabled = true;
-	public bool _isSpecialAttackEnabled = true;
-	public bool _isBlockEnabled = true;
-
 	public Action EventPotionMenuShow;
 	public Action EventPotionMenuHide;
 
@@ -63,6 +58,29 @@ public class GuiController : MonoBehaviour
 	private float _potionBlinkTime;
 	private Action _hiddenBarChanges;
 	private float _blinkTimer;
+
+	/// <summary>
+	/// The buttons' own enabled states, read for the gamepad indicators.
+	/// </summary>
+	public bool _isDodgeLeftEnabled
+	{
+		get { return _buttonEnabled[(int)CombatEnums.Buttons.DodgeLeft]; }
+	}
+
+	public bool _isDodgeRightEnabled
+	{
+		get { return _buttonEnabled[(int)CombatEnums.Buttons.DodgeRight]; }
+	}
+
+	public bool _isSpecialAttackEnabled
+	{
+		get { return _buttonEnabled[(int)CombatEnums.Buttons.SpecialAttack]; }
+	}
+
+	public bool _isBlockEnabled
+	{
+		get { return _buttonEnabled[(int)CombatEnums.Buttons.Block]; }
+	}
 
 	private void Awake()
 	{
@@ -111,7 +129,6 @@ public class GuiController : MonoBehaviour
 			_buttonEnabled[i] = true;
 		}
 		_buttonVisible[(int)CombatEnums.Buttons.Skip] = false;
-		_isDodgeLeftEnabled = _isDodgeRightEnabled = _isSpecialAttackEnabled = _isBlockEnabled = true;
 		_blockStaminaOut = false;
 		_potionMenuOpen = false;
 		_buttonHeld = false;
@@ -261,26 +278,16 @@ public class GuiController : MonoBehaviour
 	#region buttons
 	public void EnableDodge(CombatEnums.DodgeDirection direction, bool enable)
 	{
-		if (direction == CombatEnums.DodgeDirection.Left)
-		{
-			_isDodgeLeftEnabled = enable;
-		}
-		else
-		{
-			_isDodgeRightEnabled = enable;
-		}
 		SetButton(DodgeButton(direction), _buttonEnabled, enable);
 	}
 
 	public void EnableBlock(bool enable)
 	{
-		_isBlockEnabled = enable;
 		SetButton(CombatEnums.Buttons.Block, _buttonEnabled, enable);
 	}
 
 	public void EnableSpecialAttack(bool enable)
 	{
-		_isSpecialAttackEnabled = enable;
 		_specialAttackMeter.setEnableButton(enable);
 		SetButton(CombatEnums.Buttons.SpecialAttack, _buttonEnabled, enable);
 	}

@@ -359,10 +359,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_attackDirectionFilter = CombatEnums.Direction.None;
 		_potionSystem.TutorialOn = false;
 		StartFight();
-		if (EventHitPointsChanged != null)
-		{
-			EventHitPointsChanged(_playerConfig.Stats.Hp, _playerConfig.Stats.BaseHp, CombatEnums.AttackType.Weak);
-		}
+		RaiseHitPointsChanged(CombatEnums.AttackType.Weak);
 		Raise(EventDisableBuffIcons);
 		RefreshHud();
 	}
@@ -480,11 +477,19 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		get { return !_paused && !_combatEnded && !_stageTransition; }
 	}
 
-	private static void Raise(Action<bool> handler, bool value)
+	private static void Raise<T>(Action<T> handler, T value)
 	{
 		if (handler != null)
 		{
 			handler(value);
+		}
+	}
+
+	private static void Raise<T1, T2>(Action<T1, T2> handler, T1 first, T2 second)
+	{
+		if (handler != null)
+		{
+			handler(first, second);
 		}
 	}
 
@@ -496,12 +501,17 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		}
 	}
 
+	private void RaiseHitPointsChanged(CombatEnums.AttackType attackType)
+	{
+		if (EventHitPointsChanged != null)
+		{
+			EventHitPointsChanged(_playerConfig.Stats.Hp, _playerConfig.Stats.BaseHp, attackType);
+		}
+	}
+
 	private void RaiseStaminaChanged()
 	{
-		if (EventStaminaChangedHandler != null)
-		{
-			EventStaminaChangedHandler(_playerConfig.Stats.Stamina, _playerConfig.Stats.BaseStamina);
-		}
+		Raise(EventStaminaChangedHandler, _playerConfig.Stats.Stamina, _playerConfig.Stats.BaseStamina);
 	}
 
 	#region button states
@@ -513,14 +523,8 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
 	public void SetDodgeButtonState(CombatEnums.DodgeDirection direction, bool visible, bool active)
 	{
-		if (EventSetDodgeVisible != null)
-		{
-			EventSetDodgeVisible(direction, visible);
-		}
-		if (EventEnableDodge != null)
-		{
-			EventEnableDodge(direction, active);
-		}
+		Raise(EventSetDodgeVisible, direction, visible);
+		Raise(EventEnableDodge, direction, active);
 	}
 
 	public void SetSpecialAttackButtonState(bool visible, bool active)
@@ -537,14 +541,8 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
 	public void SetPotionButtonState(bool visible, bool active, PlayerPotionSystem.PotionTypes type)
 	{
-		if (EventSetPotionVisible != null)
-		{
-			EventSetPotionVisible(visible, type);
-		}
-		if (EventEnablePotion != null)
-		{
-			EventEnablePotion(active, type);
-		}
+		Raise(EventSetPotionVisible, visible, type);
+		Raise(EventEnablePotion, active, type);
 	}
 	#endregion
 
@@ -667,10 +665,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		}
 		PlayerConfig.PlayerStats stats = _playerConfig.Stats;
 		stats.Hp = Mathf.Max(0f, stats.Hp - amount);
-		if (EventHitPointsChanged != null)
-		{
-			EventHitPointsChanged(stats.Hp, stats.BaseHp, attackType);
-		}
+		RaiseHitPointsChanged(attackType);
 		if (stats.Hp < 1f)
 		{
 			stats.Hp = 0f;
@@ -678,10 +673,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			StopActions();
 			_enemy.PlayerDied();
 			PlayerLostStageData[] stages = _playerCombatData.Lost.LostStageData;
-			if (EventLost != null)
-			{
-				EventLost(stages[Mathf.Min(_currentStage, stages.Length - 1)]);
-			}
+			Raise(EventLost, stages[Mathf.Min(_currentStage, stages.Length - 1)]);
 		}
 	}
 
@@ -697,10 +689,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_combatEnded = true;
 		StopActions();
 		PlayerVictoryStageData[] stages = _playerCombatData.Victory.VictoryStageData;
-		if (EventVictory != null)
-		{
-			EventVictory(stages[Mathf.Min(_currentStage, stages.Length - 1)]);
-		}
+		Raise(EventVictory, stages[Mathf.Min(_currentStage, stages.Length - 1)]);
 	}
 
 	/// <summary>
@@ -731,10 +720,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		{
 			RefreshHud();
 		}
-		if (EventPrepareStageEnd != null)
-		{
-			EventPrepareStageEnd(_playerCombatData.StageTransition.CinematicsStripAnimTime);
-		}
+		Raise(EventPrepareStageEnd, _playerCombatData.StageTransition.CinematicsStripAnimTime);
 	}
 
 	public float GetHitPointsFactor()
@@ -807,19 +793,13 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			case CombatEnums.AttackedResult.Hit:
 				if (attack.LastAttack)
 				{
-					if (EventLastAttack != null)
-					{
-						EventLastAttack(attack.ComboIndex + 1, (int)attack.AttackPower);
-					}
+					Raise(EventLastAttack, attack.ComboIndex + 1, (int)attack.AttackPower);
 					_statistics.AddCrowdPoints(3f);
 					SpecialAttackPoints += _playerCombatData.SpecialAttack.PointsPerLastAttack;
 				}
 				else
 				{
-					if (EventRegularAttack != null)
-					{
-						EventRegularAttack(attack.AttackPower, attack.CriticalAttack);
-					}
+					Raise(EventRegularAttack, attack.AttackPower, attack.CriticalAttack);
 					_statistics.AddCrowdPoints(attack.CriticalAttack ? 2f : 1f);
 					SpecialAttackPoints += _playerCombatData.SpecialAttack.PointsPerHit;
 				}
@@ -882,10 +862,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_queuedDirection = CombatEnums.Direction.None;
 		_parryWindow = false;
 		SpecialAttackPoints -= level * _playerCombatData.SpecialAttack.PointsPerLevel;
-		if (EventSpecialAttack != null)
-		{
-			EventSpecialAttack(level);
-		}
+		Raise(EventSpecialAttack, level);
 		_statistics.AddCrowdPoints(level * 3f);
 		Raise(EventEnableButtons, false);
 		_combatCamera.ExecuteSpecial(SpecialAttackCameraBehaviour.SpecialAttackConfig.NORMAL);
@@ -902,10 +879,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			attack.AttackType = CombatEnums.AttackType.Strong;
 			attack.AttackPower = AttackPower * special.DamageFactors[_specialLevel - 1];
 			_enemy.PlayerSpecialAttackApplyDamage(attack);
-			if (EventSpecialAttackResult != null)
-			{
-				EventSpecialAttackResult(_specialLevel, !_enemy.IsEnemyAlive());
-			}
+			Raise(EventSpecialAttackResult, _specialLevel, !_enemy.IsEnemyAlive());
 		}
 		if (!_combatEnded && _swingTimer >= special.Duration)
 		{
@@ -965,14 +939,8 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			}
 			_dodgeDirection = CombatEnums.DodgeDirection.None;
 		}
-		if (EventHandleDodge != null)
-		{
-			EventHandleDodge(dodgeDirection, pressed);
-		}
-		if (EventDodgePressed != null)
-		{
-			EventDodgePressed(dodgeDirection, pressed);
-		}
+		Raise(EventHandleDodge, dodgeDirection, pressed);
+		Raise(EventDodgePressed, dodgeDirection, pressed);
 	}
 
 	/// <summary>
@@ -995,10 +963,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			_queuedDirection = data.Direction;
 			_queuedAngle = data.Angle;
 		}
-		if (EventHandleGesture != null)
-		{
-			EventHandleGesture(data.Direction);
-		}
+		Raise(EventHandleGesture, data.Direction);
 		if (_swing != Swing.Strike)
 		{
 			StartStrike(data.Direction, data.Angle);
@@ -1042,10 +1007,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		Raise(EventHealthPotion);
 		Raise(EventActiveHealthPotion, true);
 		Raise(EventCancelPotionMenuDown);
-		if (EventHitPointsChanged != null)
-		{
-			EventHitPointsChanged(_playerConfig.Stats.Hp, baseHp, CombatEnums.AttackType.Weak);
-		}
+		RaiseHitPointsChanged(CombatEnums.AttackType.Weak);
 	}
 
 	/// <summary>
