@@ -68,10 +68,7 @@ public class BootTests
 	{
 		int restarts = 0;
 		PlayerRun.Run("", null); // default settings, fresh PLAYER_DATA
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
+		string log = PlayerRun.Log(() =>
 		{
 			EnginePlayer.Begin(null);
 			EnginePlayer.Do("wait 0.07");
@@ -84,13 +81,9 @@ public class BootTests
 			Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(AppManager)));
 			Assert.Single(UnityEngine.Object.FindObjectsOfType(typeof(PlayhavenManager)));
 			EnginePlayer.End();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
+		});
 		Assert.Equal(1, restarts);
-		Assert.Equal(2, log.ToString().Split("AppManager: starting mainScene").Length - 1);
-		Assert.Equal(2, log.ToString().Split("system:").Length - 1);
+		Assert.Equal(2, log.Split("AppManager: starting mainScene").Length - 1);
+		Assert.Equal(2, log.Split("system:").Length - 1);
 	}
 }

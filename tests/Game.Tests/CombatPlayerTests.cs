@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -9,8 +8,6 @@ using Xunit;
 // and combos, block, dodge, parry, the special attack, potions, stamina, the HUD, the gamepad, victory and defeat.
 public class CombatPlayerTests : IDisposable
 {
-	private readonly StringWriter _log = new StringWriter();
-	private readonly TextWriter _console = Console.Out;
 	private readonly List<string> _events = new List<string>();
 	private CombatController _combat;
 	private PlayerController _player;
@@ -19,7 +16,6 @@ public class CombatPlayerTests : IDisposable
 	public void Dispose()
 	{
 		EnginePlayer.End();
-		Console.SetOut(_console);
 		GameManager.phoneControllerEnabled = false;
 		UIManager.phoneControllerEnabled = false;
 	}
@@ -28,20 +24,14 @@ public class CombatPlayerTests : IDisposable
 	// fight's opening transition, with the enemy's attacks and the player's hit points recorded.
 	private void StartFight(params string[] settings)
 	{
-		foreach (string name in new[] { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD", "DEVICE_FREE_SPACE" })
-			Environment.SetEnvironmentVariable(name, null);
-		for (int i = 0; i + 1 < settings.Length; i += 2)
-			Environment.SetEnvironmentVariable(settings[i], settings[i + 1]);
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
-		Environment.SetEnvironmentVariable("PLAYER_DATA", data);
-		typeof(GameManager).GetField("dataPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-		Console.SetOut(_log);
+		PlayerRun.Prepare(data, settings);
 		EnginePlayer.Begin(null);
-		Do("wait 6\ntap Fight");
+		PlayerRun.Do("wait 6\ntap Fight");
 		for (int i = 0; i < 100 && _player == null; i++)
 		{
-			Do("wait 0.1");
+			PlayerRun.Do("wait 0.1");
 			GameObject combat = GameObject.Find("CombatController");
 			_combat = combat == null ? null : combat.GetComponent<CombatController>();
 			_player = _combat == null ? null : _combat.PlayerControllerWrapper;
@@ -53,23 +43,14 @@ public class CombatPlayerTests : IDisposable
 		_player.EventOutOfStamina += outOfStamina => _events.Add("OutOfStamina " + outOfStamina);
 		_player.EventPrepareStageEnd += time => _events.Add("StageEnd");
 		WaitFor("StageEnd");
-		Do("wait 0.6");
-	}
-
-	// Runs player commands, one a line; returns what they printed.
-	private string Do(string commands)
-	{
-		int start = _log.GetStringBuilder().Length;
-		foreach (string line in commands.Split('\n'))
-			EnginePlayer.Do(line);
-		return _log.ToString().Substring(start);
+		PlayerRun.Do("wait 0.6");
 	}
 
 	// Lets frames pass until the event is recorded (at most 10 s), then forgets what was recorded.
 	private void WaitFor(string evt)
 	{
 		for (int i = 0; i < 300 && !_events.Contains(evt); i++)
-			Do("wait 0.03");
+			PlayerRun.Do("wait 0.03");
 		Assert.Contains(evt, _events);
 		_events.Clear();
 	}
@@ -97,9 +78,9 @@ public class CombatPlayerTests : IDisposable
 		_player.EventRegularAttack += (damage, critical) => strikes.Add("hit");
 		_player.EventLastAttack += (hits, damage) => strikes.Add("last " + hits);
 		_player.EventHandleGesture += direction => strikes.Add(direction.ToString());
-		string before = Do("look");
+		string before = PlayerRun.Do("look");
 		WaitFor("ComboEnd");
-		string look = Do("wait 0.4\nswipe right\nswipe left\nswipe up\nwait 0.6\nlook");
+		string look = PlayerRun.Do("wait 0.4\nswipe right\nswipe left\nswipe up\nwait 0.6\nlook");
 		Assert.Equal(new[] { "Right", "Left", "hit", "Up", "hit", "last 3" }, strikes);
 		Assert.Equal(100, Bar(before, "EnemyLife"));
 		Assert.True(Bar(look, "EnemyLife") < 100);
@@ -116,11 +97,11 @@ public class CombatPlayerTests : IDisposable
 		WaitFor("Hp " + (start - Weak));
 		WaitFor("Execution");
 		float stamina = _player.PlayerConfig.Stats.Stamina;
-		string log = Do("press Block\nwait 0.5\nrelease Block");
+		string log = PlayerRun.Do("press Block\nwait 0.5\nrelease Block");
 		Assert.Equal(start - Weak * 1.25f, Hp);
 		Assert.InRange(_player.PlayerConfig.Stats.Stamina, stamina - 10, stamina - 9);
 		Assert.Contains("Flurry event: PlayerLastAttackBlockSuccessful", log);
-		Assert.True(Bar(Do("look"), "Stamina") < 100);
+		Assert.True(Bar(PlayerRun.Do("look"), "Stamina") < 100);
 	}
 
 	[Fact]
@@ -129,11 +110,11 @@ public class CombatPlayerTests : IDisposable
 		StartFight();
 		float start = Hp;
 		WaitFor("Execution");
-		string log = Do("tap DodgeLeft\nwait 0.5");
+		string log = PlayerRun.Do("tap DodgeLeft\nwait 0.5");
 		Assert.Equal(start, Hp);
 		Assert.Contains("Flurry event: PlayerRegularDodgeSuccessful", log);
 		WaitFor("Execution");
-		Do("wait 0.6\ntap DodgeRight\nwait 0.5");
+		PlayerRun.Do("wait 0.6\ntap DodgeRight\nwait 0.5");
 		Assert.True(Hp < start);
 	}
 
@@ -143,7 +124,7 @@ public class CombatPlayerTests : IDisposable
 		StartFight();
 		float start = Hp;
 		WaitFor("Execution");
-		string log = Do("swipe right\nwait 0.5");
+		string log = PlayerRun.Do("swipe right\nwait 0.5");
 		Assert.Equal(start, Hp);
 		Assert.Contains("Flurry event: PlayerRegularParrySuccessful", log);
 		Assert.Equal(20, _player.SpecialAttackPoints);
@@ -153,10 +134,10 @@ public class CombatPlayerTests : IDisposable
 	public void AFullSpecialMeterLetsTheSpecialButtonDealItsDamage()
 	{
 		StartFight();
-		Assert.DoesNotContain("[Special]", Do("look"));
+		Assert.DoesNotContain("[Special]", PlayerRun.Do("look"));
 		_player.SpecialAttackPoints = 100;
 		float enemyHp = _enemy.CurrentHitPoints;
-		string log = Do("look\ntap Special\nwait 1.2\nlook");
+		string log = PlayerRun.Do("look\ntap Special\nwait 1.2\nlook");
 		Assert.Contains("[Special] Buttons/Special", log);
 		Assert.Equal(enemyHp - 2 * _player.PlayerConfig.Stats.AttackPower, _enemy.CurrentHitPoints);
 		Assert.Equal(0, _player.SpecialAttackPoints);
@@ -170,7 +151,7 @@ public class CombatPlayerTests : IDisposable
 		float full = Hp;
 		WaitFor("Execution");
 		WaitFor("Hp " + (full - Weak));
-		string log = Do("tap Potions\nlook\ntap HealthPotion\nwait 0.1\nlook");
+		string log = PlayerRun.Do("tap Potions\nlook\ntap HealthPotion\nwait 0.1\nlook");
 		Assert.Contains("[Health potion] Buttons/HealthPotion", log);
 		Assert.True(Hp > full - Weak);
 		Assert.Contains("\"2\" HUD/HealthPotionAmount", log);
@@ -186,14 +167,14 @@ public class CombatPlayerTests : IDisposable
 		float start = Hp;
 		WaitFor("Execution");
 		_player.PlayerConfig.Stats.Stamina = 2;
-		string log = Do("press Block\nwait 0.5\nrelease Block\nlook");
+		string log = PlayerRun.Do("press Block\nwait 0.5\nrelease Block\nlook");
 		Assert.Equal(start - Weak, Hp);
 		Assert.Contains("OutOfStamina True", _events);
 		Assert.Contains("Flurry event: PlayerRegularBlockFailed", log);
 		Assert.Contains("\"Out of stamina!\" UICamera/Feedback", log);
 		Assert.DoesNotContain("[Block]", log);
 		WaitFor("OutOfStamina False");
-		Assert.Contains("[Block] Buttons/Block", Do("look"));
+		Assert.Contains("[Block] Buttons/Block", PlayerRun.Do("look"));
 	}
 
 	[Fact]
@@ -202,7 +183,7 @@ public class CombatPlayerTests : IDisposable
 		StartFight("DEVICE_GAMEPAD", "open");
 		List<bool> blocks = new List<bool>();
 		_player.EventHandleBlock += pressed => blocks.Add(pressed);
-		Do("key joystick button 0");
+		PlayerRun.Do("key joystick button 0");
 		Assert.Equal(new[] { true, false }, blocks);
 		Assert.True(_combat.BlockButtonIndicator.GetComponent<MeshRenderer>().enabled);
 	}
@@ -217,7 +198,7 @@ public class CombatPlayerTests : IDisposable
 		WaitFor("Hp 0");
 		Assert.True(lost);
 		Assert.True(_enemy.IsVictorious);
-		Assert.DoesNotContain("[Block]", Do("swipe right\nlook"));
+		Assert.DoesNotContain("[Block]", PlayerRun.Do("swipe right\nlook"));
 	}
 
 	[Fact]
@@ -227,12 +208,12 @@ public class CombatPlayerTests : IDisposable
 		bool won = false;
 		_player.EventVictory += data => won = true;
 		WaitFor("Execution");
-		Do("swipe right\nwait 0.5");
+		PlayerRun.Do("swipe right\nwait 0.5");
 		_enemy.ReduceHitPoints(_enemy.CurrentHitPoints);
 		Assert.True(won);
 		Assert.Equal(0.5f * 2 / 30, _player.Statistics.GetCrowdFactor(true), 4);
 		Assert.Equal(0.25f, _player.Statistics.GetBaseFactor(false));
-		Assert.Contains("Flurry event: CombatEndReward", Do("wait 2.5"));
+		Assert.Contains("Flurry event: CombatEndReward", PlayerRun.Do("wait 2.5"));
 	}
 
 	[Fact]
@@ -245,15 +226,15 @@ public class CombatPlayerTests : IDisposable
 		_player.EventHandleDodge += (direction, pressed) => handled.Add(direction + " " + pressed);
 		_enemy.CanExitIdleToAttack = false;
 		_player.AttackDirectionFilter = CombatEnums.Direction.Left;
-		Do("swipe right\nwait 0.7\nswipe left\nwait 0.7");
+		PlayerRun.Do("swipe right\nwait 0.7\nswipe left\nwait 0.7");
 		_player.AttackDirectionFilter = CombatEnums.Direction.None;
 		_player.CanQueueAttack = false;
-		Do("swipe up\nswipe down\nwait 0.7");
+		PlayerRun.Do("swipe up\nswipe down\nwait 0.7");
 		_player.CanHandleGesture = false;
-		Do("swipe up\nwait 0.7");
+		PlayerRun.Do("swipe up\nwait 0.7");
 		_player.CanHandleBlock = false;
 		_player.DodgeDirectionFilter = CombatEnums.DodgeDirection.Right;
-		Do("press Block\nrelease Block\ntap DodgeLeft\ntap DodgeRight");
+		PlayerRun.Do("press Block\nrelease Block\ntap DodgeLeft\ntap DodgeRight");
 		Assert.Equal(new[] { "Left", "Up", "Right True", "Right False" }, handled);
 	}
 }

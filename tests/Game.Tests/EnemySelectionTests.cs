@@ -9,33 +9,24 @@ public class EnemySelectionTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-		SaveObject profile = (SaveObject)doc.Root["PlayerProfile"];
-		profile["CurrentHP"] = 400;
-		SaveArray items = new SaveArray();
-		foreach (SaveArray item in (SaveArray)((SaveObject)profile["Inventory"])["Items"])
-			if (!((string)item[0]).Contains("Potion"))
-				items.Add(item);
-		string[] ids = { "HealthPotion", "AttackPotion", "StaminaPotion" };
-		int[] amounts = { hp, attack, stamina };
-		for (int i = 0; i < 3; i++)
-			if (amounts[i] > 0)
-			{
-				SaveArray entry = new SaveArray();
-				entry.Add(ids[i]);
-				entry.Add(amounts[i]);
-				items.Add(entry);
-			}
-		((SaveObject)profile["Inventory"])["Items"] = items;
-		if (change != null)
-			change(profile);
-		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		SaveTests.ChangeSave(data, root =>
+		{
+			SaveObject profile = SaveTests.Profile(root);
+			profile["CurrentHP"] = 400;
+			SaveArray items = new SaveArray();
+			foreach (SaveArray item in (SaveArray)((SaveObject)profile["Inventory"])["Items"])
+				if (!((string)item[0]).Contains("Potion"))
+					items.Add(item);
+			string[] ids = { "HealthPotion", "AttackPotion", "StaminaPotion" };
+			int[] amounts = { hp, attack, stamina };
+			for (int i = 0; i < 3; i++)
+				if (amounts[i] > 0)
+					items.Add(SaveTests.List(ids[i], amounts[i]));
+			((SaveObject)profile["Inventory"])["Items"] = items;
+			if (change != null)
+				change(profile);
+		});
 		return data;
-	}
-
-	private static SaveObject SavedProfile(string data)
-	{
-		return (SaveObject)SaveDocument.Load(SaveTests.SavePath(data)).Root["PlayerProfile"];
 	}
 
 	private static Animation EnemyAnimation
@@ -84,17 +75,18 @@ public class EnemySelectionTests
 		Assert.Contains("\"2\" EnemySelectionUI/HpPotion/Count", looks[2]);
 		Assert.Contains("\"1\" EnemySelectionUI/AttackPotion/Count", looks[2]);
 		Assert.Contains("\"1\" EnemySelectionUI/StaminaPotion/Count", looks[2]);
-		SaveObject saved = SavedProfile(data);
+		SaveObject saved = SaveTests.SavedProfile(data);
 		Assert.Equal(950, (int)saved["CurrentHP"]);
 		Assert.True(saved["AttackPotionUsed"]);
 		Assert.Equal(2, GameManager.Instance.PlayerProfile.PlayerConfig.ItemHealthPotion.Amount);
 
 		// At a tournament's first fight the player starts healed, so the health potion is refused.
 		data = Save(3, 1, 1);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-		((SaveObject)doc.Root["Tournament"])["Tier"] = 0;
-		((SaveObject)doc.Root["Tournament"])["Statuses"] = new SaveArray();
-		doc.Save(SaveTests.SavePath(data));
+		SaveTests.ChangeSave(data, root =>
+		{
+			((SaveObject)root["Tournament"])["Tier"] = 0;
+			((SaveObject)root["Tournament"])["Statuses"] = new SaveArray();
+		});
 		log = PlayerRun.Run("wait 1\ntap Health potion\nwait 0.1\nlook\n", data);
 		Assert.Contains("\"950/950\" EnemySelectionUI/Health", log);
 		Assert.Contains("\"Fight 1 of 3\" EnemySelectionUI/Progression", log);

@@ -201,10 +201,8 @@ public class EnemyTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-		((SaveObject)doc.Root["PlayerProfile"])["CurrentHP"] = playerHp;
-		Assert.True(doc.Save(SaveTests.SavePath(data)));
-		return SaveTests.Run("wait 6\ntap Fight\nwait 6\n" + commands, data);
+		SaveTests.ChangeSave(data, root => SaveTests.Profile(root)["CurrentHP"] = playerHp);
+		return PlayerRun.Run("wait 6\ntap Fight\nwait 6\n" + commands, data);
 	}
 
 	[Fact]

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -19,28 +18,9 @@ public class FightWrapTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
 		if (change != null)
-			change(doc.Root);
-		Assert.True(doc.Save(SaveTests.SavePath(data)));
+			SaveTests.ChangeSave(data, change);
 		return PlayerRun.Run(commands, data);
-	}
-
-	// More commands in the world the last run left.
-	private static string More(string commands)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		foreach (string line in commands.Split('\n'))
-			EnginePlayer.Do(line);
-		Console.SetOut(console);
-		return log.ToString();
-	}
-
-	private static SaveObject Profile(SaveObject root)
-	{
-		return (SaveObject)root["PlayerProfile"];
 	}
 
 	private static PlayerProfile Player
@@ -61,8 +41,8 @@ public class FightWrapTests
 		Transform camera = Camera.main.transform, stage = GameObject.Find("CombatPosition").transform;
 		EnemyCameraAndLightData cameras = (EnemyCameraAndLightData)Resources.Load("enemyCamera0", typeof(EnemyCameraAndLightData));
 		Assert.True((stage.TransformPoint(cameras.StageCameraFrom.Position) - camera.position).magnitude < 0.1f);
-		Assert.DoesNotContain("Flurry event: Combat (timed)", More("wait 2"));
-		Assert.Contains("Flurry event: Combat (timed)", More("wait 2"));
+		Assert.DoesNotContain("Flurry event: Combat (timed)", PlayerRun.Do("wait 2"));
+		Assert.Contains("Flurry event: Combat (timed)", PlayerRun.Do("wait 2"));
 		Assert.True((stage.TransformPoint(cameras.StageCameraTo.Position) - camera.position).magnitude < 0.1f);
 
 		string log = Run(Fight + "wait 1.5\nlook\ntap Skip\nlook\n");
@@ -117,13 +97,8 @@ public class FightWrapTests
 	{
 		string log = Run(Win, root =>
 		{
-			SaveArray helmet = new SaveArray(), equipment = new SaveArray();
-			helmet.Add("HelmetBronze");
-			helmet.Add(1);
-			((SaveArray)((SaveObject)Profile(root)["Inventory"])["Items"]).Add(helmet);
-			foreach (string item in new[] { "ArmorLeather", "HelmetBronze", "ShieldWood", "WeaponGladius" })
-				equipment.Add(item);
-			Profile(root)["PlayerEquipment"] = equipment;
+			((SaveArray)((SaveObject)SaveTests.Profile(root)["Inventory"])["Items"]).Add(SaveTests.List("HelmetBronze", 1));
+			SaveTests.Profile(root)["PlayerEquipment"] = SaveTests.List("ArmorLeather", "HelmetBronze", "ShieldWood", "WeaponGladius");
 		});
 		foreach (string row in new[] { "\"+110\" VictoryWindow(Clone)/WinnerPrizeLabel/iconXP", "\"+100\" VictoryWindow(Clone)/WinnerPrizeLabel/iconCoin",
 			"\"+5\" VictoryWindow(Clone)/EquipmentBonusLabel/iconXP", "\"+0\" VictoryWindow(Clone)/EquipmentBonusLabel/iconCoin",
@@ -136,13 +111,13 @@ public class FightWrapTests
 		Assert.Equal(1, Achieved("Victories"));
 
 		IABAndroidManager.ApproveNextPurchase();
-		log = More("tap buttonBoost\nwait 2\nlook\ntap buttonBack\nwait 0.5\nlook");
+		log = PlayerRun.Do("tap buttonBoost\nwait 2\nlook\ntap buttonBack\nwait 0.5\nlook");
 		Assert.Contains("\"+150\" VictoryWindow(Clone)/WinnerPrizeLabel/iconCoin", log);
 		Assert.Contains("\"+82\" VictoryWindow(Clone)/CrowdHappinessLabel/iconXP", log);
 		Assert.Equal(650 + 75, Player.CurrentSoftCurrency);
 		Assert.Equal(170 - 100 + 55 + 2 + 27, Player.CurrentXp);
 		Assert.Contains("\"2\" LevelUpWindow(Clone)/LevelLabel", log);
-		Assert.Contains("\"Stat points\" StatsController/PointsCaption", More("tap LevelUpWindow(Clone)/buttonBackAnchor/buttonBack\nwait 3\nlook"));
+		Assert.Contains("\"Stat points\" StatsController/PointsCaption", PlayerRun.Do("tap LevelUpWindow(Clone)/buttonBackAnchor/buttonBack\nwait 3\nlook"));
 	}
 
 	// The last tier (enemy03, level 5 so no level-up): the tournament window shows its 300 XP, 400 coins and
@@ -154,11 +129,8 @@ public class FightWrapTests
 		{
 			SaveObject tournament = (SaveObject)root["Tournament"];
 			tournament["Tier"] = 2;
-			SaveArray won = new SaveArray();
-			foreach (int i in new[] { 1, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED })
-				won.Add(i);
-			((SaveArray)tournament["Statuses"]).Add(won);
-			Profile(root)["CurrentLevel"] = 5;
+			((SaveArray)tournament["Statuses"]).Add(SaveTests.List(1, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED));
+			SaveTests.Profile(root)["CurrentLevel"] = 5;
 		});
 		string[] screens = log.Split("screen:");
 		Assert.Contains("\"+400\" TournamentWindow(Clone)/FinalPrizeLabel/CardSC/PrizeNumberLabel", screens[2]);
@@ -180,7 +152,7 @@ public class FightWrapTests
 	public void DefeatWindowRestartsTheFightAndQuitsTheTournament()
 	{
 		string log = Run(Fight + "wait 24\nlook\ntap TipLabel/buttonBuy\nwait 0.5\nlook\ntap Restart battle\nwait 1.5\nlook\ntap Skip\nwait 20\ntap Quit tournament\nwait 0.5\ntap ButtonOne\nwait 3\nlook\n",
-			root => Profile(root)["CurrentHP"] = 200);
+			root => SaveTests.Profile(root)["CurrentHP"] = 200);
 		string[] screens = log.Split("screen:");
 		Assert.Contains("\"+25\" DefeatWindow(Clone)/ConsolationPrizeLabel/iconCoin/rewardCoinLabel", screens[1]);
 		Assert.Contains("\"+27\" DefeatWindow(Clone)/ConsolationPrizeLabel/iconXP/rewardXPLabel", screens[1]);

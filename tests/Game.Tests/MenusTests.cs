@@ -10,9 +10,7 @@ public class MenusTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WritePastTutorialSave(data);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-		change(doc.Root);
-		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		SaveTests.ChangeSave(data, change);
 		return data;
 	}
 
@@ -20,7 +18,7 @@ public class MenusTests
 	{
 		return PastTutorial(root =>
 		{
-			SaveObject profile = (SaveObject)root["PlayerProfile"];
+			SaveObject profile = SaveTests.Profile(root);
 			profile["StatPointBuffer"] = statPoints;
 			profile["StatHP"] = spentHp;
 		});

@@ -17,16 +17,14 @@ public class OptionsTests
 		File.WriteAllText(Path.Combine(data, "playerprefs.json"), prefs);
 		if (soft > 0)
 		{
-			SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-			((SaveObject)doc.Root["PlayerProfile"])["CurrentSoftCurrency"] = soft;
-			Assert.True(doc.Save(SaveTests.SavePath(data)));
+			SaveTests.ChangeSave(data, root => SaveTests.Profile(root)["CurrentSoftCurrency"] = soft);
 		}
 		return data;
 	}
 
 	private static string Run(string commands, string data)
 	{
-		return SaveTests.Run("wait 5\n" + commands, data);
+		return PlayerRun.Run("wait 5\n" + commands, data);
 	}
 
 	private static string[] Screens(string commands, string data)
@@ -175,12 +173,7 @@ public class OptionsTests
 			+ Run("look\ntap Options\nwait 0.2\ntap Help\nlook\ntap Combos\nlook\ntap Credits\nlook\ntap About\nlook\ntap OK\n"
 			+ "tap Fight\nwait 4\nlook\nkey Escape\nwait 0.3\nlook\nkey Escape\n", Data());
 		GameObject.Find("CombatController").GetComponent<CombatController>().EnemyControllerWrapper.ReduceHitPoints(100000);
-		TextWriter console = Console.Out;
-		StringWriter victory = new StringWriter();
-		Console.SetOut(victory);
-		EnginePlayer.Do("wait 8");
-		EnginePlayer.Do("look");
-		Console.SetOut(console);
+		string victory = PlayerRun.Do("wait 8\nlook");
 		string[] screens = (log + victory + PlayerRun.Run("wait 5\nlook\n")).Split("screen:").Skip(1).ToArray();
 		Assert.Contains("VictoryWindow", screens[screens.Length - 2]);
 		Assert.Contains("Tutorial", screens[screens.Length - 1]);
@@ -194,8 +187,7 @@ public class OptionsTests
 		Run("tap Fight\nwait 4\n", Data());
 		AudioSource ambience = GameObject.Find("Crowd/Ambience").GetComponent<AudioSource>();
 		Assert.True(ambience.isPlaying);
-		foreach (string line in "key Escape\nwait 0.2\ntap Settings\nwait 0.2\ntap Crowd/Button\ntap OK\ntap Restart\nwait 0.3\ntap OK\nwait 4".Split('\n'))
-			EnginePlayer.Do(line);
+		PlayerRun.Do("key Escape\nwait 0.2\ntap Settings\nwait 0.2\ntap Crowd/Button\ntap OK\ntap Restart\nwait 0.3\ntap OK\nwait 4");
 		Assert.True(GameObject.Find("CombatController").GetComponent<CombatController>().IsNotPaused());
 		Assert.False(ambience.isPlaying);
 	}

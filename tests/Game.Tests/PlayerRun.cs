@@ -37,8 +37,7 @@ public static class PlayerRun
 		return dir;
 	}
 
-	// Runs the commands with PLAYER_DATA set to playerData (a fresh folder when null); the other settings
-	// (CONTENT_SERVER, DEVICE_NETWORK, DEVICE_GAMEPAD, DEVICE_FREE_SPACE) are taken from the pairs given, else unset.
+	// Runs the commands with PLAYER_DATA set to playerData (a fresh folder when null); the other settings as Prepare sets them.
 	public static string Run(string commands, string playerData = null, params string[] settings)
 	{
 		return RunFrom(null, commands, playerData, settings);
@@ -47,17 +46,8 @@ public static class PlayerRun
 	// The same, starting from the named scene instead of the boot scene (for screens the start can't reach yet).
 	public static string RunFrom(string scene, string commands, string playerData = null, params string[] settings)
 	{
-		string[] names = { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD", "DEVICE_FREE_SPACE" };
-		foreach (string name in names)
-			Environment.SetEnvironmentVariable(name, null);
-		for (int i = 0; i + 1 < settings.Length; i += 2)
-			Environment.SetEnvironmentVariable(settings[i], settings[i + 1]);
-		Environment.SetEnvironmentVariable("PLAYER_DATA", playerData ?? NewPlayerData());
-		ResetStatics();
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
+		Prepare(playerData ?? NewPlayerData(), settings);
+		return Log(() =>
 		{
 			EnginePlayer.Begin(scene);
 			StringReader reader = new StringReader(commands);
@@ -66,6 +56,41 @@ public static class PlayerRun
 			{
 			}
 			EnginePlayer.End();
+		});
+	}
+
+	// Readies a start as a new process's: PLAYER_DATA set to playerData; the other settings (CONTENT_SERVER,
+	// DEVICE_NETWORK, DEVICE_GAMEPAD, DEVICE_FREE_SPACE) taken from the pairs given, else unset; the statics reset.
+	public static void Prepare(string playerData, params string[] settings)
+	{
+		string[] names = { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD", "DEVICE_FREE_SPACE" };
+		foreach (string name in names)
+			Environment.SetEnvironmentVariable(name, null);
+		for (int i = 0; i + 1 < settings.Length; i += 2)
+			Environment.SetEnvironmentVariable(settings[i], settings[i + 1]);
+		Environment.SetEnvironmentVariable("PLAYER_DATA", playerData);
+		ResetStatics();
+	}
+
+	// Runs commands, one a line, in the world the last run left; returns what they printed.
+	public static string Do(string commands)
+	{
+		return Log(() =>
+		{
+			foreach (string line in commands.Split('\n'))
+				EnginePlayer.Do(line);
+		});
+	}
+
+	// What the game prints while `act` runs.
+	public static string Log(Action act)
+	{
+		StringWriter log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try
+		{
+			act();
 		}
 		finally
 		{

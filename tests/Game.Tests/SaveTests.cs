@@ -7,12 +7,6 @@ using Xunit;
 
 public class SaveTests
 {
-	// Kept for the other tests that call it; PlayerRun.Run now starts every run afresh.
-	internal static string Run(string commands, string playerData)
-	{
-		return PlayerRun.Run(commands, playerData);
-	}
-
 	// Where the game keeps its save: the device's "etc" folder under PLAYER_DATA.
 	internal static string SavePath(string playerData)
 	{
@@ -41,12 +35,7 @@ public class SaveTests
 			tutorial["FirstPlay"] = false;
 			tutorial["FinishedCombatBeforeStoreTutorial"] = true;
 			tutorial["FinishedStoreTutorial"] = true;
-			SaveArray completed = new SaveArray();
-			SaveArray entry = new SaveArray();
-			foreach (int i in new[] { 0, 0, 0, 1 })
-				entry.Add(i);
-			completed.Add(entry);
-			((SaveObject)root["Tournament"])["Completed"] = completed;
+			((SaveObject)root["Tournament"])["Completed"] = List(List(0, 0, 0, 1));
 		});
 	}
 
@@ -54,23 +43,42 @@ public class SaveTests
 	internal static void WriteInTournamentSave(string playerData)
 	{
 		WritePastTutorialSave(playerData);
+		ChangeSave(playerData, root =>
+		{
+			SaveObject tournament = (SaveObject)root["Tournament"];
+			tournament["Tournament"] = 1;
+			tournament["Tier"] = 1;
+			tournament["InProgress"] = true;
+			tournament["Statuses"] = List(List(0, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED));
+		});
+	}
+
+	// Changes the game's save file by `change` on its root.
+	internal static void ChangeSave(string playerData, Action<SaveObject> change)
+	{
 		SaveDocument doc = SaveDocument.Load(SavePath(playerData));
-		SaveObject tournament = (SaveObject)doc.Root["Tournament"];
-		tournament["Tournament"] = 1;
-		tournament["Tier"] = 1;
-		tournament["InProgress"] = true;
-		SaveArray statuses = new SaveArray();
-		SaveArray won = new SaveArray();
-		foreach (int i in new[] { 0, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED })
-			won.Add(i);
-		statuses.Add(won);
-		tournament["Statuses"] = statuses;
+		change(doc.Root);
 		Assert.True(doc.Save(SavePath(playerData)));
 	}
 
-	private static SaveObject Profile(SaveDocument doc)
+	// A save array of these values.
+	internal static SaveArray List(params SaveValue[] values)
 	{
-		return (SaveObject)doc.Root["PlayerProfile"];
+		SaveArray list = new SaveArray();
+		foreach (SaveValue value in values)
+			list.Add(value);
+		return list;
+	}
+
+	internal static SaveObject Profile(SaveObject root)
+	{
+		return (SaveObject)root["PlayerProfile"];
+	}
+
+	// The player profile in the game's save file.
+	internal static SaveObject SavedProfile(string playerData)
+	{
+		return Profile(SaveDocument.Load(SavePath(playerData)).Root);
 	}
 
 	[Fact]
@@ -88,8 +96,8 @@ public class SaveTests
 		EnginePlayer.Do("wait 3");
 		SaveDocument saved = SaveDocument.Load(SavePath(data));
 		Assert.NotNull(saved);
-		Assert.Equal(GameManager.Instance.PlayerProfile.CurrentSoftCurrency, (int)Profile(saved)["CurrentSoftCurrency"]);
-		Assert.Equal("WeaponGladius", (string)((SaveArray)Profile(saved)["PlayerEquipment"])[3]);
+		Assert.Equal(GameManager.Instance.PlayerProfile.CurrentSoftCurrency, (int)Profile(saved.Root)["CurrentSoftCurrency"]);
+		Assert.Equal("WeaponGladius", (string)((SaveArray)Profile(saved.Root)["PlayerEquipment"])[3]);
 	}
 
 	[Fact]
@@ -127,7 +135,7 @@ public class SaveTests
 		string data = PlayerRun.NewPlayerData();
 		WriteInTournamentSave(data);
 		PlayerRun.Run("wait 1\ntap Attack potion\n", data);
-		SaveObject profile = Profile(SaveDocument.Load(SavePath(data)));
+		SaveObject profile = SavedProfile(data);
 		Assert.True(profile["AttackPotionUsed"]);
 		Assert.Equal(6, ((SaveArray)((SaveObject)profile["Inventory"])["Items"]).Count());
 
@@ -136,7 +144,7 @@ public class SaveTests
 		EnginePlayer.Do("wait 3");
 		GameObject.Find("CombatController").GetComponent<CombatController>().EventOnCombatEnd(true, false, false);
 		SaveDocument saved = SaveDocument.Load(SavePath(data));
-		Assert.False(Profile(saved)["AttackPotionUsed"]);
+		Assert.False(Profile(saved.Root)["AttackPotionUsed"]);
 		Assert.Equal(2, (int)((SaveObject)saved.Root["Tournament"])["Tier"]);
 	}
 
@@ -158,13 +166,10 @@ public class SaveTests
 		string path = Path.Combine(PlayerRun.NewPlayerData(), "savegame");
 		SaveDocument doc = new SaveDocument();
 		doc.Version = 3;
-		SaveArray array = new SaveArray();
-		array.Add("a");
-		array.Add(7);
 		doc.Root["Text"] = "x";
 		doc.Root["Hp"] = 812.6f;
 		doc.Root["On"] = true;
-		doc.Root["List"] = array;
+		doc.Root["List"] = List("a", 7);
 		doc.Root["Child"] = new SaveObject();
 		Assert.True(doc.Save(path));
 

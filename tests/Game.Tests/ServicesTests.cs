@@ -13,17 +13,18 @@ public class ServicesTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WritePastTutorialSave(data);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-		SaveObject tournament = (SaveObject)doc.Root["Tournament"];
-		foreach (string tag in new[] { "League", "TournamentSet", "Combat" })
-			tournament[tag] = 0;
-		tournament["Tournament"] = 1;
-		tournament["Tier"] = 2;
-		tournament["InProgress"] = true;
-		tournament["TournamentEnd"] = false;
-		// Past level 5 the win's XP crosses no level, so no level-up window comes between.
-		((SaveObject)doc.Root["PlayerProfile"])["CurrentLevel"] = 5;
-		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		SaveTests.ChangeSave(data, root =>
+		{
+			SaveObject tournament = (SaveObject)root["Tournament"];
+			foreach (string tag in new[] { "League", "TournamentSet", "Combat" })
+				tournament[tag] = 0;
+			tournament["Tournament"] = 1;
+			tournament["Tier"] = 2;
+			tournament["InProgress"] = true;
+			tournament["TournamentEnd"] = false;
+			// Past level 5 the win's XP crosses no level, so no level-up window comes between.
+			SaveTests.Profile(root)["CurrentLevel"] = 5;
+		});
 		return data;
 	}
 
@@ -31,23 +32,13 @@ public class ServicesTests
 	// to the league menu by the event the victory window raises.
 	private static void WinAndGoToLeagueMenu(string data)
 	{
-		SaveTests.Run("wait 6\ntap Fight\nwait 4\n", data);
+		PlayerRun.Run("wait 6\ntap Fight\nwait 4\n", data);
 		CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
 		combat.EnemyControllerWrapper.ReduceHitPoints(100000);
-		Do("wait 14");
+		PlayerRun.Do("wait 14");
 		Assert.True(GameObject.Find("LeagueManager").GetComponent<LeagueManager>().TournamentEnd);
 		// The victory window's Continue, then the tournament window's, lead to the league menu.
-		Do("tap buttonBack\nwait 2\ntap buttonBack\nwait 3");
-	}
-
-	// Runs commands in the world a run left behind.
-	private static string Do(string commands)
-	{
-		return Log(() =>
-		{
-			foreach (string line in commands.Split('\n'))
-				EnginePlayer.Do(line);
-		});
+		PlayerRun.Do("tap buttonBack\nwait 2\ntap buttonBack\nwait 3");
 	}
 
 	private static string PastTutorial()
@@ -57,23 +48,6 @@ public class ServicesTests
 		return data;
 	}
 
-	// What the game prints while `act` runs in the world a run left behind.
-	private static string Log(Action act)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		try
-		{
-			act();
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-		return log.ToString();
-	}
-
 	private static int HardCurrency
 	{
 		get { return GameManager.Instance.PlayerProfile.CurrentHardCurrency; }
@@ -81,8 +55,7 @@ public class ServicesTests
 
 	private static int SavedHardCurrency(string data)
 	{
-		SaveObject profile = (SaveObject)SaveDocument.Load(SaveTests.SavePath(data)).Root["PlayerProfile"];
-		return (int)profile["CurrentHardCurrency"];
+		return (int)SaveTests.SavedProfile(data)["CurrentHardCurrency"];
 	}
 
 	private static Hashtable Push(bool restart)
@@ -99,19 +72,19 @@ public class ServicesTests
 		string data = LastFightOfTournament1();
 		WinAndGoToLeagueMenu(data);
 		int before = HardCurrency;
-		string log = Do("look\ntap Rate\nwait 1.5\nlook");
+		string log = PlayerRun.Do("look\ntap Rate\nwait 1.5\nlook");
 		string[] screens = log.Split("screen:");
 		Assert.Contains("[Rate] flowPopup(Clone)/ButtonOne", screens[1]);
 		Assert.Contains("[Cancel] flowPopup(Clone)/ButtonTwo", screens[1]);
 		Assert.Contains("Application.OpenURL market://details?id=", log);
 		Assert.DoesNotContain("flowPopup", screens[2]);
 		Assert.Equal(before, HardCurrency);
-		Do("wait 1");
+		PlayerRun.Do("wait 1");
 		Assert.Equal(before + 5, HardCurrency);
 		Assert.Equal(before + 5, SavedHardCurrency(data));
 		Assert.Equal(2, PlayerPrefs.GetInt("RateGame"));
 
-		log = SaveTests.Run("wait 3\nlook\n", data);
+		log = PlayerRun.Run("wait 3\nlook\n", data);
 		Assert.Contains("[Bronze Cup]", log);
 		Assert.DoesNotContain("[Rate]", log);
 		Assert.Equal(before + 5, HardCurrency);
@@ -123,21 +96,21 @@ public class ServicesTests
 		string data = LastFightOfTournament1();
 		WinAndGoToLeagueMenu(data);
 		int before = HardCurrency;
-		string log = Do("tap Cancel\nwait 3\nlook");
+		string log = PlayerRun.Do("tap Cancel\nwait 3\nlook");
 		Assert.DoesNotContain("flowPopup", log.Split("screen:")[1]);
 		Assert.DoesNotContain("Application.OpenURL", log);
 		Assert.Equal(before, HardCurrency);
 		Assert.Equal(0, PlayerPrefs.GetInt("RateGame"));
 
-		Assert.Contains("[Rate] flowPopup(Clone)/ButtonOne", SaveTests.Run("wait 3\nlook\n", data));
+		Assert.Contains("[Rate] flowPopup(Clone)/ButtonOne", PlayerRun.Run("wait 3\nlook\n", data));
 	}
 
 	[Fact]
 	public void OfferWallPointsBecomeHardCurrencyOnceAndAreSpentOnlyAfterASave()
 	{
 		string data = PastTutorial();
-		SaveTests.Run("wait 3\n", data);
-		string log = Log(() =>
+		PlayerRun.Run("wait 3\n", data);
+		string log = PlayerRun.Log(() =>
 		{
 			TapjoyAndroidManager.RaiseEarnedTapPoints("50");
 			TapjoyAndroidManager.RaiseEarnedTapPoints("50");
@@ -154,7 +127,7 @@ public class ServicesTests
 		Assert.Equal(70, SavedHardCurrency(data));
 
 		Directory.CreateDirectory(SaveTests.SavePath(data) + ".tmp");
-		log = Log(() => TapjoyAndroidManager.RaiseEarnedTapPoints("30"));
+		log = PlayerRun.Log(() => TapjoyAndroidManager.RaiseEarnedTapPoints("30"));
 		Assert.DoesNotContain("spendTapPoints", log);
 		Assert.Equal(70, SavedHardCurrency(data));
 	}
@@ -162,7 +135,7 @@ public class ServicesTests
 	[Fact]
 	public void BackgroundOutsideCombatRestartsOnlyAfterMoreThanSixtySeconds()
 	{
-		string log = SaveTests.Run("wait 3\nbackground 5\nwait 1\nbackground 70\nwait 3\n", PastTutorial());
+		string log = PlayerRun.Run("wait 3\nbackground 5\nwait 1\nbackground 70\nwait 3\n", PastTutorial());
 		string[] parts = log.Split("> background 70");
 		Assert.Contains("TapjoyAndroid.getTapPoints", parts[0].Split("> background 5")[1]);
 		Assert.DoesNotContain("AppManager: restart", parts[0]);
@@ -174,8 +147,8 @@ public class ServicesTests
 	[Fact]
 	public void PushWithRestartKeyRestartsTheApp()
 	{
-		SaveTests.Run("wait 3\n", PastTutorial());
-		string log = Log(() =>
+		PlayerRun.Run("wait 3\n", PastTutorial());
+		string log = PlayerRun.Log(() =>
 		{
 			EtceteraManager.RaiseRemoteNotificationReceived(Push(false));
 			EnginePlayer.Do("wait 1");
@@ -183,7 +156,7 @@ public class ServicesTests
 		Assert.Contains("Received push notification: New content", log);
 		Assert.DoesNotContain("AppManager: restart", log);
 
-		log = Log(() =>
+		log = PlayerRun.Log(() =>
 		{
 			EtceteraManager.RaiseRemoteNotificationReceived(Push(true));
 			EnginePlayer.Do("wait 3");
@@ -197,9 +170,9 @@ public class ServicesTests
 	[Fact]
 	public void InCombatNeitherBackgroundNorPushRestarts()
 	{
-		string log = SaveTests.Run("wait 3\nbackground 70\nwait 1\n", PlayerRun.NewPlayerData());
+		string log = PlayerRun.Run("wait 3\nbackground 70\nwait 1\n", PlayerRun.NewPlayerData());
 		Assert.Equal(GameManager.State.COMBAT, GameManager.Instance.CurrentState);
-		log += Log(() =>
+		log += PlayerRun.Log(() =>
 		{
 			EtceteraManager.RaiseRemoteNotificationReceived(Push(true));
 			EnginePlayer.Do("wait 1");
@@ -211,7 +184,7 @@ public class ServicesTests
 	[Fact]
 	public void LaunchPlacementAsksForTheFeaturedAppOnceAndMoreGamesOpensTheOfferWall()
 	{
-		string log = SaveTests.Run("wait 3\ntap Bronze Cup\nwait 1\ntap Fight\nwait 3\ntap More games\nwait 0.5\n", PastTutorial());
+		string log = PlayerRun.Run("wait 3\ntap Bronze Cup\nwait 1\ntap Fight\nwait 3\ntap More games\nwait 0.5\n", PastTutorial());
 		string[] parts = log.Split("> tap Bronze Cup");
 		Assert.Contains("TapjoyAndroid.getFeaturedApp", parts[0]);
 		Assert.DoesNotContain("TapjoyAndroid.getFeaturedApp", parts[1]);
@@ -223,8 +196,8 @@ public class ServicesTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteSave(data, root => ((SaveObject)root["PlayerProfile"])["DefeatedTimesTutorial"] = defeatsBefore);
-		SaveTests.Run("wait 3\n", data);
-		return Log(() =>
+		PlayerRun.Run("wait 3\n", data);
+		return PlayerRun.Log(() =>
 		{
 			CombatController combat = GameObject.Find("CombatController").GetComponent<CombatController>();
 			combat.EventOnCombatEnd(false, false, false);

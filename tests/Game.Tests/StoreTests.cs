@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -13,13 +12,14 @@ public class StoreTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WritePastTutorialSave(data);
-		SaveDocument doc = SaveDocument.Load(SaveTests.SavePath(data));
-		SaveObject profile = (SaveObject)doc.Root["PlayerProfile"];
-		profile["CurrentSoftCurrency"] = soft;
-		((SaveObject)doc.Root["Tournament"])["TournamentEnd"] = tournamentEnd;
-		if (change != null)
-			change(profile);
-		Assert.True(doc.Save(SaveTests.SavePath(data)));
+		SaveTests.ChangeSave(data, root =>
+		{
+			SaveObject profile = SaveTests.Profile(root);
+			profile["CurrentSoftCurrency"] = soft;
+			((SaveObject)root["Tournament"])["TournamentEnd"] = tournamentEnd;
+			if (change != null)
+				change(profile);
+		});
 		return data;
 	}
 
@@ -31,10 +31,7 @@ public class StoreTests
 		foreach (SaveArray item in (SaveArray)inventory["Items"])
 			if ((string)item[0] != itemId)
 				items.Add(item);
-		SaveArray entry = new SaveArray();
-		entry.Add(itemId);
-		entry.Add(amount);
-		items.Add(entry);
+		items.Add(SaveTests.List(itemId, amount));
 		inventory["Items"] = items;
 		if (!equip)
 			return;
@@ -48,20 +45,8 @@ public class StoreTests
 	// Enters the store, runs the commands; the log from the store on.
 	private static string Store(string commands, string data)
 	{
-		string log = SaveTests.Run("wait 2\ntap Store\nwait 1\n" + commands, data);
+		string log = PlayerRun.Run("wait 2\ntap Store\nwait 1\n" + commands, data);
 		return log.Substring(log.IndexOf("> tap Store", StringComparison.Ordinal));
-	}
-
-	// More commands in the world the last run left.
-	private static string More(string commands)
-	{
-		StringWriter log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		foreach (string line in commands.Split('\n'))
-			EnginePlayer.Do(line);
-		Console.SetOut(console);
-		return log.ToString();
 	}
 
 	// The screens `look` printed, each up to the next command.
@@ -80,7 +65,7 @@ public class StoreTests
 
 	private static int Saved(string data, string key)
 	{
-		return (int)((SaveObject)SaveDocument.Load(SaveTests.SavePath(data)).Root["PlayerProfile"])[key];
+		return (int)SaveTests.SavedProfile(data)[key];
 	}
 
 	private static string PopupText
@@ -160,7 +145,7 @@ public class StoreTests
 		Assert.DoesNotContain("flowPopup", Screens(log)[1]);
 		Assert.Contains("\"500\" StoreController/SoftCurrency", Screens(log)[1]);
 		IABAndroidManager.ApproveNextPurchase();
-		log = More("tap Card0/BtnBuyIAP\nwait 0.2\nlook\n");
+		log = PlayerRun.Do("tap Card0/BtnBuyIAP\nwait 0.2\nlook\n");
 		Assert.Contains("\"Thank you for your purchase!\" flowPopup(Clone)/Text", log);
 		Assert.Contains("\"5500\" StoreController/SoftCurrency", log);
 		Assert.Equal(5500, Saved(data, "CurrentSoftCurrency"));
@@ -179,10 +164,10 @@ public class StoreTests
 		StoreData subscription = GameManager.Instance.StoreDatabase["SubscriptionGold_store"];
 		ItemCardController card = GameObject.Find("List/Card0").GetComponent<ItemCardController>();
 		card.EventDetailPopup(null, subscription);
-		Assert.Contains("[Buy] storeDetailWindow(Clone)/Store/storeCard(Clone)/BtnBuyIAP", More("wait 0.2\nlook\ntap Close\nwait 0.2\n"));
+		Assert.Contains("[Buy] storeDetailWindow(Clone)/Store/storeCard(Clone)/BtnBuyIAP", PlayerRun.Do("wait 0.2\nlook\ntap Close\nwait 0.2\n"));
 		Profile.Subscribe("monthly.gold");
 		card.EventDetailPopup(null, subscription);
-		string log = More("wait 0.2\nlook\n");
+		string log = PlayerRun.Do("wait 0.2\nlook\n");
 		Assert.Contains("\"Gold Membership\" storeDetailWindow(Clone)/Store/storeCard(Clone)/Name", log);
 		Assert.DoesNotContain("BtnBuyIAP", log);
 	}

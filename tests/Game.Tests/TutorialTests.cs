@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -8,32 +6,16 @@ using Xunit;
 // attack, parry) and the store lesson, each waiting for the move it teaches.
 public class TutorialTests : IDisposable
 {
-	private readonly StringWriter _log = new StringWriter();
-	private readonly TextWriter _console = Console.Out;
-
 	public void Dispose()
 	{
 		EnginePlayer.End();
-		Console.SetOut(_console);
 	}
 
 	// The player on that PLAYER_DATA, as a new process.
 	private void Start(string data)
 	{
-		foreach (string name in new[] { "CONTENT_SERVER", "DEVICE_NETWORK", "DEVICE_GAMEPAD", "DEVICE_FREE_SPACE" })
-			Environment.SetEnvironmentVariable(name, null);
-		Environment.SetEnvironmentVariable("PLAYER_DATA", data);
-		PlayerRun.ResetStatics();
-		Console.SetOut(_log);
+		PlayerRun.Prepare(data);
 		EnginePlayer.Begin(null);
-	}
-
-	private string Do(string commands)
-	{
-		int start = _log.GetStringBuilder().Length;
-		foreach (string line in commands.Split('\n'))
-			EnginePlayer.Do(line);
-		return _log.ToString().Substring(start);
 	}
 
 	// The text id of the lesson screen shown, or null.
@@ -47,9 +29,9 @@ public class TutorialTests : IDisposable
 	private void Step(string id)
 	{
 		for (int i = 0; i < 100 && Lesson() != id; i++)
-			Do("wait 0.1");
+			PlayerRun.Do("wait 0.1");
 		Assert.Equal(id, Lesson());
-		Do("wait 1");
+		PlayerRun.Do("wait 1");
 	}
 
 	private static CombatController Combat
@@ -75,12 +57,7 @@ public class TutorialTests : IDisposable
 			tournament["InProgress"] = true;
 			SaveArray statuses = new SaveArray();
 			for (int t = 0; t < tier; t++)
-			{
-				SaveArray won = new SaveArray();
-				foreach (int i in new[] { t, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED })
-					won.Add(i);
-				statuses.Add(won);
-			}
+				statuses.Add(SaveTests.List(t, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED));
 			tournament["Statuses"] = statuses;
 		});
 		return data;
@@ -89,7 +66,7 @@ public class TutorialTests : IDisposable
 	private void Fight(int tier)
 	{
 		Start(TutorialTier(tier));
-		Do("wait 6\ntap Fight");
+		PlayerRun.Do("wait 6\ntap Fight");
 	}
 
 	[Fact]
@@ -99,30 +76,30 @@ public class TutorialTests : IDisposable
 		Start(data);
 		Step("TUTORIAL_COMBAT1_0");
 		Assert.False(TutorialManager.TutorialIsOver);
-		Assert.DoesNotContain("[Block]", Do("look"));
-		Do("tap");
+		Assert.DoesNotContain("[Block]", PlayerRun.Do("look"));
+		PlayerRun.Do("tap");
 		Step("TUTORIAL_COMBAT1_1");
 		PlayerController player = Combat.PlayerControllerWrapper;
 		float hp = player.PlayerConfig.Stats.Hp;
-		Do("swipe left\ntap\nwait 5");
+		PlayerRun.Do("swipe left\ntap\nwait 5");
 		Assert.Equal("TUTORIAL_COMBAT1_1", Lesson());
 		Assert.Equal(hp, player.PlayerConfig.Stats.Hp);
-		Do("press Block\nwait 0.5\nrelease Block");
+		PlayerRun.Do("press Block\nwait 0.5\nrelease Block");
 		Step("TUTORIAL_COMBAT1_2");
-		Do("press Block\nwait 0.5\nrelease Block");
+		PlayerRun.Do("press Block\nwait 0.5\nrelease Block");
 		Step("TUTORIAL_COMBAT1_3");
 		EnemyController enemy = Combat.EnemyControllerWrapper;
-		Do("swipe left");
+		PlayerRun.Do("swipe left");
 		Step("TUTORIAL_COMBAT1_4");
 		Assert.Equal(enemy.EnemyDataWrapper.EnemyStats.HitPoints - 1, enemy.CurrentHitPoints);
-		string log = Do("tap\nwait 0.1\nlook");
+		string log = PlayerRun.Do("tap\nwait 0.1\nlook");
 		Assert.Null(Lesson());
 		Assert.True(TutorialManager.TutorialIsOver);
 		Assert.Contains("Flurry event end: TutorialCombat1\n", log);
 		Assert.Contains("[Block] Buttons/Block", log);
 		Assert.DoesNotContain("[Dodge", log);
 		enemy.ReduceHitPoints(enemy.CurrentHitPoints);
-		Do("wait 8\ntap Continue\nwait 3\ntap Fight");
+		PlayerRun.Do("wait 8\ntap Continue\nwait 3\ntap Fight");
 		Step("TUTORIAL_COMBAT2_0");
 		Assert.False((bool)SavedTutorial(data)["FirstPlay"]);
 		Assert.False((bool)SavedTutorial(data)["FinishedCombatBeforeStoreTutorial"]);
@@ -133,23 +110,23 @@ public class TutorialTests : IDisposable
 	{
 		string data = TutorialTier(1);
 		Start(data);
-		Do("wait 6\ntap Fight");
+		PlayerRun.Do("wait 6\ntap Fight");
 		Step("TUTORIAL_COMBAT2_0");
-		Do("tap");
+		PlayerRun.Do("tap");
 		Step("TUTORIAL_COMBAT2_1");
-		Assert.Contains("player: control 'DodgeRight' cannot be tapped now", Do("tap DodgeRight\nwait 1"));
+		Assert.Contains("player: control 'DodgeRight' cannot be tapped now", PlayerRun.Do("tap DodgeRight\nwait 1"));
 		Assert.Equal("TUTORIAL_COMBAT2_1", Lesson());
-		Do("tap DodgeLeft");
+		PlayerRun.Do("tap DodgeLeft");
 		Step("TUTORIAL_COMBAT2_2");
-		Do("tap DodgeRight");
+		PlayerRun.Do("tap DodgeRight");
 		Step("TUTORIAL_COMBAT2_3");
-		Do("swipe up");
+		PlayerRun.Do("swipe up");
 		Step("TUTORIAL_COMBAT2_4");
-		Assert.Contains("[Dodge left] Buttons/DodgeLeft", Do("tap\nwait 0.1\nlook"));
+		Assert.Contains("[Dodge left] Buttons/DodgeLeft", PlayerRun.Do("tap\nwait 0.1\nlook"));
 		Assert.Null(Lesson());
 		EnemyController enemy = Combat.EnemyControllerWrapper;
 		enemy.ReduceHitPoints(enemy.CurrentHitPoints);
-		Do("wait 8\ntap Continue");
+		PlayerRun.Do("wait 8\ntap Continue");
 		Step("TUTORIAL_STORE_0");
 		Assert.True((bool)SavedTutorial(data)["FinishedCombatBeforeStoreTutorial"]);
 	}
@@ -159,19 +136,19 @@ public class TutorialTests : IDisposable
 	{
 		Fight(2);
 		Step("TUTORIAL_COMBAT3_0");
-		Do("tap");
+		PlayerRun.Do("tap");
 		Step("TUTORIAL_COMBAT3_1");
 		PlayerConfig.PlayerStats stats = Combat.PlayerControllerWrapper.PlayerConfig.Stats;
 		Assert.True(stats.Hp <= 0.3f * stats.BaseHp);
 		float low = stats.Hp;
-		Assert.Contains("player: control 'HealthPotion' cannot be tapped now", Do("tap HealthPotion"));
-		Do("tap Potions");
+		Assert.Contains("player: control 'HealthPotion' cannot be tapped now", PlayerRun.Do("tap HealthPotion"));
+		PlayerRun.Do("tap Potions");
 		Step("TUTORIAL_COMBAT3_2");
-		Assert.Contains("player: control 'AttackPotion' cannot be tapped now", Do("tap AttackPotion"));
-		Do("tap HealthPotion");
+		Assert.Contains("player: control 'AttackPotion' cannot be tapped now", PlayerRun.Do("tap AttackPotion"));
+		PlayerRun.Do("tap HealthPotion");
 		Assert.True(stats.Hp > low);
 		Step("TUTORIAL_COMBAT3_3");
-		Assert.Contains("[Potions] Buttons/Potions", Do("tap\nwait 0.1\nlook"));
+		Assert.Contains("[Potions] Buttons/Potions", PlayerRun.Do("tap\nwait 0.1\nlook"));
 		Assert.Null(Lesson());
 	}
 
@@ -180,21 +157,21 @@ public class TutorialTests : IDisposable
 	{
 		Fight(3);
 		Step("TUTORIAL_COMBAT4_0");
-		Do("tap");
+		PlayerRun.Do("tap");
 		Step("TUTORIAL_COMBAT4_1");
 		PlayerController player = Combat.PlayerControllerWrapper;
 		Assert.Equal(100f, player.SpecialAttackPoints);
-		Do("tap Special");
+		PlayerRun.Do("tap Special");
 		Step("TUTORIAL_COMBAT4_2");
-		Do("swipe right\nwait 1");
+		PlayerRun.Do("swipe right\nwait 1");
 		Assert.Equal("TUTORIAL_COMBAT4_2", Lesson());
-		Do("swipe left");
+		PlayerRun.Do("swipe left");
 		Step("TUTORIAL_COMBAT4_3");
-		Do("swipe right");
+		PlayerRun.Do("swipe right");
 		Step("TUTORIAL_COMBAT4_4");
-		Do("swipe left");
+		PlayerRun.Do("swipe left");
 		Step("TUTORIAL_COMBAT4_5");
-		Assert.Contains("[Special] Buttons/Special", Do("tap\nwait 0.1\nlook"));
+		Assert.Contains("[Special] Buttons/Special", PlayerRun.Do("tap\nwait 0.1\nlook"));
 		Assert.Null(Lesson());
 	}
 
@@ -203,17 +180,17 @@ public class TutorialTests : IDisposable
 	{
 		Fight(4);
 		Step("TUTORIAL_COMBAT6_0");
-		Do("tap");
+		PlayerRun.Do("tap");
 		Step("TUTORIAL_COMBAT6_1");
-		Do("swipe right\nwait 1");
+		PlayerRun.Do("swipe right\nwait 1");
 		Assert.Equal("TUTORIAL_COMBAT6_1", Lesson());
-		Assert.Contains("PlayerRegularParrySuccessful", Do("swipe left"));
+		Assert.Contains("PlayerRegularParrySuccessful", PlayerRun.Do("swipe left"));
 		Step("TUTORIAL_COMBAT6_2");
-		Assert.Contains("PlayerLastAttackParrySuccessful", Do("swipe upright"));
+		Assert.Contains("PlayerLastAttackParrySuccessful", PlayerRun.Do("swipe upright"));
 		Step("TUTORIAL_COMBAT6_3");
-		Do("swipe left");
+		PlayerRun.Do("swipe left");
 		Step("TUTORIAL_COMBAT6_4");
-		Do("tap\nwait 0.1");
+		PlayerRun.Do("tap\nwait 0.1");
 		Assert.Null(Lesson());
 		Assert.True(TutorialManager.TutorialIsOver);
 	}
@@ -223,27 +200,27 @@ public class TutorialTests : IDisposable
 	{
 		string data = TutorialTier(2, true);
 		Start(data);
-		string look = Do("wait 6\nlook");
+		string look = PlayerRun.Do("wait 6\nlook");
 		Assert.Equal("TUTORIAL_STORE_0", Lesson());
 		Assert.DoesNotContain("[Fight]", look);
 		Assert.Contains("[Store] EnemySelectionUI/Store", look);
-		Do("tap Store");
+		PlayerRun.Do("tap Store");
 		Step("TUTORIAL_STORE_1");
-		Do("tap\nwait 0.1");
+		PlayerRun.Do("tap\nwait 0.1");
 		Assert.Equal("TUTORIAL_STORE_1", Lesson());
-		Do("wait 3\ntap");
+		PlayerRun.Do("wait 3\ntap");
 		Step("TUTORIAL_STORE_2");
-		Do("tap 300\ntap Yes");
+		PlayerRun.Do("tap 300\ntap Yes");
 		Step("TUTORIAL_STORE_3");
 		Assert.True((bool)SavedTutorial(data)["FinishedStoreTutorial"]);
-		Assert.Contains("Flurry event end: TutorialStore", Do("tap"));
+		Assert.Contains("Flurry event end: TutorialStore", PlayerRun.Do("tap"));
 		Assert.Null(Lesson());
 		EnginePlayer.End();
 
 		Start(data);
-		Assert.Contains("[Fight]", Do("wait 6\nlook"));
+		Assert.Contains("[Fight]", PlayerRun.Do("wait 6\nlook"));
 		Assert.Null(Lesson());
-		Do("tap Store\nwait 5");
+		PlayerRun.Do("tap Store\nwait 5");
 		Assert.Null(Lesson());
 	}
 }
