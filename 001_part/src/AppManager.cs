@@ -190,6 +190,7 @@ public class AppManager : MonoBehaviour
 		}
 
 		yield return Load(database);
+		LocaleManager.LoadDatabase(LocaleManager.CurrentLang);
 		_started = true;
 		Debug.Log("AppManager: starting " + _firstScene);
 		Application.LoadLevel(_firstScene);

@@ -645,6 +645,7 @@ public class CombatController : MonoBehaviour
       AchievementsManager.Instance.ResetCombatValues();
       this._playerController.Restart();
       this._enemyController.Restart();
+      this._resultWindowsController.Init(_tournament, _playerProfile.LevelsInfo, _playerProfile.CurrentLevel);
       this._pauseOverlay.InitBuyHelper();
       this._pauseOverlay.EnableAllButtons();
       this._pauseOverlayObject.SetActiveRecursively(false);

@@ -65,7 +65,8 @@ public class CrowdController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Pausing pauses whatever plays; resuming resumes what was paused.
+	/// Pausing pauses whatever plays; resuming resumes what was paused, the murmur only while the
+	/// crowd feedback setting is on.
 	/// </summary>
 	public void PauseCrowd(bool pause)
 	{
@@ -81,7 +82,7 @@ public class CrowdController : MonoBehaviour
 		}
 		else
 		{
-			if (_resumeAmbience)
+			if (_resumeAmbience && SettingsManager.Instance.CrowdFeedback)
 				_ambience.Play();
 			if (_resumeChant)
 				_finalChant.Play();

@@ -64,22 +64,16 @@ public class SceneManager : MonoBehaviour
 		{
 			EventPrepareLoading(_loadingIndication);
 		}
-		StartCoroutine(LoadScene(mode, scene));
+		StartCoroutine(LoadScene(scene));
 	}
 
-	private IEnumerator LoadScene(LoadingMode mode, string scene)
+	private IEnumerator LoadScene(string scene)
 	{
 		// One frame for the indication to show
 		yield return null;
 		_scenesToRequest--;
-		if (mode == LoadingMode.UNLOAD_CURRENT)
-		{
-			Application.LoadLevel(scene);
-		}
-		else
-		{
-			Application.LoadLevelAdditive(scene);
-		}
+		// Either mode replaces the screen before; the managers that must stay are kept by DontDestroyOnLoad.
+		Application.LoadLevel(scene);
 	}
 
 	// Each extra scene is requested as the one before it arrives, so all of them are in before any

@@ -52,9 +52,11 @@ namespace UnityEngine
 		// An asset by id from data/assets, or from another folder of asset files (a content bundle).
 		internal static Object Load(string id, Type type, string folder = null)
 		{
-			if (_cache.TryGetValue(id, out Object cached))
-				return type.IsInstanceOfType(cached) ? cached : null;
 			string file = Path.Combine(folder ?? Path.Combine(EngineSettings.DataFolder, "assets"), id + ".json");
+			string key = folder == null ? id : file;
+			Object cached;
+			if (_cache.TryGetValue(key, out cached))
+				return type.IsInstanceOfType(cached) ? cached : null;
 			bool was = Engine.BuildingAsset;
 			Engine.BuildingAsset = true;
 			try
@@ -68,7 +70,7 @@ namespace UnityEngine
 					}
 					Object blank = type == typeof(GameObject) ? new GameObject(id) : (Object)Activator.CreateInstance(type, true);
 					blank.name = id;
-					return _cache[id] = blank;
+					return _cache[key] = blank;
 				}
 				using (JsonDocument doc = Parse(file))
 				{
@@ -82,11 +84,11 @@ namespace UnityEngine
 					if (at == typeof(GameObject))
 					{
 						List<GameObject> made = Scenes.Build(root.GetProperty("objects"), "asset " + id);
-						return _cache[id] = made[0]._transform.root.gameObject;
+						return _cache[key] = made[0]._transform.root.gameObject;
 					}
 					Object o = (Object)Activator.CreateInstance(at, true);
 					o.name = id;
-					_cache[id] = o;
+					_cache[key] = o;
 					SetFields(o, root, null, "asset " + id);
 					Placeholders(o, 0);
 					return o;

@@ -24,11 +24,11 @@ public class BootTests
 		string playerData = PlayerRun.NewPlayerData();
 		string log = PlayerRun.Run(string.Concat(Enumerable.Repeat("wait 0.0333\nlook\n", 12)), playerData);
 		int size = (int)new FileInfo(Path.Combine(AppContext.BaseDirectory, "data", "assets", "langEN.json")).Length;
-		Assert.Contains("\"Checking version\" Download/_title", log);
-		Assert.Contains("\"Downloading\" Download/_title", log);
-		Assert.Contains(" KB\" Download/_text", log);
-		Assert.Contains("\"Loading\" Download/_title", log);
-		Assert.Contains("\"100%\" Download/_progress", log);
+		Assert.Contains("\"Checking version\" Download/Title", log);
+		Assert.Contains("\"Downloading\" Download/Title", log);
+		Assert.Contains(" KB\" Download/Text", log);
+		Assert.Contains("\"Loading\" Download/Title", log);
+		Assert.Contains("\"100%\" Download/Progress", log);
 		Assert.Matches("AppManager: downloaded " + size + " of [0-9]+ bytes", log);
 		Assert.Contains("AppManager: loaded 1 of 1 bundles", log);
 		Assert.Contains("AppManager: starting mainScene", log);

@@ -103,6 +103,16 @@ public class DownloadTests
 		Assert.Contains("AppManager: downloaded", PlayerRun.Run("wait 1\n", playerData, "CONTENT_SERVER", server));
 	}
 
+	// Once the content is loaded the screens show its text, not the shipped text.
+	[Fact]
+	public void TextOfTheDownloadedContentShows()
+	{
+		string folder;
+		string server = NewServer(out folder);
+		Edit(Path.Combine(folder, "assets", "langEN.json"), "Welcome to the arena!", "Welcome, newcomer!");
+		Assert.Contains("\"Welcome, newcomer! Tap to begin", PlayerRun.Run("wait 3\nlook\n", null, "CONTENT_SERVER", server));
+	}
+
 	[Fact]
 	public void TooLittleFreeSpaceAsksBeforeDownloading()
 	{

@@ -78,6 +78,7 @@ public class FightWrapTests
 		Assert.Contains("Flurry event: CombatEnd {Victory=False, Invictus=False, Quit=True}", log);
 		screens = log.Split("screen:");
 		Assert.Contains("LeagueMenu/Title", screens[1]);
+		Assert.DoesNotContain("Pause", screens[1]);
 
 		log = Run(paused + "tap PauseOverlay/Settings\nwait 0.5\nlook\ntap OptionsWindow/Window/OK\nwait 0.5\nlook\n");
 		screens = log.Split("screen:");
@@ -168,5 +169,19 @@ public class FightWrapTests
 		Assert.Equal(500 + 25 + 25, Player.CurrentSoftCurrency);
 		Assert.Equal(20, Player.CurrentHardCurrency);
 		Assert.Null(Player.PlayerInventory["HelmetBronze"]);
+	}
+
+	// The defeat takes the player from 80 XP to level 2; after Restart battle the win's XP bar is level 2's: 172 of 200.
+	[Fact]
+	public void AfterARestartTheVictoryXpBarIsTheLevelTheDefeatReached()
+	{
+		string log = Run(Fight + "wait 24\ntap Restart battle\nwait 1.5\ntap Skip\n" + Win.Substring(Fight.Length), root =>
+		{
+			SaveTests.Profile(root)["CurrentHP"] = 200;
+			SaveTests.Profile(root)["CurrentXP"] = 80;
+		});
+		Assert.Contains("\"86%\" VictoryWindow(Clone)/XpBar", log);
+		Assert.Equal(2, Player.CurrentLevel);
+		Assert.Equal(172, Player.CurrentXp);
 	}
 }

@@ -86,9 +86,12 @@ public class FlowTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
-		string log = PlayerRun.Run("wait 1\ntap Quit tournament\nwait 0.2\nlook\ntap Yes\nwait 1\n", data);
+		string log = PlayerRun.Run("wait 1\ntap Quit tournament\nwait 0.2\nlook\ntap Yes\nwait 1\nlook\n", data);
 
 		Assert.Contains("\"Quit tournament\" flowPopup(Clone)/Title", log);
+		string leagueMenu = log.Substring(log.LastIndexOf("screen:"));
+		Assert.Contains("LeagueMenu/Title", leagueMenu);
+		Assert.DoesNotContain("EnemySelectionUI", leagueMenu);
 		Assert.Equal(GameManager.State.LEAGUE_SELECT, GameManager.Instance.CurrentState);
 		Assert.False(Leagues.IsUnfinishedTournament());
 		Assert.False((bool)((SaveObject)SaveDocument.Load(SaveTests.SavePath(data)).Root["Tournament"])["InProgress"]);

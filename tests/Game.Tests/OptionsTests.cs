@@ -191,4 +191,13 @@ public class OptionsTests
 		Assert.True(GameObject.Find("CombatController").GetComponent<CombatController>().IsNotPaused());
 		Assert.False(ambience.isPlaying);
 	}
+
+	[Fact]
+	public void CrowdSwitchedOffInThePauseMenuIsSilentWhenTheFightResumes()
+	{
+		Run("tap Fight\nwait 4\n", Data());
+		PlayerRun.Do("key Escape\nwait 0.2\ntap Settings\nwait 0.2\ntap Crowd/Button\ntap OK\ntap PauseOverlay/Resume\nwait 0.5");
+		Assert.True(GameObject.Find("CombatController").GetComponent<CombatController>().IsNotPaused());
+		Assert.False(GameObject.Find("Crowd/Ambience").GetComponent<AudioSource>().isPlaying);
+	}
 }

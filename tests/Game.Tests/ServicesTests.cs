@@ -213,38 +213,30 @@ public class ServicesTests
 		Assert.Contains("TapjoyAndroid.getFeaturedApp", LoseTutorialFight(2));
 	}
 
-	private static WelcomeBackController WelcomeBack(string url)
+	private static Texture WelcomeImage
 	{
-		GameObject go = new GameObject("WelcomeBack");
-		WelcomeBackController welcome = go.AddComponent<WelcomeBackController>();
-		welcome._urlImage = url;
-		welcome._displayImage = go.AddComponent<SimpleSprite>();
-		welcome._fallBackTexture = new Texture2D(2, 2) { name = "fallback" };
-		return welcome;
+		get { return GameObject.Find("WelcomeBack").GetComponent<WelcomeBackController>()._displayImage.renderer.material.mainTexture; }
 	}
 
-	private static Texture Shown(WelcomeBackController welcome)
-	{
-		return welcome._displayImage.renderer.material.mainTexture;
-	}
-
+	// The start shows the welcome image the content server's folder serves; where it can't be had, the fallback
+	// once the four tries have failed.
 	[Fact]
-	public void WelcomeBackImageLoadsFromAFileAndAMissingOneFallsBackAfterFourTries()
+	public void TheStartShowsTheWelcomeImageOrAfterFourFailedTriesTheFallback()
 	{
-		string image = Path.Combine(PlayerRun.NewPlayerData(), "welcome.png");
-		File.WriteAllBytes(image, new byte[] { 1 });
-		EnginePlayer.Begin("arena01");
-		WelcomeBackController found = WelcomeBack(image);
-		WelcomeBackController missing = WelcomeBack("file://" + image + ".missing");
-		// One try a frame: the file is shown after the first; the missing one is still blank after its fourth
-		// try has started and falls back once that try fails.
-		EnginePlayer.Do("wait 0.06");
-		Assert.Equal("welcome.png", Shown(found).name);
-		Assert.Equal(TextureWrapMode.Repeat, Shown(found).wrapMode);
-		EnginePlayer.Do("wait 0.06");
-		Assert.Null(Shown(missing));
-		EnginePlayer.Do("wait 0.03");
-		Assert.Same(missing._fallBackTexture, Shown(missing));
-		Assert.Equal("welcome.png", Shown(found).name);
+		PlayerRun.Run("wait 0.06\n");
+		Assert.Equal("welcome.png", WelcomeImage.name);
+		string folder = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(PlayerRun.NewPlayerData());
+		try
+		{
+			PlayerRun.Run("wait 0.06\n");
+			Assert.Null(WelcomeImage);
+			PlayerRun.Do("wait 0.13");
+			Assert.Equal("welcomeBackFallback", WelcomeImage.name);
+		}
+		finally
+		{
+			Directory.SetCurrentDirectory(folder);
+		}
 	}
 }
