@@ -905,7 +905,7 @@ public class CombatController : MonoBehaviour
       if (EventOnCombatEnd != null)
         EventOnCombatEnd(false, false, false);
 
-      this._resultWindowsController.ShowResultDefeatWindow(data);
+      this._resultWindowsController.ShowResultLoseWindow(data);
 
       AchievementsManager.Instance.CombatEnd(false, (_enemyController.EnemyDataWrapper.EnemyFightStyle).FightStyle, rewardInfo);
 

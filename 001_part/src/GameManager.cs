@@ -711,8 +711,6 @@ public class GameManager : MonoBehaviour
                 LeagueMenuController leagueMenu = GameObject.Find("LeagueMenu").GetComponent<LeagueMenuController>();                
                 leagueMenu.Init(_leagueManager.GetLeagues(), _leagueManager.CurrentLeagueIndex, _playerProfile);              
                 leagueMenu.OnTournamentSelectionDelegate = OnTournamentSelection;
-                leagueMenu.EventOnGoToStore = GoToStore;
-                leagueMenu.EventPlayerStats = OnGoToStats;
                 SoundManager.Instance.PlayBGM("BGM_LEAGUE_SELECTION", 0.7f);
                 break;
             case State.ENEMY_SELECT:

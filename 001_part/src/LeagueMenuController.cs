@@ -11,18 +11,14 @@ public class LeagueMenuController : MonoBehaviour
 	/// (tournamentIndex, leagueIndex, setIndex), in that order.
 	/// </summary>
 	public Action<int, int, int> OnTournamentSelectionDelegate;
-	public Action EventOnGoToStore;
-	public Action EventPlayerStats;
 
 	public GameObject _tournamentButtonPrefab;
 	public Transform _tournamentList;
 	public float _tournamentSpacing;
 	public GameObject _eliteWindowPrefab;
-	public PackedSprite _statsPointsBuffer;
 
 	private League[] _leagues;
 	private int _currentLeagueIndex;
-	private PlayerProfile _playerProfile;
 	private bool _eliteWindowShowed;
 	private int _eliteSetIndex;
 	private int _eliteTournamentIndex;
@@ -43,7 +39,6 @@ public class LeagueMenuController : MonoBehaviour
 	{
 		_leagues = leagues;
 		_currentLeagueIndex = currentLeagueIndex;
-		_playerProfile = playerProfile;
 	}
 
 	// One button per tournament of the current league, set after set; nothing without Init.
@@ -53,8 +48,6 @@ public class LeagueMenuController : MonoBehaviour
 		{
 			return;
 		}
-
-		_statsPointsBuffer.renderer.enabled = _playerProfile.StatPointsBuffer > 0;
 
 		League.TournamentSet[] sets = _leagues[_currentLeagueIndex].TournamentSets;
 		int count = 0;
@@ -125,24 +118,6 @@ public class LeagueMenuController : MonoBehaviour
 		if (OnTournamentSelectionDelegate != null)
 		{
 			OnTournamentSelectionDelegate(tournamentIndex, _currentLeagueIndex, setIndex);
-		}
-	}
-
-	///! Handler for the store button
-	public void GoToStore()
-	{
-		if (EventOnGoToStore != null)
-		{
-			EventOnGoToStore();
-		}
-	}
-
-	///! Handler for the player stats button
-	public void GoToStats()
-	{
-		if (EventPlayerStats != null)
-		{
-			EventPlayerStats();
 		}
 	}
 }

@@ -96,7 +96,7 @@ public class ResultWindowsController : MonoBehaviour
 		_victoryWindow.ShowResultVictoryWindow(data);
 	}
 
-	public void ShowResultDefeatWindow(ResultDefeatData data)
+	public void ShowResultLoseWindow(ResultDefeatData data)
 	{
 		_defeatWindow.ShowResultDefeatWindow(data);
 	}

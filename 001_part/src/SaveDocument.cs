@@ -25,15 +25,13 @@ public class SaveDocument
 	}
 
 	/// <summary>
-	/// Writes to a temporary file first, so a failed write leaves the previous save whole.
 	/// Returns false when the file can't be written.
 	/// </summary>
 	public bool Save(string path)
 	{
 		try
 		{
-			string temp = path + ".tmp";
-			using (FileStream file = File.Create(temp))
+			using (FileStream file = File.Create(path))
 			using (GZipStream zip = new GZipStream(file, CompressionMode.Compress))
 			using (Utf8JsonWriter writer = new Utf8JsonWriter(zip))
 			{
@@ -43,7 +41,6 @@ public class SaveDocument
 				_root.Write(writer);
 				writer.WriteEndObject();
 			}
-			File.Move(temp, path, true);
 			return true;
 		}
 		catch (Exception e)

@@ -1,8 +1,8 @@
 using System.Runtime.InteropServices;
 using UnityEngine;
 
-namespace SparkCore;
-
+namespace SparkCore
+{
 public class CPushNotification
 {
 	#if UNITY_ANDROID && !UNITY_EDITOR
@@ -84,4 +84,5 @@ public class CPushNotification
 	}
 	#endif
 	
+}
 }

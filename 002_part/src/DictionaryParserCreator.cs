@@ -5,7 +5,7 @@ public static class DictionaryParserCreator
 {
 	public static IDictionaryLanguageParser Create(string file)
 	{
-		if (file != null && System.IO.Path.GetExtension(file).ToLower() == ".txt")
+		if (System.IO.Path.GetExtension(file).ToLower() == ".txt")
 			return new TextDictionaryParser();
 		return null;
 	}

@@ -64,31 +64,31 @@ public static class MiniJSON
 	{
 		if (value == null)
 			w.WriteNullValue();
-		else if (value is string s)
-			w.WriteStringValue(s);
-		else if (value is bool b)
-			w.WriteBooleanValue(b);
-		else if (value is IDictionary dict)
+		else if (value is string)
+			w.WriteStringValue((string)value);
+		else if (value is bool)
+			w.WriteBooleanValue((bool)value);
+		else if (value is IDictionary)
 		{
 			w.WriteStartObject();
-			foreach (DictionaryEntry entry in dict)
+			foreach (DictionaryEntry entry in (IDictionary)value)
 			{
 				w.WritePropertyName(entry.Key.ToString());
 				Write(w, entry.Value);
 			}
 			w.WriteEndObject();
 		}
-		else if (value is IEnumerable items)
+		else if (value is IEnumerable)
 		{
 			w.WriteStartArray();
-			foreach (object item in items)
+			foreach (object item in (IEnumerable)value)
 				Write(w, item);
 			w.WriteEndArray();
 		}
 		else if (value is char || value is System.Enum)
 			w.WriteStringValue(value.ToString());
-		else if (value is System.IConvertible number)
-			w.WriteNumberValue(number.ToDouble(System.Globalization.CultureInfo.InvariantCulture));
+		else if (value is System.IConvertible)
+			w.WriteNumberValue(((System.IConvertible)value).ToDouble(System.Globalization.CultureInfo.InvariantCulture));
 		else
 			w.WriteStringValue(value.ToString());
 	}

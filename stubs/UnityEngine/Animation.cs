@@ -57,7 +57,14 @@ namespace UnityEngine
 			}
 		}
 
-		public AnimationState this[string name] { get { return States.TryGetValue(name, out AnimationState s) ? s : null; } }
+		public AnimationState this[string name]
+		{
+			get
+			{
+				AnimationState s;
+				return States.TryGetValue(name, out s) ? s : null;
+			}
+		}
 
 		public void AddClip(AnimationClip c, string newName)
 		{
@@ -126,12 +133,6 @@ namespace UnityEngine
 				s.enabled = false;
 				s.time = 0f;
 			}
-		}
-
-		public bool IsPlaying(string name)
-		{
-			AnimationState s = this[name];
-			return s != null && s.enabled;
 		}
 
 		public bool isPlaying

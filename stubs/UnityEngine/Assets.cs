@@ -28,7 +28,8 @@ namespace UnityEngine
 		// A class by name (or full name), across the loaded assemblies and the game's.
 		internal static Type FindType(string name)
 		{
-			if (_types.TryGetValue(name, out Type found))
+			Type found;
+			if (_types.TryGetValue(name, out found))
 				return found;
 			for (int pass = 0; pass < 2 && found == null; pass++)
 			{
@@ -52,7 +53,8 @@ namespace UnityEngine
 		// An asset by id from data/assets, or from another folder of asset files (a content bundle).
 		internal static Object Load(string id, Type type, string folder = null)
 		{
-			if (_cache.TryGetValue(id, out Object cached))
+			Object cached;
+			if (_cache.TryGetValue(id, out cached))
 				return type.IsInstanceOfType(cached) ? cached : null;
 			string file = Path.Combine(folder ?? Path.Combine(EngineSettings.DataFolder, "assets"), id + ".json");
 			bool was = Engine.BuildingAsset;
@@ -73,7 +75,8 @@ namespace UnityEngine
 				using (JsonDocument doc = Parse(file))
 				{
 					JsonElement root = doc.RootElement;
-					Type at = root.TryGetProperty("type", out JsonElement t) ? FindType(t.GetString()) : type;
+					JsonElement t;
+					Type at = root.TryGetProperty("type", out t) ? FindType(t.GetString()) : type;
 					if (at == null || !type.IsAssignableFrom(at))
 					{
 						Debug.LogError("Asset " + id + " is not a " + type.Name);
@@ -207,7 +210,8 @@ namespace UnityEngine
 		{
 			if (depth > 2)
 				return;
-			_nulls.TryGetValue(target, out HashSet<string> nulls);
+			HashSet<string> nulls;
+			_nulls.TryGetValue(target, out nulls);
 			foreach (FieldInfo f in Engine.Fields(target.GetType()))
 			{
 				if (!Inspector(f) || f.GetValue(target) != null || (nulls != null && nulls.Contains(f.Name)))
@@ -225,7 +229,8 @@ namespace UnityEngine
 				else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
 				{
 					GameObject go = new GameObject(f.Name);
-					if (target is Component owner)
+					Component owner = target as Component;
+					if (owner != null)
 						go._transform.parent = owner.transform;
 					value = go;
 					if (t == typeof(Transform))

@@ -27,7 +27,7 @@ namespace UnityEngine
 
 		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
-		public override bool Equals(object o) { return o is Color c && this == c; }
+		public override bool Equals(object o) { return o is Color && this == (Color)o; }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 	}
 

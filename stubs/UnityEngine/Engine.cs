@@ -12,7 +12,7 @@ namespace UnityEngine
 		private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		private static readonly List<Invocation> _invokes = new List<Invocation>();
 		private static readonly List<Object> _destroys = new List<Object>();
-		private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
+		private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> _methods = new Dictionary<Type, Dictionary<string, MethodInfo>>();
 		private const float Epsilon = 1e-4f;
 		internal static bool BuildingAsset;
 		internal static bool Loading;
@@ -44,8 +44,8 @@ namespace UnityEngine
 			foreach (GameObject go in _objects)
 				if (!go._destroyed)
 					foreach (Component c in go._components)
-						if (c is MonoBehaviour mb)
-							list.Add(mb);
+						if (c is MonoBehaviour)
+							list.Add((MonoBehaviour)c);
 			return list;
 		}
 
@@ -76,12 +76,14 @@ namespace UnityEngine
 				return;
 			foreach (Component c in go._components.ToArray())
 			{
-				if (c is Behaviour eb && !(c is MonoBehaviour) && !eb._awoken && go.activeInHierarchy)
+				Behaviour eb = c as Behaviour;
+				if (eb != null && !(c is MonoBehaviour) && !eb._awoken && go.activeInHierarchy)
 				{
 					eb._awoken = true;
 					eb.Awaken();
 				}
-				if (!(c is MonoBehaviour mb) || mb._destroyed)
+				MonoBehaviour mb = c as MonoBehaviour;
+				if (mb == null)
 					continue;
 				if (!mb._awoken && go.activeInHierarchy)
 				{
@@ -103,7 +105,11 @@ namespace UnityEngine
 
 		private static MethodInfo Find(Type type, string name)
 		{
-			if (_methods.TryGetValue((type, name), out MethodInfo found))
+			Dictionary<string, MethodInfo> methods;
+			if (!_methods.TryGetValue(type, out methods))
+				_methods[type] = methods = new Dictionary<string, MethodInfo>();
+			MethodInfo found;
+			if (methods.TryGetValue(name, out found))
 				return found;
 			for (Type t = type; t != null && found == null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -112,7 +118,7 @@ namespace UnityEngine
 						found = m;
 						break;
 					}
-			_methods[(type, name)] = found;
+			methods[name] = found;
 			return found;
 		}
 
@@ -153,7 +159,8 @@ namespace UnityEngine
 				if (!mb._started && Running(mb))
 				{
 					mb._started = true;
-					if (Call(mb, "Start", null) is IEnumerator routine)
+					IEnumerator routine = Call(mb, "Start", null) as IEnumerator;
+					if (routine != null)
 						StartCoroutine(mb, routine);
 				}
 			foreach (MonoBehaviour mb in Behaviours())
@@ -162,8 +169,8 @@ namespace UnityEngine
 			foreach (GameObject go in Objects())
 				if (go.activeInHierarchy)
 					foreach (Component c in go._components.ToArray())
-						if (c is Behaviour b && !(c is MonoBehaviour) && b._enabled && !b._destroyed)
-							b.Tick();
+						if (c is Behaviour && !(c is MonoBehaviour) && ((Behaviour)c)._enabled && !c._destroyed)
+							((Behaviour)c).Tick();
 			foreach (Invocation inv in _invokes.ToArray())
 			{
 				if (inv.Owner._destroyed)
@@ -204,9 +211,11 @@ namespace UnityEngine
 
 		private static bool Ready(Coroutine c)
 		{
-			if (c._waitingOn is Coroutine inner)
+			Coroutine inner = c._waitingOn as Coroutine;
+			if (inner != null)
 				return inner._done;
-			if (c._waitingOn is WWW www)
+			WWW www = c._waitingOn as WWW;
+			if (www != null)
 				return www.isDone;
 			return c._resumeAt <= Time.time + Epsilon;
 		}
@@ -232,10 +241,10 @@ namespace UnityEngine
 				return;
 			}
 			object y = c._routine.Current;
-			if (y is WaitForSeconds w)
-				c._resumeAt = Time.time + w._seconds;
-			else if (y is IEnumerator nested)
-				c._waitingOn = StartCoroutine(c._owner, nested);
+			if (y is WaitForSeconds)
+				c._resumeAt = Time.time + ((WaitForSeconds)y)._seconds;
+			else if (y is IEnumerator)
+				c._waitingOn = StartCoroutine(c._owner, (IEnumerator)y);
 			else
 				c._waitingOn = y;
 		}
@@ -272,7 +281,8 @@ namespace UnityEngine
 		{
 			if (obj == null)
 				return;
-			if (obj is GameObject go)
+			GameObject go = obj as GameObject;
+			if (go != null)
 			{
 				foreach (Transform child in go._transform._children.ToArray())
 					DestroyNow(child.gameObject);
@@ -290,7 +300,8 @@ namespace UnityEngine
 				DestroyNow(((Transform)obj).gameObject);
 				return;
 			}
-			if (obj is MonoBehaviour mb)
+			MonoBehaviour mb = obj as MonoBehaviour;
+			if (mb != null)
 			{
 				if (mb._on)
 				{
@@ -302,7 +313,8 @@ namespace UnityEngine
 				StopCoroutines(mb);
 				_invokes.RemoveAll(i => i.Owner == (object)mb);
 			}
-			if (obj is Component comp && comp._gameObject != null)
+			Component comp = obj as Component;
+			if (comp != null && comp._gameObject != null)
 				comp._gameObject._components.Remove(comp);
 			obj._destroyed = true;
 		}
@@ -338,13 +350,15 @@ namespace UnityEngine
 
 		internal static Object Clone(Object original)
 		{
-			if (original is Component c)
+			Component c = original as Component;
+			if (c != null)
 			{
 				GameObject copy = (GameObject)Clone(c.gameObject);
 				return copy.GetComponent(c.GetType());
 			}
 			Dictionary<object, object> map = new Dictionary<object, object>();
-			if (original is GameObject go)
+			GameObject go = original as GameObject;
+			if (go != null)
 			{
 				bool was = BuildingAsset, loading = Loading;
 				BuildingAsset = false;
@@ -353,8 +367,8 @@ namespace UnityEngine
 				Loading = loading;
 				BuildingAsset = was;
 				foreach (KeyValuePair<object, object> pair in map)
-					if (pair.Key is Component from && !(from is Transform))
-						CopyFields(from, pair.Value, map);
+					if (pair.Key is Component && !(pair.Key is Transform))
+						CopyFields(pair.Key, pair.Value, map);
 				root.name = go.name + "(Clone)";
 				Refresh(root);
 				return root;
@@ -414,16 +428,19 @@ namespace UnityEngine
 		{
 			if (v == null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum)
 				return v;
-			if (v is Object o)
-				return map.TryGetValue(o, out object mapped) ? mapped : o;
-			if (v is Array a)
+			object mapped;
+			if (v is Object)
+				return map.TryGetValue(v, out mapped) ? mapped : v;
+			Array a = v as Array;
+			if (a != null)
 			{
 				Array na = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
 				for (int i = 0; i < a.Length; i++)
 					na.SetValue(CopyValue(a.GetValue(i), map), i);
 				return na;
 			}
-			if (v is IList list && v.GetType().IsGenericType)
+			IList list = v as IList;
+			if (list != null && v.GetType().IsGenericType)
 			{
 				IList nl = (IList)Activator.CreateInstance(v.GetType());
 				foreach (object e in list)

@@ -185,7 +185,7 @@ namespace UnityEngine
 			foreach (GameObject go in Engine.Objects())
 				if (go.activeInHierarchy)
 					foreach (Component c in go._components)
-						if (!(c is Behaviour b) || b._enabled)
+						if (!(c is Behaviour) || ((Behaviour)c)._enabled)
 							yield return new KeyValuePair<string, Component>(go._transform.Path, c);
 		}
 
@@ -217,12 +217,14 @@ namespace UnityEngine
 			Console.WriteLine("screen:");
 			foreach (KeyValuePair<string, Component> p in Shown())
 			{
-				if (p.Value is IPlayerControl control)
+				IPlayerControl control = p.Value as IPlayerControl;
+				IPlayerText text = p.Value as IPlayerText;
+				if (control != null)
 				{
 					if (control.Tappable)
 						Console.WriteLine("  [" + control.ShownText + "] " + p.Key);
 				}
-				else if (p.Value is IPlayerText text && !string.IsNullOrEmpty(text.ShownText))
+				else if (text != null && !string.IsNullOrEmpty(text.ShownText))
 					Console.WriteLine("  \"" + text.ShownText + "\" " + p.Key);
 			}
 		}

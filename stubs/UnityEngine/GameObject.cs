@@ -50,14 +50,6 @@ namespace UnityEngine
 
 		public bool activeInHierarchy { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); } }
 
-		public void SetActive(bool value)
-		{
-			if (_activeSelf == value)
-				return;
-			_activeSelf = value;
-			Engine.Refresh(this);
-		}
-
 		public void SetActiveRecursively(bool state)
 		{
 			SetAll(this, state);
@@ -87,8 +79,8 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			foreach (Component c in _components)
-				if (c is T t)
-					return t;
+				if (c is T)
+					return (T)(object)c;
 			return default(T);
 		}
 
@@ -124,8 +116,8 @@ namespace UnityEngine
 			if (!includeInactive && !go.activeInHierarchy)
 				return;
 			foreach (Component c in go._components)
-				if (c is T t)
-					found.Add(t);
+				if (c is T)
+					found.Add((T)(object)c);
 			foreach (Transform child in go._transform._children)
 				Collect(child.gameObject, includeInactive, found);
 		}

@@ -69,7 +69,8 @@ namespace UnityEngine
 		public static KeyCode Key(string name)
 		{
 			string n = name.Replace(" ", "");
-			if (Enum.TryParse(n, true, out KeyCode code) && !char.IsDigit(n[0]))
+			KeyCode code;
+			if (Enum.TryParse(n, true, out code) && !char.IsDigit(n[0]))
 				return code;
 			if (Enum.TryParse(n + "Arrow", true, out code))
 				return code;

@@ -40,7 +40,7 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			return other is Object o ? this == o : other == null && IsNull(this);
+			return other is Object ? this == (Object)other : other == null && IsNull(this);
 		}
 
 		public override int GetHashCode()
@@ -90,7 +90,9 @@ namespace UnityEngine
 		// The GameObject that is this object or holds it; null for any other object (a material, a ScriptableObject).
 		private static GameObject Holder(Object o)
 		{
-			return o is GameObject g ? g : o is Component c ? c.gameObject : null;
+			GameObject g = o as GameObject;
+			Component c = o as Component;
+			return g != null ? g : c != null ? c.gameObject : null;
 		}
 
 		public static Object FindObjectOfType(Type type)

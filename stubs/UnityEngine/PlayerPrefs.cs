@@ -30,7 +30,8 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue)
 		{
-			return Prefs.TryGetValue(key, out JsonElement e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue;
+			JsonElement e;
+			return Prefs.TryGetValue(key, out e) && e.ValueKind == JsonValueKind.Number ? e.GetInt32() : defaultValue;
 		}
 
 		public static void SetInt(string key, int value)

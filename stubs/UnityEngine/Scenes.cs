@@ -96,7 +96,8 @@ namespace UnityEngine
 			foreach (JsonElement o in objects.EnumerateArray())
 			{
 				string name = o.GetProperty("name").GetString();
-				GameObject go = o.TryGetProperty("prefab", out JsonElement prefab) ? Prefab(name, prefab.GetString(), byPath, made, fromPrefab) : Make(name, byPath, made);
+				JsonElement prefab;
+				GameObject go = o.TryGetProperty("prefab", out prefab) ? Prefab(name, prefab.GetString(), byPath, made, fromPrefab) : Make(name, byPath, made);
 				foreach (JsonProperty p in o.EnumerateObject())
 					switch (p.Name)
 					{
@@ -126,7 +127,11 @@ namespace UnityEngine
 							break;
 					}
 			}
-			Func<string, GameObject> resolve = path => byPath.TryGetValue(path, out GameObject g) ? g : null;
+			Func<string, GameObject> resolve = path =>
+			{
+				GameObject g;
+				return byPath.TryGetValue(path, out g) ? g : null;
+			};
 			foreach (KeyValuePair<Component, JsonElement> f in fields)
 				Assets.SetFields(f.Key, f.Value, resolve, where);
 			foreach (KeyValuePair<Component, JsonElement> f in fields)
@@ -156,7 +161,8 @@ namespace UnityEngine
 
 		private static GameObject Make(string path, Dictionary<string, GameObject> byPath, List<GameObject> made)
 		{
-			if (byPath.TryGetValue(path, out GameObject go))
+			GameObject go;
+			if (byPath.TryGetValue(path, out go))
 				return go;
 			int slash = path.LastIndexOf('/');
 			go = new GameObject(path.Substring(slash + 1));

@@ -8,6 +8,7 @@ namespace UnityEngine
 
 		private static double _time;
 		private static double _realtime;
+		private static float _timeScale = 1f;
 
 		public static float time { get { return (float)_time; } }
 
@@ -17,7 +18,7 @@ namespace UnityEngine
 
 		public static float deltaTime { get { return Step * timeScale; } }
 
-		public static float timeScale { get; set; } = 1f;
+		public static float timeScale { get { return _timeScale; } set { _timeScale = value; } }
 
 		internal static void Advance()
 		{

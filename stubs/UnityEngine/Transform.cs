@@ -82,8 +82,6 @@ namespace UnityEngine
 			set { localPosition = _parent == null ? value : _parent.InverseTransformPoint(value); }
 		}
 
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
-
 		public Vector3 localEulerAngles
 		{
 			get { return localRotation.eulerAngles; }

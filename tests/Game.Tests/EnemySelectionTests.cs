@@ -29,9 +29,15 @@ public class EnemySelectionTests
 		return data;
 	}
 
-	private static Animation EnemyAnimation
+	// The clip the game's AnimationUtil last started on the enemy model; null when the model plays none.
+	private static string EnemyClip
 	{
-		get { return GameObject.Find("enemyBody(Clone)").GetComponent<Animation>(); }
+		get
+		{
+			AnimationUtil util = GameObject.Find("enemyBody(Clone)").transform.parent.GetComponent<ModelSpawner>().GetAnimationUtil();
+			object clip = typeof(AnimationUtil).GetField("_currentClip", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(util);
+			return util.IsPlaying() ? ((AnimationClip)clip).name : null;
+		}
 	}
 
 	[Fact]
@@ -46,10 +52,10 @@ public class EnemySelectionTests
 		Assert.Contains("\"Threat: high\" EnemySelectionUI/Threat", log);
 		Assert.True((new Vector3(0, 1.6f, -4) - Camera.mainCamera.transform.position).magnitude < 0.1f);
 		Assert.Equal("pos_helmet", GameObject.Find("enemyHelmet(Clone)").transform.parent.name);
-		Assert.True(EnemyAnimation.IsPlaying("enemyClipSelectionIdle"));
-		Vector3 angles = Camera.mainCamera.transform.eulerAngles;
+		Assert.Equal("enemyClipSelectionIdle", EnemyClip);
+		Quaternion rotation = Camera.mainCamera.transform.rotation;
 		EnginePlayer.Do("wait 0.5");
-		Assert.NotEqual(angles, Camera.mainCamera.transform.eulerAngles);
+		Assert.NotEqual(rotation, Camera.mainCamera.transform.rotation);
 	}
 
 	[Fact]
@@ -110,8 +116,7 @@ public class EnemySelectionTests
 	public void TappingTheOpponentPlaysATauntThenStartsTheFight()
 	{
 		PlayerRun.Run("wait 3.5\ntap Fight\nwait 0.5\n", Save(3, 1, 1));
-		Assert.True(EnemyAnimation.IsPlaying("enemyClipTaunt01") || EnemyAnimation.IsPlaying("enemyClipTaunt02"));
-		Assert.False(EnemyAnimation.IsPlaying("enemyClipSelectionIdle"));
+		Assert.Matches("^enemyClipTaunt0[12]$", EnemyClip);
 		Assert.Equal(GameManager.State.ENEMY_SELECT, GameManager.Instance.CurrentState);
 		EnginePlayer.Do("wait 1");
 		Assert.Equal(GameManager.State.COMBAT, GameManager.Instance.CurrentState);

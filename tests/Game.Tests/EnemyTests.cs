@@ -52,7 +52,7 @@ public class EnemyTests
 	{
 		Environment.SetEnvironmentVariable("PLAYER_DATA", PlayerRun.NewPlayerData());
 		EnginePlayer.Begin("combatScene");
-		GameObject.Find("CombatController").SetActive(false);
+		GameObject.Find("CombatController").SetActiveRecursively(false);
 		new GameObject("Sound").AddComponent<SoundManager>();
 		GameObject enemy = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("enemyPrefab", typeof(GameObject)));
 		_enemy = enemy.GetComponent<EnemyController>();

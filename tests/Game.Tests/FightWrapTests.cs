@@ -127,9 +127,7 @@ public class FightWrapTests
 	{
 		string log = Run(Win + "tap buttonBack\nwait 3\nlook\ntap buttonBack\nwait 3\nlook\n", root =>
 		{
-			SaveObject tournament = (SaveObject)root["Tournament"];
-			tournament["Tier"] = 2;
-			((SaveArray)tournament["Statuses"]).Add(SaveTests.List(1, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED));
+			LastTier(root);
 			SaveTests.Profile(root)["CurrentLevel"] = 5;
 		});
 		string[] screens = log.Split("screen:");
@@ -143,6 +141,27 @@ public class FightWrapTests
 		Assert.Equal(1, Achieved("Tournaments"));
 		Assert.Equal(1, Achieved("TournamentGroups"));
 		Assert.Equal(1, Achieved("Leagues"));
+	}
+
+	private static void LastTier(SaveObject root)
+	{
+		SaveObject tournament = (SaveObject)root["Tournament"];
+		tournament["Tier"] = 2;
+		((SaveArray)tournament["Statuses"]).Add(SaveTests.List(1, 0, (int)TournamentData.CombatData.CombatStatus.FINISHED));
+	}
+
+	// At level 1 the last tier's win goes on from the tournament window to the level-up window and the stats; with
+	// the tournament over, Back from the stats, or from the store opened there, leads to the league menu.
+	[Fact]
+	public void AfterTheLastTierBackFromTheStatsOrTheStoreGoesToTheLeagueMenu()
+	{
+		string stats = Win + "tap buttonBack\nwait 3\ntap buttonBack\nwait 3\ntap LevelUpWindow(Clone)/buttonBackAnchor/buttonBack\nwait 3\n";
+		Run(stats + "key Escape\nwait 3\n", LastTier);
+		Assert.Equal(GameManager.State.LEAGUE_SELECT, GameManager.Instance.CurrentState);
+		Assert.Equal(GameManager.State.PLAYER_STATUS, GameManager.Instance.PreviousState);
+		Run(stats + "tap Store\nwait 1\nkey Escape\nkey Escape\nwait 2\n", LastTier);
+		Assert.Equal(GameManager.State.LEAGUE_SELECT, GameManager.Instance.CurrentState);
+		Assert.Equal(GameManager.State.STORE, GameManager.Instance.PreviousState);
 	}
 
 	// Lost with 200 HP: the consolation prize (a quarter of the rewards plus the crowd's) and the suggested bronze

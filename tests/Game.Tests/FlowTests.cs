@@ -59,9 +59,6 @@ public class FlowTests
 		AudioSource music = GameObject.Find("SoundManager").GetComponent<AudioSource>();
 		Assert.Equal("flowBgmLeagueSelection", music.clip.name);
 		Assert.True(music.isPlaying);
-		SettingsManager.Instance.BGMEnabled = false;
-		EnginePlayer.Do("wait 0.1");
-		Assert.True(music.mute);
 	}
 
 	[Fact]

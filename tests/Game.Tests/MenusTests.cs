@@ -24,6 +24,9 @@ public class MenusTests
 		});
 	}
 
+	// The stats, through the store of the tournament tapped in the league menu.
+	private const string ToStats = "wait 3\ntap Bronze Cup\nwait 3\ntap Store\nwait 1\ntap BtnStats\nwait 2\n";
+
 	private static GameManager.State State
 	{
 		get { return GameManager.Instance.CurrentState; }
@@ -47,7 +50,7 @@ public class MenusTests
 	[Fact]
 	public void StatsPlusSpendsOnePointUntilNoneIsLeft()
 	{
-		string log = PlayerRun.Run("wait 3\ntap Stats\nwait 2\ntap +HP\nwait 0.2\nlook\ntap +HP\nwait 0.2\nlook\n", WithStats(1, 0));
+		string log = PlayerRun.Run(ToStats + "tap +HP\nwait 0.2\nlook\ntap +HP\nwait 0.2\nlook\n", WithStats(1, 0));
 		string[] screens = log.Split("screen:");
 		Assert.Contains("\"1000\" StatsController/Hp", screens[1]);
 		Assert.Contains("\"0\" StatsController/Points", screens[1]);
@@ -60,7 +63,7 @@ public class MenusTests
 	public void StatsPointTheProfileRefusesStaysUnspent()
 	{
 		// (784 spent + 1 + 16 base) * 50 is over the 40000 HP maximum.
-		string log = PlayerRun.Run("wait 3\ntap Stats\nwait 2\nlook\ntap +HP\nwait 0.2\nlook\n", WithStats(1, 784));
+		string log = PlayerRun.Run(ToStats + "look\ntap +HP\nwait 0.2\nlook\n", WithStats(1, 784));
 		string[] screens = log.Split("screen:");
 		Assert.Contains("\"40150\" StatsController/Hp", screens[1]);
 		Assert.Contains("\"40150\" StatsController/Hp", screens[2]);
@@ -68,34 +71,20 @@ public class MenusTests
 	}
 
 	[Fact]
-	public void LeagueMenuStoreButtonAndBackKey()
+	public void StatsBackKeyGoesToEnemySelectionInATournament()
 	{
-		string log = PlayerRun.Run("wait 3\nkey Escape\nwait 0.5\nlook\n", PastTutorial(root => { }));
-		Assert.Contains("Are you sure?", log);
-		Assert.Equal(GameManager.State.LEAGUE_SELECT, State);
-
-		PlayerRun.Run("wait 3\ntap Store\nwait 3\n", PastTutorial(root => { }));
-		Assert.Equal(GameManager.State.STORE, State);
-	}
-
-	[Fact]
-	public void StatsBackKeyFollowsTournamentEnd()
-	{
-		PlayerRun.Run("wait 3\ntap Stats\nwait 2\nkey Escape\nwait 3\n", PastTutorial(root => { }));
+		PlayerRun.Run(ToStats + "key Escape\nwait 3\n", PastTutorial(root => { }));
 		Assert.Equal(GameManager.State.ENEMY_SELECT, State);
-
-		string data = PastTutorial(root => ((SaveObject)root["Tournament"])["TournamentEnd"] = true);
-		PlayerRun.Run("wait 3\ntap Stats\nwait 2\nkey Escape\nwait 3\n", data);
-		Assert.Equal(GameManager.State.LEAGUE_SELECT, State);
+		Assert.Equal(GameManager.State.PLAYER_STATUS, GameManager.Instance.PreviousState);
 	}
 
 	[Fact]
 	public void StatsStoreAndEquipmentButtons()
 	{
-		PlayerRun.Run("wait 3\ntap Stats\nwait 2\ntap Store\nwait 3\n", PastTutorial(root => { }));
+		PlayerRun.Run(ToStats + "tap Store\nwait 3\n", PastTutorial(root => { }));
 		Assert.Equal(GameManager.State.STORE, State);
 
-		PlayerRun.Run("wait 3\ntap Stats\nwait 2\ntap StatsController/Equipment/Weapon\nwait 3\n", PastTutorial(root => { }));
+		PlayerRun.Run(ToStats + "tap StatsController/Equipment/Weapon\nwait 3\n", PastTutorial(root => { }));
 		Assert.Equal(GameManager.State.STORE, State);
 		Assert.Equal("WeaponGladius", typeof(GameManager).GetField("_storeInitialItemId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameManager.Instance));
 	}

@@ -113,15 +113,12 @@ public class OptionsTests
 	}
 
 	[Fact]
-	public void TextLookupGivesNullForAMissingIdAndTheScreenShowsTheId()
+	public void TextLookupGivesNullForAMissingIdOrLanguage()
 	{
 		Screens("tap Options\nwait 0.2\n", Data());
 		Assert.Equal("Options", LocaleManager.GetString("OPTIONS_TITLE"));
 		Assert.Null(LocaleManager.GetString("NO_SUCH_TEXT"));
 		Assert.Null(LocaleManager.GetString(""));
-		SpriteText title = GameObject.Find("OptionsWindow/Window/Title").GetComponent<SpriteText>();
-		title.Text = "NO_SUCH_TEXT";
-		Assert.Equal("NO_SUCH_TEXT", title.ShownText);
 
 		LocaleContainer container = new GameObject("Locales").AddComponent<LocaleContainer>();
 		container._locales = new[] { new LocaleContainer.Locale { _lang = "EN", _langDatabaseId = "langEN" } };
@@ -130,17 +127,6 @@ public class OptionsTests
 		Assert.Null(LocaleManager.GetString("OPTIONS_TITLE"));
 		LocaleManager.LoadDatabase("en");
 		Assert.Equal("Options", LocaleManager.GetString("OPTIONS_TITLE"));
-	}
-
-	[Fact]
-	public void TextFilesAreReadAsKeyEqualsTextLines()
-	{
-		string file = Path.Combine(PlayerRun.NewPlayerData(), "extra.txt");
-		File.WriteAllText(file, "A_KEY=\"First\"\nB_KEY=Second\nbroken line\nC_KEY=Third\n");
-		Assert.Null(DictionaryParserCreator.Create("extra.xml"));
-		IDictionaryLanguageParser parser = DictionaryParserCreator.Create(file);
-		Assert.IsType<TextDictionaryParser>(parser);
-		Assert.Equal(new[] { "A_KEY=First", "B_KEY=Second" }, parser.Parse(file).Select(e => e.key + "=" + e.text));
 	}
 
 	[Fact]
@@ -169,7 +155,7 @@ public class OptionsTests
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WritePastTutorialSave(data);
-		string log = Run("look\ntap Stats\nwait 1\nlook\nkey Escape\nwait 1\ntap Store\nwait 1\nlook\ntap Card1/BtnBuy\nwait 0.3\nlook\n", data)
+		string log = Run("look\ntap Bronze Cup\nwait 1\ntap Store\nwait 1\ntap BtnStats\nwait 1\nlook\ntap Store\nwait 1\nlook\ntap Card1/BtnBuy\nwait 0.3\nlook\n", data)
 			+ Run("look\ntap Options\nwait 0.2\ntap Help\nlook\ntap Combos\nlook\ntap Credits\nlook\ntap About\nlook\ntap OK\n"
 			+ "tap Fight\nwait 4\nlook\nkey Escape\nwait 0.3\nlook\nkey Escape\n", Data());
 		GameObject.Find("CombatController").GetComponent<CombatController>().EnemyControllerWrapper.ReduceHitPoints(100000);

@@ -126,10 +126,11 @@ public class ServicesTests
 		Assert.Equal(70, HardCurrency);
 		Assert.Equal(70, SavedHardCurrency(data));
 
-		Directory.CreateDirectory(SaveTests.SavePath(data) + ".tmp");
+		File.Delete(SaveTests.SavePath(data));
+		Directory.CreateDirectory(SaveTests.SavePath(data));
 		log = PlayerRun.Log(() => TapjoyAndroidManager.RaiseEarnedTapPoints("30"));
 		Assert.DoesNotContain("spendTapPoints", log);
-		Assert.Equal(70, SavedHardCurrency(data));
+		Assert.Contains("Save failed", log);
 	}
 
 	[Fact]

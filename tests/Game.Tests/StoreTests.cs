@@ -3,12 +3,13 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The store, entered from the league menu of a save past the tutorial (hard 20; Gladius and leather gear equipped).
+// The store, entered from the enemy selection of the tournament tapped on a save past the tutorial (hard 20; Gladius and
+// leather gear equipped).
 public class StoreTests
 {
 	private const string L = "StoreController/List/";
 
-	private static string Data(int soft, Action<SaveObject> change = null, bool tournamentEnd = false)
+	private static string Data(int soft, Action<SaveObject> change = null)
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WritePastTutorialSave(data);
@@ -16,7 +17,6 @@ public class StoreTests
 		{
 			SaveObject profile = SaveTests.Profile(root);
 			profile["CurrentSoftCurrency"] = soft;
-			((SaveObject)root["Tournament"])["TournamentEnd"] = tournamentEnd;
 			if (change != null)
 				change(profile);
 		});
@@ -45,7 +45,7 @@ public class StoreTests
 	// Enters the store, runs the commands; the log from the store on.
 	private static string Store(string commands, string data)
 	{
-		string log = PlayerRun.Run("wait 2\ntap Store\nwait 1\n" + commands, data);
+		string log = PlayerRun.Run("wait 2\ntap Bronze Cup\nwait 1\ntap Store\nwait 1\n" + commands, data);
 		return log.Substring(log.IndexOf("> tap Store", StringComparison.Ordinal));
 	}
 
@@ -200,8 +200,7 @@ public class StoreTests
 		Assert.Contains("TapjoyAndroid.showOffers", log);
 	}
 
-	// Back closes the filter panel, then the compare window, then goes to the enemy selection, or to the league
-	// menu once the tournament has ended.
+	// Back closes the filter panel, then the compare window, then goes to the enemy selection.
 	[Fact]
 	public void BackKeyClosesPanelsThenLeaves()
 	{
@@ -210,8 +209,6 @@ public class StoreTests
 		Assert.DoesNotContain("storeCompareWindow", screens[2]);
 		Assert.Contains(L + "Card0/Name", screens[2]);
 		Assert.Equal(GameManager.State.ENEMY_SELECT, GameManager.Instance.CurrentState);
-		Store("key Escape\nkey Escape\nwait 2\n", Data(500, null, true));
-		Assert.Equal(GameManager.State.LEAGUE_SELECT, GameManager.Instance.CurrentState);
 	}
 
 	// The level requirement; the smallest suggested in-app pack of the missing currency that covers the shortfall,
