@@ -1,4 +1,4 @@
-// Engine stand-in: WWW, reading file:// URLs and local paths only.
+// Engine stand-in: WWW, reading file:// URLs and local paths only; a relative one is the content server's.
 using System;
 using System.IO;
 using System.Text;
@@ -13,6 +13,8 @@ namespace UnityEngine
 
 		public WWW(string url)
 		{
+			if (!url.Contains("://") && !Path.IsPathRooted(url))
+				url = EngineSettings.ContentServer.TrimEnd('/') + "/" + url;
 			_url = url;
 			string path = url.StartsWith("file://", StringComparison.Ordinal) ? new Uri(url).LocalPath : url.Contains("://") ? null : url;
 			if (path == null)

@@ -226,18 +226,9 @@ public class ServicesTests
 	{
 		PlayerRun.Run("wait 0.06\n");
 		Assert.Equal("welcome.png", WelcomeImage.name);
-		string folder = Directory.GetCurrentDirectory();
-		Directory.SetCurrentDirectory(PlayerRun.NewPlayerData());
-		try
-		{
-			PlayerRun.Run("wait 0.06\n");
-			Assert.Null(WelcomeImage);
-			PlayerRun.Do("wait 0.13");
-			Assert.Equal("welcomeBackFallback", WelcomeImage.name);
-		}
-		finally
-		{
-			Directory.SetCurrentDirectory(folder);
-		}
+		PlayerRun.Run("wait 0.06\n", null, "CONTENT_SERVER", new Uri(PlayerRun.NewPlayerData() + "/").AbsoluteUri);
+		Assert.Null(WelcomeImage);
+		PlayerRun.Do("wait 0.13");
+		Assert.Equal("welcomeBackFallback", WelcomeImage.name);
 	}
 }
