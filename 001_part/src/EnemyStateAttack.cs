@@ -259,7 +259,8 @@ public class EnemyStateAttack : EnemyController.EnemyState
 		}
 	}
 
-	// A strike in the parry window parries the attack; one after the last attack's hit or parry meets the opening.
+	// A strike in the parry window parries the attack; one after the last attack's hit or parry meets the opening;
+	// another scratches the opponent where the attack lets the player miss.
 	public override CombatEnums.AttackedResult Attacked(PlayerAttack playerAttack)
 	{
 		if (_hitDone && IsEnemyLastAttack())
@@ -267,7 +268,13 @@ public class EnemyStateAttack : EnemyController.EnemyState
 			_fsm.SetState(_owner.StateVulnerable);
 			return _owner.StateVulnerable.Attacked(playerAttack);
 		}
-		return PlayerStartedAttack(playerAttack);
+		CombatEnums.AttackedResult result = PlayerStartedAttack(playerAttack);
+		if (result == CombatEnums.AttackedResult.None && _phase == Phase.Attack && CurrentAttack.GetPlayerCanMiss())
+		{
+			_owner.EffectsController.Scratch(playerAttack.Angle, playerAttack.AttackDir);
+			return CombatEnums.AttackedResult.Missed;
+		}
+		return result;
 	}
 
 	public override CombatEnums.AttackedResult PlayerStartedAttack(PlayerAttack playerAttack)
@@ -275,6 +282,7 @@ public class EnemyStateAttack : EnemyController.EnemyState
 		if (_phase == Phase.Attack && _parryWindow)
 		{
 			_lastResult = CombatEnums.AttackedResult.Parried;
+			_owner.EffectsController.Parry(playerAttack.Angle, playerAttack.AttackDir);
 			Parried(playerAttack.AttackDir);
 			return CombatEnums.AttackedResult.Parried;
 		}

@@ -98,6 +98,7 @@ public class EnemyStateBlock : EnemyController.EnemyState
 		_time = 0;
 		_owner.AnimationWrapper.CrossFade(FightStyle.EnemyStateBlock.AnimBlockDamage, FightStyle.EnemyStateCrossFade.BlockDamageTime, WrapMode.Once);
 		_owner.SoundController.OnBlock();
+		_owner.EffectsController.SparkOnEnemy(playerAttack.Angle, playerAttack.AttackDir);
 		return CombatEnums.AttackedResult.Blocked;
 	}
 }

@@ -42,6 +42,7 @@ public class EnemyStateIdle : EnemyController.EnemyState
 	// A strike that started before the opponent was idle still meets its guard.
 	public override CombatEnums.AttackedResult Attacked(PlayerAttack playerAttack)
 	{
+		_owner.EffectsController.SparkOnEnemy(playerAttack.Angle, playerAttack.AttackDir);
 		return PlayerStartedAttack(playerAttack);
 	}
 }

@@ -46,6 +46,7 @@ public class EnemyStateSpecialAttack : EnemyController.EnemyState
 	public override void PlayerSpecialAttackApplyDamage(PlayerAttack playerAttack)
 	{
 		_owner.SoundController.OnDamage(CombatEnums.AttackType.Strong);
+		_owner.EffectsController.SpecialAttackDamage(90f, CombatEnums.SpecialCameraPosition.Center);
 		_owner.ReduceHitPoints(playerAttack.AttackPower, CombatEnums.AttackType.Strong);
 		_owner.StateVulnerable.SetDamageTexture();
 	}
@@ -56,6 +57,7 @@ public class EnemyStateSpecialAttack : EnemyController.EnemyState
 		_time = 0;
 		_loopTime = 0;
 		_owner.AnimationWrapper.Play(_owner.EnemyDataWrapper.EnemyFightStyle.EnemyStateVulnerable.AnimDamageIdle, WrapMode.Loop);
+		_owner.EffectsController.SpecialAttackStun(90f);
 		_owner.RaiseEventVulnerableSpecialStunLoop();
 	}
 
@@ -67,6 +69,7 @@ public class EnemyStateSpecialAttack : EnemyController.EnemyState
 			return CombatEnums.AttackedResult.None;
 		}
 		_owner.SoundController.OnDamage(playerAttack.AttackType);
+		_owner.StateVulnerable.HitEffect(playerAttack);
 		_owner.ReduceHitPoints(playerAttack.AttackPower, playerAttack.AttackType);
 		_owner.StateVulnerable.SetDamageTexture();
 		return CombatEnums.AttackedResult.Hit;

@@ -81,9 +81,28 @@ public class EnemyStateVulnerable : EnemyController.EnemyState
 		_damageTime = strong ? VulnerableData.DamageStrongAnimTime : VulnerableData.DamageWeakAnimTime;
 		_windowTime -= _subTime;
 		_owner.SoundController.OnDamage(playerAttack.AttackType);
+		HitEffect(playerAttack);
 		_owner.ReduceHitPoints(playerAttack.AttackPower, playerAttack.AttackType);
 		SetDamageTexture();
 		return CombatEnums.AttackedResult.Hit;
+	}
+
+	// The slash of a strike that lands: a combo's last, a critical or a regular one.
+	public void HitEffect(PlayerAttack playerAttack)
+	{
+		IGeneralEffectsController effects = _owner.EffectsController;
+		if (playerAttack.LastAttack)
+		{
+			effects.LastAttack(playerAttack.Angle, playerAttack.AttackDir);
+		}
+		else if (playerAttack.CriticalAttack)
+		{
+			effects.CriticalAttack(playerAttack.Angle, playerAttack.AttackDir);
+		}
+		else
+		{
+			effects.Attack(playerAttack.Angle, playerAttack.AttackDir);
+		}
 	}
 
 	// Left, right, up or down: the side of the strike's direction, diagonals by their sideways part.

@@ -7,6 +7,7 @@ public class PlayerAttack
 	public bool								LastAttack;
 	public bool								CriticalAttack;
 	public int								ComboIndex;
+	public float							Angle;
 
 	public CombatEnums.AttackType			AttackType;
 	public CombatEnums.Direction			AttackDir				= CombatEnums.Direction.None;

@@ -27,6 +27,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 	public PlayerCombatData _playerCombatData;
 
 	private IEnemyController _enemy;
+	private IGeneralEffectsController _effects;
 	private ICombatCamera _combatCamera;
 	private PlayerProfile _playerProfile;
 	private PlayerConfig _playerConfig;
@@ -302,6 +303,9 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_playerProfile = playerProfile;
 		_playerConfig = playerProfile.PlayerConfig;
 		_combatTime = combatTime;
+		_effects = GameObject.Find("GeneralEffectsController").GetComponent<GeneralEffectsController>();
+		ItemWeapon weapon = playerProfile.PlayerEquipment.Weapon;
+		enemy.SetVorpalWeapon(weapon.Vorpal, weapon.WeaponType);
 		StartFight();
 	}
 
@@ -580,6 +584,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			if (blocked)
 			{
 				Raise(EventBlockDamage);
+				_effects.SparkOnPlayer(45f * (int)enemyAttack.AttackDir, enemyAttack.AttackDir);
 				Raise(last ? EventLastAttackBlockSuccessful : EventRegularBlockSuccessful);
 				_combatCamera.ExecuteShake(ShakeCameraBehaviour.ShakeConfig.WEAK);
 				GoodDefence(last);
@@ -605,6 +610,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		_queuedDirection = CombatEnums.Direction.None;
 		_combatCamera.ExecuteDamage(enemyAttack.AttackType == CombatEnums.AttackType.Strong ? DamageCameraBehaiour.DamageConfig.STRONG : DamageCameraBehaiour.DamageConfig.WEAK);
 		_statistics.AddCrowdPoints(-1f);
+		_effects.Damage(enemyAttack.AttackDir);
 		ReduceHitPoints(damage, enemyAttack.AttackType);
 		return CombatEnums.AttackedResult.Hit;
 	}
@@ -671,6 +677,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			stats.Hp = 0f;
 			_combatEnded = true;
 			StopActions();
+			_effects.BloodPoolOnPlayer(transform);
 			_enemy.PlayerDied();
 			PlayerLostStageData[] stages = _playerCombatData.Lost.LostStageData;
 			Raise(EventLost, stages[Mathf.Min(_currentStage, stages.Length - 1)]);
@@ -741,6 +748,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		PlayerAttack attack = new PlayerAttack();
 		attack.AttackDir = direction;
 		attack.ComboIndex = _comboIndex;
+		attack.Angle = angle;
 		attack.LastAttack = _comboIndex == attackData.ComboLength - 1;
 		attack.AttackType = attack.LastAttack ? CombatEnums.AttackType.Strong : CombatEnums.AttackType.Weak;
 		attack.CriticalAttack = UnityEngine.Random.value < _playerConfig.Stats.CriticalAttackChanceFactor;
@@ -768,6 +776,8 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 
 	private void Parried()
 	{
+		_parryWindow = false;
+		_queuedDirection = CombatEnums.Direction.None;
 		bool last = _enemy.IsEnemyLastAttack();
 		Raise(last ? EventLastAttackParrySuccessful : EventRegularParrySuccessful);
 		_statistics.AddCrowdPoints(last ? 4f : 2f);
@@ -1022,7 +1032,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		}
 		else
 		{
-			if (_attackPowerBuffActive || !CanDrink(PlayerPotionSystem.PotionTypes.AttackPowerBuff, _canHandleAttackPowerPotion))
+			if (!CanDrink(PlayerPotionSystem.PotionTypes.AttackPowerBuff, _canHandleAttackPowerPotion))
 			{
 				return;
 			}
@@ -1044,7 +1054,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		}
 		else
 		{
-			if (_staminaBuffActive || !CanDrink(PlayerPotionSystem.PotionTypes.StaminaBuff, _canHandleStaminaPotion))
+			if (!CanDrink(PlayerPotionSystem.PotionTypes.StaminaBuff, _canHandleStaminaPotion))
 			{
 				return;
 			}
@@ -1087,9 +1097,13 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		return potion != null ? potion.Cooldown : 0f;
 	}
 
+	/// <summary>
+	/// A buff potion is not offered while its buff lasts.
+	/// </summary>
 	private bool PotionAvailable(PlayerPotionSystem.PotionTypes type)
 	{
-		return _potionSystem.IsReady(type) && (_potionSystem.TutorialOn || PotionInventory(type).Amount > 0);
+		bool buffActive = type == PlayerPotionSystem.PotionTypes.AttackPowerBuff ? _attackPowerBuffActive : type == PlayerPotionSystem.PotionTypes.StaminaBuff && _staminaBuffActive;
+		return !buffActive && _potionSystem.IsReady(type) && (_potionSystem.TutorialOn || PotionInventory(type).Amount > 0);
 	}
 
 	private bool CanDrink(PlayerPotionSystem.PotionTypes type, bool canHandleType)
@@ -1122,6 +1136,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 		}
 		_potionSystem.StartTimer(type);
 		RaisePotionState(type);
+		_effects.SpawnPotionEffect(type);
 		return (ItemPotion)inventory.ItemData;
 	}
 

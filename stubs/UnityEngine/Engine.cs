@@ -146,8 +146,8 @@ namespace UnityEngine
 					Call(mb, name, args);
 		}
 
-		// One frame: Start, Update, invokes, coroutines, LateUpdate, then destroys and scene loads.
-		internal static void Frame()
+		// Start, before the object's first Update.
+		private static void Starts()
 		{
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb._started && Running(mb))
@@ -156,6 +156,13 @@ namespace UnityEngine
 					if (Call(mb, "Start", null) is IEnumerator routine)
 						StartCoroutine(mb, routine);
 				}
+		}
+
+		// One frame: Start, Update, invokes, coroutines, LateUpdate, then destroys and scene loads; the loaded scene's
+		// Starts run before the next frame's input, as in the engine.
+		internal static void Frame()
+		{
+			Starts();
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb._started && Running(mb))
 					Call(mb, "Update", null);
@@ -187,6 +194,7 @@ namespace UnityEngine
 			}
 			Scenes.LoadPending();
 			Time.Advance();
+			Starts();
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)

@@ -20,15 +20,18 @@ public class CombatPlayerTests : IDisposable
 		UIManager.phoneControllerEnabled = false;
 	}
 
-	// From a save inside a tournament, the player taps Fight on the enemy selection; the test goes on past the
-	// fight's opening transition, with the enemy's attacks and the player's hit points recorded.
-	private void StartFight(params string[] settings)
+	// From a save inside a tournament (changed by `change`), the player taps the selection's controls, then Fight on
+	// the enemy selection; the test goes on past the fight's opening transition, with the enemy's attacks and the
+	// player's hit points recorded.
+	private void StartFight(string selection = "", Action<SaveObject> change = null, params string[] settings)
 	{
 		string data = PlayerRun.NewPlayerData();
 		SaveTests.WriteInTournamentSave(data);
+		if (change != null)
+			SaveTests.ChangeSave(data, change);
 		PlayerRun.Prepare(data, settings);
 		EnginePlayer.Begin(null);
-		PlayerRun.Do("wait 6\ntap Fight");
+		PlayerRun.Do("wait 6\n" + selection + "tap Fight");
 		for (int i = 0; i < 100 && _player == null; i++)
 		{
 			PlayerRun.Do("wait 0.1");
@@ -37,6 +40,7 @@ public class CombatPlayerTests : IDisposable
 			_player = _combat == null ? null : _combat.PlayerControllerWrapper;
 		}
 		_enemy = _combat.EnemyControllerWrapper;
+		_enemy.EventStartAttackPreparation += () => _events.Add("Preparation");
 		_enemy.EventStartAttackExecution += () => _events.Add("Execution");
 		_enemy.EventStartAttackBlend += () => _events.Add(_enemy.IsEnemyLastAttack() ? "ComboEnd" : "EnemyBlend");
 		_player.EventHitPointsChanged += (hp, max, type) => _events.Add("Hp " + hp);
@@ -180,7 +184,7 @@ public class CombatPlayerTests : IDisposable
 	[Fact]
 	public void WithTheGamepadOpenJoystickButtonZeroBlocks()
 	{
-		StartFight("DEVICE_GAMEPAD", "open");
+		StartFight("", null, "DEVICE_GAMEPAD", "open");
 		List<bool> blocks = new List<bool>();
 		_player.EventHandleBlock += pressed => blocks.Add(pressed);
 		PlayerRun.Do("key joystick button 0");
@@ -236,5 +240,64 @@ public class CombatPlayerTests : IDisposable
 		_player.DodgeDirectionFilter = CombatEnums.DodgeDirection.Right;
 		PlayerRun.Do("press Block\nrelease Block\ntap DodgeLeft\ntap DodgeRight");
 		Assert.Equal(new[] { "Left", "Up", "Right True", "Right False" }, handled);
+	}
+
+	[Fact]
+	public void TheCombosLastHitShowsItsSlash()
+	{
+		StartFight();
+		WaitFor("ComboEnd");
+		Assert.Null(GameObject.Find("_comboEffect(Clone)"));
+		PlayerRun.Do("wait 0.4\nswipe right\nswipe left\nswipe up\nwait 0.3");
+		Assert.NotNull(GameObject.Find("_comboEffect(Clone)"));
+	}
+
+	[Fact]
+	public void AVorpalSwordsKillingStrikeCutsOffTheEnemysHead()
+	{
+		StartFight("", root =>
+		{
+			SaveArray equipment = (SaveArray)SaveTests.Profile(root)["PlayerEquipment"];
+			SaveTests.Profile(root)["PlayerEquipment"] = SaveTests.List(equipment[0], equipment[1], equipment[2], "WeaponDrusus");
+		});
+		_player.PlayerConfig.Stats.AttackPower = 1000;
+		WaitFor("ComboEnd");
+		PlayerRun.Do("wait 0.4\nswipe right\nwait 0.5");
+		Assert.False(_enemy.IsEnemyAlive());
+		Assert.Equal("pos_goreHeadLost", _enemy.EnemyModelSpawner.ModelHeadInstance.transform.parent.name);
+	}
+
+	[Fact]
+	public void AStrikeInAnAttackThePlayerCanMissScratches()
+	{
+		StartFight();
+		WaitFor("EnemyBlend");
+		string log = PlayerRun.Do("wait 0.3\nswipe right\nwait 0.3\nlook");
+		Assert.Contains("Flurry event: PlayerScratch", log);
+		Assert.Contains("\"Scratch!\" UICamera/Feedback", log);
+		Assert.NotNull(GameObject.Find("_scratchEffect(Clone)"));
+	}
+
+	[Fact]
+	public void ABuffPotionIsNotOfferedWhileItsBuffLasts()
+	{
+		StartFight("tap Attack potion\n", root => ((SaveArray)((SaveObject)SaveTests.Profile(root)["Inventory"])["Items"]).Add(SaveTests.List("AttackPotion", 1)));
+		string look = PlayerRun.Do("tap Potions\nlook");
+		Assert.Contains("\"1\" HUD/AttackPotionAmount", look);
+		Assert.Contains("[Health potion] Buttons/HealthPotion", look);
+		Assert.DoesNotContain("[Attack potion]", look);
+	}
+
+	[Fact]
+	public void AParryAsTheStrikeLandsLeavesNoParryFailedNorQueuedStrike()
+	{
+		StartFight();
+		List<string> blends = new List<string>();
+		_player.EventStartAttackBlend += () => blends.Add("blend");
+		WaitFor("Preparation");
+		string log = PlayerRun.Do("wait 0.37\nswipe right\nswipe left\nwait 0.4\nswipe up\nlook\nwait 0.6");
+		Assert.Contains("Flurry event: PlayerRegularParrySuccessful", log);
+		Assert.DoesNotContain("Parry failed!", log);
+		Assert.Equal(2, blends.Count);
 	}
 }
