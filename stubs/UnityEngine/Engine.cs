@@ -152,8 +152,8 @@ namespace UnityEngine
 					Call(mb, name, args);
 		}
 
-		// One frame: Start, Update, invokes, coroutines, LateUpdate, then destroys and scene loads.
-		internal static void Frame()
+		// Start, before the object's first Update.
+		private static void Starts()
 		{
 			foreach (MonoBehaviour mb in Behaviours())
 				if (!mb._started && Running(mb))
@@ -163,6 +163,13 @@ namespace UnityEngine
 					if (routine != null)
 						StartCoroutine(mb, routine);
 				}
+		}
+
+		// One frame: Start, Update, invokes, coroutines, LateUpdate, then destroys and scene loads; the loaded scene's
+		// Starts run before the next frame's input, as in the engine.
+		internal static void Frame()
+		{
+			Starts();
 			foreach (MonoBehaviour mb in Behaviours())
 				if (mb._started && Running(mb))
 					Call(mb, "Update", null);
@@ -194,6 +201,7 @@ namespace UnityEngine
 			}
 			Scenes.LoadPending();
 			Time.Advance();
+			Starts();
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
