@@ -584,7 +584,7 @@ public class PlayerController : MonoBehaviour, IPlayerController, IPlayerInput
 			if (blocked)
 			{
 				Raise(EventBlockDamage);
-				_effects.SparkOnPlayer(45f * (int)enemyAttack.AttackDir, enemyAttack.AttackDir);
+				_effects.SparkOnPlayer(90f - 45f * (int)enemyAttack.AttackDir, enemyAttack.AttackDir);
 				Raise(last ? EventLastAttackBlockSuccessful : EventRegularBlockSuccessful);
 				_combatCamera.ExecuteShake(ShakeCameraBehaviour.ShakeConfig.WEAK);
 				GoodDefence(last);
