@@ -23,9 +23,8 @@ public class AboutTextChanger : MonoBehaviour {
             GetComponent<SpriteText>().Text = string.Format(LocaleManager.GetString(_aboutTextId), version, build, bundle, tag);
 		}
 		else {
-			// Without an app manager or text id, placeholder 1s fill only slots 0 to 2, so a
-			// format using slot 3 throws here.
-			GetComponent<SpriteText>().Text = string.Format(LocaleManager.GetString(_aboutTextId), 1, 1, 1);
+			// Without an app manager or text id, placeholder 1s fill slots 0 to 3.
+			GetComponent<SpriteText>().Text = string.Format(LocaleManager.GetString(_aboutTextId), 1, 1, 1, 1);
 		}
 	}
 	

@@ -34,9 +34,10 @@ public class Bar : MonoBehaviour {
 	public void Setup (float current, float total) {
 		_current = current;
 		_total = total;
-		// Writes the number without checking _updateNumberValue, so _showCurrentValue must be
-		// assigned.
-		_showCurrentValue.text = "" + Mathf.Ceil(_current);
+		if(_updateNumberValue)
+		{
+			_showCurrentValue.text = "" + Mathf.Ceil(_current);
+		}
 	}
 	
 	public void Add (float amount) {
@@ -44,14 +45,20 @@ public class Bar : MonoBehaviour {
 		_current = Mathf.Min (_current, _total);
 		// Width scales with the ratio; for example 30 of 100 on a 200 pixel bar gives 60 pixels.
 		_bar.pixelInset = ChangeWidth(_bar.pixelInset, (_current / _total) * _width);
-		_showCurrentValue.text = "" + Mathf.Ceil(_current);
+		if(_updateNumberValue)
+		{
+			_showCurrentValue.text = "" + Mathf.Ceil(_current);
+		}
 	}
 	
 	public void Decrease(float amount) {
 		_current -= amount;
 		_current = Mathf.Max(_current, 0);
 		_bar.pixelInset = ChangeWidth(_bar.pixelInset, (_current / _total) * _width);
-		_showCurrentValue.text = "" + Mathf.Ceil(_current);
+		if(_updateNumberValue)
+		{
+			_showCurrentValue.text = "" + Mathf.Ceil(_current);
+		}
 	}
 	
 	public void Set(float val) {
@@ -60,9 +67,7 @@ public class Bar : MonoBehaviour {
 		_bar.pixelInset = ChangeWidth(_bar.pixelInset, (_current / _total) * _width);
 		if(_updateNumberValue)
 		{
-			// Shows the raw value, so a hit below zero displays a negative number while the bar
-			// stops at empty.
-			_showCurrentValue.text = "" + Mathf.Ceil(val);
+			_showCurrentValue.text = "" + Mathf.Ceil(_current);
 		}
 	}
 	

@@ -244,7 +244,7 @@ public class CombatDefeatWindowController : CombatWindowController
         ItemEquippable.EquipType _originalEquip = ItemEquippable.EquipType.Helmet;
         ItemEquippable.EquipType _finalEquip = ItemEquippable.EquipType.Weapon;
         // Picks one equip type at random, so the suggestion can differ between shows.
-        ItemEquippable.EquipType _suggestedEquip = ( ItemEquippable.EquipType )Random.Range( (int)_originalEquip, (int)_finalEquip );
+        ItemEquippable.EquipType _suggestedEquip = ( ItemEquippable.EquipType )Random.Range( (int)_originalEquip, (int)_finalEquip + 1 );
         
         ArrayList _itemArray = new ArrayList();
             ItemSugestionController.GetSpecialSuggestedItemOfType( ref _itemArray, _playerProfile, _suggestedEquip, false );

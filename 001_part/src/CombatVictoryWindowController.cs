@@ -489,8 +489,10 @@ public class CombatVictoryWindowController : CombatWindowController
 	{
 		if (result == BuyHelper.BuyResult.Success)
 		{
-			// _ready is set again so the skip input works for the boosted count-up.
+			// _ready and the animate flag are set again so the boosted rows count up, and the skip
+			// input works for them, even after the first count-up was skipped.
 			_ready = true;
+			_animateProgressBar = true;
 			//SC ANIMATION FINISHED  AND REWARD UPDATE
 			for(int i = 0; i < 4; i++)
 			{

@@ -407,7 +407,7 @@ public class EnemySelectionController : MonoBehaviour
 			// The count shown is capped at _potionMax, so 120 potions display as 99. The real
 			// inventory amount is not changed.
 			int count = Mathf.Min(_potionMax, items[i]);
-			txtCount[i].GetComponent<SpriteText>().Text = count.ToString();
+			txtCount[i].GetComponent<SpriteText>().Text = string.Format(_potionAmountLabel, count);
 			if (items[i] > 0)
 			{
 				txtInnactive[i].renderer.enabled = false;

@@ -48,10 +48,6 @@ public class EtceteraManagerWrapper : MonoBehaviour {
         title = title.Replace("|", "\n");
         decriptiontext = decriptiontext.Replace("|", "\n");
 
-        // These fixed strings overwrite the localized text above, so the TextId fields have no
-        // effect on the popup.
-        title = "Having fun, Gladiator?";
-        decriptiontext = "For eternal Glory, please Rate us and earn 5 FREE Zenmetor credits!";
         PopupManager.Instance.ShowTwoButtonPopup(title,
             decriptiontext,
             PopupManager.PopupType.Small,
@@ -63,13 +59,9 @@ public class EtceteraManagerWrapper : MonoBehaviour {
 
     private void AwardGameCurrency()
     {
-        // The stored 2 records that the rate reward was taken.
-        PlayerPrefs.SetInt("RateGame", 2);
-        PlayerPrefs.Save();
-
         PopupManager.Instance.ClosePopup();
         // The coroutine runs on this object, so deactivating it within two seconds stops the
-        // award.
+        // award, and the review is asked for again.
         StartCoroutine(CloseRateGameWnd());
         
         Application.OpenURL(_MarketURL);
@@ -93,6 +85,10 @@ public class EtceteraManagerWrapper : MonoBehaviour {
         // The 5 credits are granted only after the two-second wait and must match the popup text.
         GameManager.Instance.PlayerProfile.AddHardCurrency(5);
         GameManager.Instance.Save();
+
+        // The stored 2 records that the rate reward was taken.
+        PlayerPrefs.SetInt("RateGame", 2);
+        PlayerPrefs.Save();
     }
 
     private void ClosePopUp()

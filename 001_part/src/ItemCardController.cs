@@ -568,7 +568,7 @@ public class ItemCardController : MonoBehaviour
 			}
 			
 			// bonus
-			if( storeItemHelmet.XpFactor > 0.01f )
+			if( storeItemHelmet.XpFactor >= 0.01f )
 			{
 				int percent = Mathf.RoundToInt( storeItemHelmet.XpFactor * 100.0f );
 				this.SetItemBonus( "+" + percent.ToString() + "% " + LocaleManager.GetString( this._bonusXp ) );

@@ -59,7 +59,6 @@ public class ItemDetailController : MonoBehaviour
         Utils.ResetXform(_storeCard.transform);
         _storeItem = storeItem;
         _playerProfile = playerProfile;
-        _playerProfile.PlayerInventory.RemoveItem(storeItem.ItemData);
         _fill = true;
     }
     

@@ -103,7 +103,7 @@ public static class ItemSugestionController
             if (visible)
             {
                 float itemScore = itemEquippableStore.GetScore();
-                if (itemScore > bestItemOwned.GetScore() && itemScore < recomendedItem.GetScore())
+                if ((!bestItemOwned || itemScore > bestItemOwned.GetScore()) && itemScore < recomendedItem.GetScore())
                 {
                     recomendedItem = itemEquippableStore;
                 }
@@ -140,8 +140,10 @@ public static class ItemSugestionController
 
         recomendedItem = FindRecomendedItem(candidates, recomendedItem, bestItemOwned);
 
-        float bestOwnedScore = bestItemOwned.GetScore();
-        float bestStoreScore = bestItemOnStore.GetScore();
+        // With no owned item of the type every store item scores higher; with none in the store
+        // nothing is suggested.
+        float bestOwnedScore = bestItemOwned ? bestItemOwned.GetScore() : 0;
+        float bestStoreScore = bestItemOnStore ? bestItemOnStore.GetScore() : 0;
         if (bestOwnedScore < bestStoreScore)
         {
             for (int i = 0; i < recomendedItem.StoreData.Count(); i++)

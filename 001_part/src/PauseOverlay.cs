@@ -182,7 +182,7 @@ public class PauseOverlay : MonoBehaviour
                 ItemPotion potion = storeData.ItemData as ItemPotion;
                 if (potion != null)
                 {
-                    PopupManager.Instance.ShowSimplePopup(_remotePurchaseSuccessfulTitleTextId, _remotePurchaseSuccessfulTextId, PopupManager.PopupType.Small);
+                    PopupManager.Instance.ShowSimplePopup(_remotePurchaseSuccessfulTitleTextId, _remotePotionPurchaseSuccessfulTextId, PopupManager.PopupType.Small);
                     // EventUpdateInventory and EventUpdatePotionImages are called without a null
                     // check, so both must be assigned before a potion purchase succeeds.
                     EventUpdateInventory(potion);

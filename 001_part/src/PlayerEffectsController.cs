@@ -186,9 +186,7 @@ public class PlayerEffectsController : MonoBehaviour, IPlayerEffectsController {
 	
 	public void CriticalAttack(float angle, Vector3 position){
 		if(_enable){
-			// Draws from the last-attack pool, so it shares that pool's single slot with
-			// LastAttack.
-			GetAvailableEffect(_lastAttackEffectsPool).Start(angle, position);
+			GetAvailableEffect(_criticalAttackEffectsPool).Start(angle, position);
 		}
 	}
 

@@ -338,15 +338,18 @@ public class PlayerProfile
     // Used for combat etc.
     public float GetScore()
     {
-        // The equipment slots are dereferenced without null checks, unlike UpdatePlayerStats.
-        // Stats are counted raw and unscaled by proportion.
+        // An empty equipment slot adds nothing. Stats are counted raw and unscaled by proportion.
         float score = 0;
 
         // From equipment
-        score += _playerEquipment.Armor.GetScore();
-        score += _playerEquipment.Helmet.GetScore();
-        score += _playerEquipment.Shield.GetScore();
-        score += _playerEquipment.Weapon.GetScore();
+        if (_playerEquipment.Armor)
+            score += _playerEquipment.Armor.GetScore();
+        if (_playerEquipment.Helmet)
+            score += _playerEquipment.Helmet.GetScore();
+        if (_playerEquipment.Shield)
+            score += _playerEquipment.Shield.GetScore();
+        if (_playerEquipment.Weapon)
+            score += _playerEquipment.Weapon.GetScore();
 
         // From stats
         float stats = 0;
@@ -485,8 +488,7 @@ public class PlayerProfile
     /// <returns></returns>
     public bool IsEquipped(ItemData item)
     {
-        // Only equippable items can match. The equipment slots are dereferenced without null
-        // checks.
+        // Only equippable items can match; an empty slot matches none.
         switch (ItemData.GetItemType(item))
         {
             case ItemData.ItemType.Equippable:
@@ -494,19 +496,19 @@ public class PlayerProfile
                 switch (ItemEquippable.GetEquipType(iEquip))
                 {
                     case ItemEquippable.EquipType.Armor:
-                        if (this.PlayerEquipment.Armor.Id == iEquip.Id)
+                        if (this.PlayerEquipment.Armor && this.PlayerEquipment.Armor.Id == iEquip.Id)
                             return true;
                         break;
                     case ItemEquippable.EquipType.Helmet:
-                        if (this.PlayerEquipment.Helmet.Id == iEquip.Id)
+                        if (this.PlayerEquipment.Helmet && this.PlayerEquipment.Helmet.Id == iEquip.Id)
                             return true;
                         break;
                     case ItemEquippable.EquipType.Weapon:
-                        if (this.PlayerEquipment.Weapon.Id == iEquip.Id)
+                        if (this.PlayerEquipment.Weapon && this.PlayerEquipment.Weapon.Id == iEquip.Id)
                             return true;
                         break;
                     case ItemEquippable.EquipType.Shield:
-                        if (this.PlayerEquipment.Shield.Id == iEquip.Id)
+                        if (this.PlayerEquipment.Shield && this.PlayerEquipment.Shield.Id == iEquip.Id)
                             return true;
                         break;
                 }

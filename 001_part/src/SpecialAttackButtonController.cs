@@ -125,7 +125,7 @@ public class SpecialAttackButtonController : MonoBehaviour
 
             if (lvlUp)
             {
-                _hiddenFocus = true;
+                _hiddenFocus = false;
                 _blinkObject.GetComponent<Renderer>().enabled = true;
                 _focusInSprite.GetComponent<Renderer>().enabled = true;
                 var anims = _focusObject.GetComponentsInChildren<Animation>();

@@ -338,7 +338,7 @@ public class StoreController : MonoBehaviour
 			else if (Input.GetKeyUp(KeyCode.UpArrow) == true && _filterController.FilterActive == true)
 			{
 				_filterSeletedIndex--;
-				if (_filterSeletedIndex <= 0)
+				if (_filterSeletedIndex < 0)
 					_filterSeletedIndex = _filterController._filters.Count() - 1;
 			}
 			else if ((Input.GetKeyUp("joystick button 3") == true || Input.GetKeyUp(KeyCode.O) == true))

@@ -30,8 +30,8 @@ public class TutorialStateStore01 : TutorialManager.TutorialState {
 	
 	public void InitTutorial() {
 		_owner.EnemySelectionControllerWrapper.DisableAllButtonsExceptStore();
-		// Subscribes the Process method directly, so _waitOpenStore is not checked, and
-		// FinishTutorial never unsubscribes it.
+		// Subscribes the Process method directly, so _waitOpenStore is not checked; FinishTutorial
+		// unsubscribes it.
 		_owner.EnemySelectionControllerWrapper.EventGoToItemInStore += new System.Action<string>(ProcessEnemySelectionControllerGoToStore);
 		
 		_currentTutorialScreen = GameObject.Instantiate(_owner.TutorialData.Store[0]);
@@ -41,6 +41,7 @@ public class TutorialStateStore01 : TutorialManager.TutorialState {
 	
 	public void FinishTutorial() {
 		_waitOpenStore = false;
+		_owner.EnemySelectionControllerWrapper.EventGoToItemInStore -= new System.Action<string>(ProcessEnemySelectionControllerGoToStore);
 		
 		if(_currentTutorialScreen != null) {
 			GameObject.Destroy(_currentTutorialScreen);

@@ -47,6 +47,7 @@ public class TutorialStateStore02 : TutorialManager.TutorialState {
 	}
 	
 	public void FinishTutorial() {
+		_owner.StoreControllerWrapper.BuyHelperWrapper.EventBuyProcessCompleted -= new System.Action<StoreData, BuyHelper.BuyResult>(StoreBuyProcessCompleted);
 		_waitTapAfterEnterStore = false;
 		_waitItemBuy = false;
 		_waitTapAfterBuy = false;

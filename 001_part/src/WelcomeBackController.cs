@@ -20,10 +20,12 @@ public class WelcomeBackController : MonoBehaviour
             using (WWW www = new WWW(_urlImage))
             {
                 yield return www;
-                if (www.error == null && www.texture != null )
+                // Each read of www.texture makes a new texture, so it is read once.
+                Texture2D texture = www.error == null ? www.texture : null;
+                if (texture != null )
                 {
-                    www.texture.wrapMode = TextureWrapMode.Repeat;
-                    _displayImage.renderer.material.mainTexture = www.texture;
+                    texture.wrapMode = TextureWrapMode.Repeat;
+                    _displayImage.renderer.material.mainTexture = texture;
                     _displayImage.renderer.material.mainTextureScale = Vector2.one;
                     break;
                 }

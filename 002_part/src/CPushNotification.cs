@@ -74,10 +74,12 @@ public class CPushNotification
 	{
 		string apid = null;
 		
-		AndroidJavaClass pluginClass = new AndroidJavaClass("com.zenmetor.android.ZenmetorEmbeddedPush");
-		if(pluginClass != null)
+		using (AndroidJavaClass pluginClass = new AndroidJavaClass("com.zenmetor.android.ZenmetorEmbeddedPush"))
 		{
-			apid = pluginClass.CallStatic<string>("getUserAPID");
+			if(pluginClass != null)
+			{
+				apid = pluginClass.CallStatic<string>("getUserAPID");
+			}
 		}
 		
 		return apid == null ? string.Empty : apid;

@@ -106,20 +106,21 @@ public class TextDictionaryParser : IDictionaryLanguageParser
 		{
 			try
 			{
-				System.IO.TextReader tr = new System.IO.StreamReader(fileName);
-				while (tr.Peek() != -1)
+				using (System.IO.TextReader tr = new System.IO.StreamReader(fileName))
 				{
-					string line = tr.ReadLine();		
-					string[] entry = line.Split('=');
-					LocaleTextEntry txtEntry = new LocaleTextEntry();
-					txtEntry.key = entry[0];
-					// Text after a second '=' is dropped, because only the first two split parts
-					// are used.
-					txtEntry.text = entry[1].Trim('"');
-					entryList.Add(txtEntry);
-					
+					while (tr.Peek() != -1)
+					{
+						string line = tr.ReadLine();		
+						string[] entry = line.Split('=');
+						LocaleTextEntry txtEntry = new LocaleTextEntry();
+						txtEntry.key = entry[0];
+						// Text after a second '=' is dropped, because only the first two split parts
+						// are used.
+						txtEntry.text = entry[1].Trim('"');
+						entryList.Add(txtEntry);
+						
+					}
 				}
-				tr.Close();
 			} catch (Exception ex) {
 				Debug.LogError(ex.Message);
 			}

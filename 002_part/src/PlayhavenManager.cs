@@ -54,7 +54,7 @@ public class PlayhavenManager : MonoBehaviour
 		StartSession();
 		UpdateOrientation();
 
-        // Subscribes on every Awake and is never removed, so each instance adds its own handler.
+        // Subscribes on every Awake, so each instance adds its own handler; OnDestroy removes it.
         TapjoyAndroidManager.featuredAppDidLoadEvent += TapjoyFeatureReady;
 	}
 	
@@ -200,6 +200,11 @@ public class PlayhavenManager : MonoBehaviour
 	    requestDidSucceedEvent -= ListenerRequestDidSucceedEvent;
 	    requestDidFailEvent -= ListenerRequestDidFailEvent;
 	    contentDidFailEvent -= ListenerContentDidFailEvent;
+	}
+	
+	void OnDestroy()
+	{
+	    TapjoyAndroidManager.featuredAppDidLoadEvent -= TapjoyFeatureReady;
 	}
 	
 	void ListenerRequestDidSucceedEvent( Hashtable param )

@@ -90,6 +90,14 @@ public class CombatPlayerTests : IDisposable
 		Assert.True(Bar(look, "EnemyLife") < 100);
 		Assert.Equal(Mathf.RoundToInt(Hp / _player.PlayerConfig.Stats.BaseHp * 100), Bar(look, "PlayerLife"));
 		Assert.Contains("Flurry event: PlayerLastAttack {First=3", look);
+
+		// Restarted, the enemy's bar is full again, and hits smaller than that combo show as damage, not healing.
+		PlayerRun.Do("tap Pause\nwait 0.5\ntap PauseOverlay/Restart\nwait 0.5\ntap ButtonOne\nwait 1.5\ntap Skip\nwait 0.5");
+		Assert.Equal(100, Bar(PlayerRun.Do("look"), "EnemyLife"));
+		WaitFor("ComboEnd");
+		look = PlayerRun.Do("wait 0.4\nswipe right\nswipe left\nwait 0.6\nlook");
+		Assert.Matches("\"-\\d+\" HUD/EnemyLife/HitText", look);
+		Assert.DoesNotMatch("\"\\+\\d+\" HUD/EnemyLife/HitText", look);
 	}
 
 	[Fact]

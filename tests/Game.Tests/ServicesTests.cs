@@ -91,6 +91,19 @@ public class ServicesTests
 	}
 
 	[Fact]
+	public void RateLeftBeforeTheAwardKeepsTheReviewAndItsRewardForTheNextStart()
+	{
+		string data = LastFightOfTournament1();
+		WinAndGoToLeagueMenu(data);
+		int before = HardCurrency;
+		PlayerRun.Do("tap Rate\nwait 1");
+		PlayerRun.Log(EnginePlayer.End);
+
+		Assert.Contains("[Rate] flowPopup(Clone)/ButtonOne", PlayerRun.Run("wait 3\nlook\n", data));
+		Assert.Equal(before, HardCurrency);
+	}
+
+	[Fact]
 	public void ReviewLaterOnlyClosesThePopupSoTheNextStartAsksAgain()
 	{
 		string data = LastFightOfTournament1();
