@@ -189,11 +189,11 @@ public class CombatController : MonoBehaviour
       this._combatCameraController = this._mainCamera.GetComponent<CombatCameraController>();
       this._cameraController.GlobalOffset = this._combatPosition;
       this._combatCameraController.SetCameraConfig(this._enemyData.CameraConfig);
-      this._playerController.EventHitPointsChanged += new Action<float, float, CombatEnums.AttackType>(this.PlayerHitPointsChanged);
-      this._enemyController.EventHitPointsChanged += new EnemyController.HitPointsChangedHandler(this.EnemyHitPointsChanged);
-      this._enemyController.EventStageChanged += new EnemyController.StageChangeHandler(this.EnemyStageChanged);
-      this._playerController.EventVictory += new Action<PlayerVictoryStageData>(this.PlayerVictory);
-      this._playerController.EventLost += new Action<PlayerLostStageData>(this.PlayerLost);
+      this._playerController.EventHitPointsChanged += this.PlayerHitPointsChanged;
+      this._enemyController.EventHitPointsChanged += this.EnemyHitPointsChanged;
+      this._enemyController.EventStageChanged += this.EnemyStageChanged;
+      this._playerController.EventVictory += this.PlayerVictory;
+      this._playerController.EventLost += this.PlayerLost;
       // The enemy is initialised before the player. Each one takes the other controller as its
       // opponent.
       this._enemyController.Init(this._playerController, this._combatCameraController, this._enemyData, this._combatTime);
@@ -201,48 +201,48 @@ public class CombatController : MonoBehaviour
       this._playerController.PlayerScreenPosition = CombatEnums.PlayerScreenPosition.Left;
       this._inputController = base.GetComponent<InputController>();
       this._inputController.SetPlayerInterface(this._playerController);
-      this._inputController.registerPauseEvent(new InputController.pauseDelegate(this.PauseGame));
-      this._inputController.registerSkipStageEvent(new InputController.skipDelegate(this.SkipStage));
+      this._inputController.registerPauseEvent(this.PauseGame);
+      this._inputController.registerSkipStageEvent(this.SkipStage);
       this._guiController = base.GetComponent<GuiController>();
       this._guiController.SetupStaminaBar(this._playerProfile.PlayerConfig.Stats.Stamina);
-      this._playerController.EventStaminaChangedHandler += new Action<float, float>(this._guiController.StaminaChangedHandler);
-      this._playerController.EventSpecialAttackPointsChangedHandler += new Action<float, float, int>(this._guiController.SpecialAttackChangedHandler);
-      this._playerController.EventEnableButtons += new Action<bool>(this._guiController.Enable);
-      this._playerController.EventEnableDodge += new Action<CombatEnums.DodgeDirection, bool>(this._guiController.EnableDodge);
-      this._playerController.EventEnableBlock += new Action<bool>(this._guiController.EnableBlock);
-      this._playerController.EventEnableSpecialAttack += new Action<bool>(this._guiController.EnableSpecialAttack);
-      this._playerController.EventEnableMenuPotion += new Action<bool>(this._guiController.EnableMenuPotion);
-      this._playerController.EventEnablePotion += new Action<bool, PlayerPotionSystem.PotionTypes>(this._guiController.EnablePotion);
-      this._playerController.EventSetDodgeVisible += new Action<CombatEnums.DodgeDirection, bool>(this._guiController.SetDodgeButtonVisible);
-      this._playerController.EventSetBlockVisible += new Action<bool>(this._guiController.SetBlockButtonVisible);
-      this._playerController.EventSetSpecialAttackVisible += new Action<bool>(this._guiController.SetSpecialAttackButtonVisible);
-      this._playerController.EventSetPotionMenuVisible += new Action<bool>(this._guiController.SetMenuPotionButtonVisible);
-      this._playerController.EventSetPotionVisible += new Action<bool, PlayerPotionSystem.PotionTypes>(this._guiController.SetPotionButtonVisible);
-      this._playerController.EventDodgePressed += new Action<CombatEnums.DodgeDirection, bool>(this._guiController.DodgePressed);
-      this._playerController.EventBlockPressed += new Action<bool>(this._guiController.BlockPressed);
-      this._playerController.EventBlockDamage += new Action(this._guiController.BlockDamage);
-      this._playerController.EventOutOfStamina += new Action<bool>(this._guiController.BlockStaminaOut);
-      this._playerController.EventHandlePotionMenu += new Action(this._guiController.HandlePotionMenu);
-	    this._playerController.SetMenuPotionHandled += new Action<bool>(this._guiController.SetMenuPotionHandled);
-      this._playerController.EventHandleHealthPotion += new Action<float, float, int, bool>(this._guiController.HandleHealthPotion);
-      this._playerController.EventHandleAttackPowerPotion += new Action<float, float, int, bool>(this._guiController.HandleAttackPowerPotion);
-      this._playerController.EventHandleStaminaPotion += new Action<float, float, int, bool>(this._guiController.HandleStaminaPotion);
-      this._playerController.EventDisableBuffIcons += new Action(this._guiController.DisableBuffIconRender);
-      this._playerController.EventCancelPotionMenuDown += new Action(this._guiController.CancelPotionMenuDrop);
-      this._playerController.EventActiveHealthPotion += new Action<bool>(this._guiController.HealthPotionActive);
-      this._playerController.EventActiveAttackPowerPotion += new Action<bool>(this._guiController.AttackPowerPotionActive);
-      this._playerController.EventActiveStaminaPotion += new Action<bool>(this._guiController.StaminaPotionActive);
-      this._playerController.EventBuffStaminaBar += new Action<bool>(this._guiController.BuffStaminaBar);
-      EventStartCombat += new Action(FlurryManager.Instance.StartCombat);
-      EventOnCombatEnd += new Action<bool, bool, bool>(FlurryManager.Instance.EndCombat);
-      this._pauseOverlay.EventRestart += new Action(this.OnRestartFromPause);
+      this._playerController.EventStaminaChangedHandler += this._guiController.StaminaChangedHandler;
+      this._playerController.EventSpecialAttackPointsChangedHandler += this._guiController.SpecialAttackChangedHandler;
+      this._playerController.EventEnableButtons += this._guiController.Enable;
+      this._playerController.EventEnableDodge += this._guiController.EnableDodge;
+      this._playerController.EventEnableBlock += this._guiController.EnableBlock;
+      this._playerController.EventEnableSpecialAttack += this._guiController.EnableSpecialAttack;
+      this._playerController.EventEnableMenuPotion += this._guiController.EnableMenuPotion;
+      this._playerController.EventEnablePotion += this._guiController.EnablePotion;
+      this._playerController.EventSetDodgeVisible += this._guiController.SetDodgeButtonVisible;
+      this._playerController.EventSetBlockVisible += this._guiController.SetBlockButtonVisible;
+      this._playerController.EventSetSpecialAttackVisible += this._guiController.SetSpecialAttackButtonVisible;
+      this._playerController.EventSetPotionMenuVisible += this._guiController.SetMenuPotionButtonVisible;
+      this._playerController.EventSetPotionVisible += this._guiController.SetPotionButtonVisible;
+      this._playerController.EventDodgePressed += this._guiController.DodgePressed;
+      this._playerController.EventBlockPressed += this._guiController.BlockPressed;
+      this._playerController.EventBlockDamage += this._guiController.BlockDamage;
+      this._playerController.EventOutOfStamina += this._guiController.BlockStaminaOut;
+      this._playerController.EventHandlePotionMenu += this._guiController.HandlePotionMenu;
+	    this._playerController.SetMenuPotionHandled += this._guiController.SetMenuPotionHandled;
+      this._playerController.EventHandleHealthPotion += this._guiController.HandleHealthPotion;
+      this._playerController.EventHandleAttackPowerPotion += this._guiController.HandleAttackPowerPotion;
+      this._playerController.EventHandleStaminaPotion += this._guiController.HandleStaminaPotion;
+      this._playerController.EventDisableBuffIcons += this._guiController.DisableBuffIconRender;
+      this._playerController.EventCancelPotionMenuDown += this._guiController.CancelPotionMenuDrop;
+      this._playerController.EventActiveHealthPotion += this._guiController.HealthPotionActive;
+      this._playerController.EventActiveAttackPowerPotion += this._guiController.AttackPowerPotionActive;
+      this._playerController.EventActiveStaminaPotion += this._guiController.StaminaPotionActive;
+      this._playerController.EventBuffStaminaBar += this._guiController.BuffStaminaBar;
+      EventStartCombat += FlurryManager.Instance.StartCombat;
+      EventOnCombatEnd += FlurryManager.Instance.EndCombat;
+      this._pauseOverlay.EventRestart += this.OnRestartFromPause;
       // These events are forwarded as their current delegate values. Handlers must therefore be
       // assigned to EventOnGoTo* and EventOnCombatEnd before Start runs, or nothing is forwarded.
       this._pauseOverlay.EventSurrender += EventOnGoToEnemySelection;
       this._pauseOverlay.EventGoToLeagueMenu += EventOnGoToLeagueMenu;
       this._pauseOverlay.EventCombatEnd += EventOnCombatEnd;
-      this._pauseOverlay.EventUpdateInventory += new Action<ItemPotion>(this._playerController.UpdateInventory);
-      this._pauseOverlay.EventUpdatePotionImages += new Action(this.UpdatePotionImages);
+      this._pauseOverlay.EventUpdateInventory += this._playerController.UpdateInventory;
+      this._pauseOverlay.EventUpdatePotionImages += this.UpdatePotionImages;
     
       this._guiController.SetPotionBlinkTime(_potionBlinkTime);
       this._guiController.StaminaChangedHandler(this._playerConfig.Stats.Stamina, this._playerConfig.Stats.BaseStamina);
@@ -261,7 +261,7 @@ public class CombatController : MonoBehaviour
         this._guiController.EnablePotion(false, PlayerPotionSystem.PotionTypes.StaminaBuff);
 
       this._resultWindowsController = GameObject.Find("ResultWindows").GetComponent<ResultWindowsController>();
-      this._resultWindowsController.SetEventRestartBattle(new Action(this.OnRestartFromResult));
+      this._resultWindowsController.SetEventRestartBattle(this.OnRestartFromResult);
       this._resultWindowsController.SetEventGoToEnemySelection(EventOnGoToEnemySelection);
       this._resultWindowsController.SetEventGoToLeagueMenu(EventOnGoToLeagueMenu);
       this._resultWindowsController.SetEventGoToStatsMenu(EventOnGoToStatsMenu);
@@ -271,72 +271,72 @@ public class CombatController : MonoBehaviour
 
       this._hudFade = GameObject.FindGameObjectWithTag("UICamera").GetComponent<HudFade>();
 
-      this._playerController.EventSpecialAttack += new Action<int>(this._textFbController.Special);
-      this._playerController.EventOutOfStamina += new Action<bool>(this._textFbController.OutOfStamina);
+      this._playerController.EventSpecialAttack += this._textFbController.Special;
+      this._playerController.EventOutOfStamina += this._textFbController.OutOfStamina;
 
-      this._playerController.EventRegularBlockSuccessful += new Action(this._textFbController.RegularBlockSuccessful);
-      this._playerController.EventRegularBlockFailed += new Action(this._textFbController.RegularBlockFail);
-      this._playerController.EventLastAttackBlockSuccessful += new Action(this._textFbController.LastBlockSuccessful);
-      this._playerController.EventLastAttackBlockFailed += new Action(this._textFbController.LastBlockFail);
-      this._playerController.EventRegularDodgeSuccessful += new Action(this._textFbController.DodgeSuccessful);
-      this._playerController.EventRegularDodgeFailed += new Action(this._textFbController.DodgeFail);
-      this._playerController.EventLastAttackDodgeSuccessful += new Action(this._textFbController.DodgeLastSuccessful);
-      this._playerController.EventLastAttackDodgeFailed += new Action(this._textFbController.DodgeLastFail);
-      this._playerController.EventRegularParrySuccessful += new Action(this._textFbController.ParrySuccessful);
-      this._playerController.EventRegularParryFailed += new Action(this._textFbController.ParryFail);
-      this._playerController.EventLastAttackParrySuccessful += new Action(this._textFbController.ParryLastSuccessful);
-      this._playerController.EventLastAttackParryFailed += new Action(this._textFbController.ParryLastFail);
-      this._playerController.EventScratch += new Action(this._textFbController.Scratch);
-      this._playerController.EventRegularAttack += new Action<float, bool>(this._textFbController.Attack);
-      this._playerController.EventLastAttack += new Action<int, int>(this._textFbController.LastAttack);
-      this._playerController.EventAttackMissed += new Action(this._textFbController.AttackMissed);
-      this._playerController.EventAttackBlocked += new Action(this._textFbController.AttackBlocked);
-      this._playerController.EventHealthPotion += new Action(this._textFbController.HealthPotion);
-      this._playerController.EventAttackPowerPotion += new Action(this._textFbController.AttackPowerPotion);
-      this._playerController.EventStaminaPotion += new Action(this._textFbController.StaminaPotion);
-      this._playerController.EventFullHealthWarning += new Action(this._textFbController.FullHealthWarning);
-      this._playerController.EventPrepareStageEnd += new Action<float>(this.PrepareStageEnd);
+      this._playerController.EventRegularBlockSuccessful += this._textFbController.RegularBlockSuccessful;
+      this._playerController.EventRegularBlockFailed += this._textFbController.RegularBlockFail;
+      this._playerController.EventLastAttackBlockSuccessful += this._textFbController.LastBlockSuccessful;
+      this._playerController.EventLastAttackBlockFailed += this._textFbController.LastBlockFail;
+      this._playerController.EventRegularDodgeSuccessful += this._textFbController.DodgeSuccessful;
+      this._playerController.EventRegularDodgeFailed += this._textFbController.DodgeFail;
+      this._playerController.EventLastAttackDodgeSuccessful += this._textFbController.DodgeLastSuccessful;
+      this._playerController.EventLastAttackDodgeFailed += this._textFbController.DodgeLastFail;
+      this._playerController.EventRegularParrySuccessful += this._textFbController.ParrySuccessful;
+      this._playerController.EventRegularParryFailed += this._textFbController.ParryFail;
+      this._playerController.EventLastAttackParrySuccessful += this._textFbController.ParryLastSuccessful;
+      this._playerController.EventLastAttackParryFailed += this._textFbController.ParryLastFail;
+      this._playerController.EventScratch += this._textFbController.Scratch;
+      this._playerController.EventRegularAttack += this._textFbController.Attack;
+      this._playerController.EventLastAttack += this._textFbController.LastAttack;
+      this._playerController.EventAttackMissed += this._textFbController.AttackMissed;
+      this._playerController.EventAttackBlocked += this._textFbController.AttackBlocked;
+      this._playerController.EventHealthPotion += this._textFbController.HealthPotion;
+      this._playerController.EventAttackPowerPotion += this._textFbController.AttackPowerPotion;
+      this._playerController.EventStaminaPotion += this._textFbController.StaminaPotion;
+      this._playerController.EventFullHealthWarning += this._textFbController.FullHealthWarning;
+      this._playerController.EventPrepareStageEnd += this.PrepareStageEnd;
 
-      this._playerController.EventRegularAttack += new Action<float, bool>(_crowdController.PlayRegularAttackAnimation);
-      this._playerController.EventLastAttack += new Action<int, int>(_crowdController.PlayLastAttackAnimation);
-      this._playerController.EventSpecialAttack += new Action<int>(_crowdController.PlaySpecialAttackAnimation);
-      this.StopFinalCrowdChant += new Action(_crowdController.StopFinalCrowdChant);
+      this._playerController.EventRegularAttack += _crowdController.PlayRegularAttackAnimation;
+      this._playerController.EventLastAttack += _crowdController.PlayLastAttackAnimation;
+      this._playerController.EventSpecialAttack += _crowdController.PlaySpecialAttackAnimation;
+      this.StopFinalCrowdChant += _crowdController.StopFinalCrowdChant;
 
-	  this._playerController.EventLastAttackBlockSuccessful += new Action(_crowdController.PlayCrowdAnimation);
-      this._playerController.EventLastAttackDodgeSuccessful += new Action(_crowdController.PlayCrowdAnimation);
-      this._playerController.EventLastAttackParrySuccessful += new Action(_crowdController.PlayCrowdAnimation);
-      this._playerController.EventRegularParrySuccessful += new Action(_crowdController.PlayCrowdAnimation);
-      this._enemyController.EventStageChanged += new EnemyController.StageChangeHandler(_crowdController.ChangeStageAnimation);
-      this._playerController.EventVictory += new Action<PlayerVictoryStageData>(_crowdController.PlayerVictoryAnimation);
+	  this._playerController.EventLastAttackBlockSuccessful += _crowdController.PlayCrowdAnimation;
+      this._playerController.EventLastAttackDodgeSuccessful += _crowdController.PlayCrowdAnimation;
+      this._playerController.EventLastAttackParrySuccessful += _crowdController.PlayCrowdAnimation;
+      this._playerController.EventRegularParrySuccessful += _crowdController.PlayCrowdAnimation;
+      this._enemyController.EventStageChanged += _crowdController.ChangeStageAnimation;
+      this._playerController.EventVictory += _crowdController.PlayerVictoryAnimation;
       
       // Achievements
-      this._playerController.EventLastAttack += new Action<int, int>(AchievementsManager.Instance.LastAttack);
-      this._playerController.EventSpecialAttackResult += new Action<int, bool>(AchievementsManager.Instance.SpecialAttack);
+      this._playerController.EventLastAttack += AchievementsManager.Instance.LastAttack;
+      this._playerController.EventSpecialAttackResult += AchievementsManager.Instance.SpecialAttack;
       
-      this._playerController.EventVictory += new Action<PlayerVictoryStageData>(FlurryManager.Instance.PlayerVictory);
-      this._playerController.EventLost += new Action<PlayerLostStageData>(FlurryManager.Instance.PlayerLost);
-      this._playerController.EventRegularBlockSuccessful += new Action(FlurryManager.Instance.PlayerRegularBlockSuccessful);
-      this._playerController.EventRegularBlockFailed += new Action(FlurryManager.Instance.PlayerRegularBlockFailed);
-      this._playerController.EventLastAttackBlockSuccessful += new Action(FlurryManager.Instance.PlayerLastAttackBlockSuccessful);
-      this._playerController.EventLastAttackBlockFailed += new Action(FlurryManager.Instance.PlayerLastAttackBlockFailed);
-      this._playerController.EventRegularDodgeSuccessful += new Action(FlurryManager.Instance.PlayerRegularDodgeSuccessful);
-      this._playerController.EventRegularDodgeFailed += new Action(FlurryManager.Instance.PlayerRegularDodgeFailed);
-      this._playerController.EventLastAttackDodgeSuccessful += new Action(FlurryManager.Instance.PlayerLastAttackDodgeSuccessful);
-      this._playerController.EventLastAttackDodgeFailed += new Action(FlurryManager.Instance.PlayerLastAttackDodgeFailed);
-      this._playerController.EventRegularParrySuccessful += new Action(FlurryManager.Instance.PlayerRegularParrySuccessful);
-      this._playerController.EventRegularParryFailed += new Action(FlurryManager.Instance.PlayerRegularParryFailed);
-      this._playerController.EventLastAttackParrySuccessful += new Action(FlurryManager.Instance.PlayerLastAttackParrySuccessful);
-      this._playerController.EventLastAttackParryFailed += new Action(FlurryManager.Instance.PlayerLastAttackParryFailed);
-      this._playerController.EventScratch += new Action(FlurryManager.Instance.PlayerScratch);
-      this._playerController.EventRegularAttack += new Action<float, bool>(FlurryManager.Instance.PlayerRegularAttack);
-      this._playerController.EventLastAttack += new Action<int, int>(FlurryManager.Instance.PlayerLastAttack);
-      this._playerController.EventAttackMissed += new Action(FlurryManager.Instance.PlayerAttackMissed);
-      this._playerController.EventAttackBlocked += new Action(FlurryManager.Instance.PlayerAttackBlocked);
-      this._playerController.EventSpecialAttack += new Action<int>(FlurryManager.Instance.PlayerSpecialAttack);
-      this._playerController.EventReduceHitPoints += new PlayerController.ReduceHitPointsHandler(FlurryManager.Instance.PlayerReduceHitPoints);
-      this._playerController.EventHealthPotion += new Action(FlurryManager.Instance.PlayerHealthPotion);
-      this._playerController.EventAttackPowerPotion += new Action(FlurryManager.Instance.PlayerAttackPowerPotion);
-      this._playerController.EventStaminaPotion += new Action(FlurryManager.Instance.PlayerStaminaPotion);
+      this._playerController.EventVictory += FlurryManager.Instance.PlayerVictory;
+      this._playerController.EventLost += FlurryManager.Instance.PlayerLost;
+      this._playerController.EventRegularBlockSuccessful += FlurryManager.Instance.PlayerRegularBlockSuccessful;
+      this._playerController.EventRegularBlockFailed += FlurryManager.Instance.PlayerRegularBlockFailed;
+      this._playerController.EventLastAttackBlockSuccessful += FlurryManager.Instance.PlayerLastAttackBlockSuccessful;
+      this._playerController.EventLastAttackBlockFailed += FlurryManager.Instance.PlayerLastAttackBlockFailed;
+      this._playerController.EventRegularDodgeSuccessful += FlurryManager.Instance.PlayerRegularDodgeSuccessful;
+      this._playerController.EventRegularDodgeFailed += FlurryManager.Instance.PlayerRegularDodgeFailed;
+      this._playerController.EventLastAttackDodgeSuccessful += FlurryManager.Instance.PlayerLastAttackDodgeSuccessful;
+      this._playerController.EventLastAttackDodgeFailed += FlurryManager.Instance.PlayerLastAttackDodgeFailed;
+      this._playerController.EventRegularParrySuccessful += FlurryManager.Instance.PlayerRegularParrySuccessful;
+      this._playerController.EventRegularParryFailed += FlurryManager.Instance.PlayerRegularParryFailed;
+      this._playerController.EventLastAttackParrySuccessful += FlurryManager.Instance.PlayerLastAttackParrySuccessful;
+      this._playerController.EventLastAttackParryFailed += FlurryManager.Instance.PlayerLastAttackParryFailed;
+      this._playerController.EventScratch += FlurryManager.Instance.PlayerScratch;
+      this._playerController.EventRegularAttack += FlurryManager.Instance.PlayerRegularAttack;
+      this._playerController.EventLastAttack += FlurryManager.Instance.PlayerLastAttack;
+      this._playerController.EventAttackMissed += FlurryManager.Instance.PlayerAttackMissed;
+      this._playerController.EventAttackBlocked += FlurryManager.Instance.PlayerAttackBlocked;
+      this._playerController.EventSpecialAttack += FlurryManager.Instance.PlayerSpecialAttack;
+      this._playerController.EventReduceHitPoints += FlurryManager.Instance.PlayerReduceHitPoints;
+      this._playerController.EventHealthPotion += FlurryManager.Instance.PlayerHealthPotion;
+      this._playerController.EventAttackPowerPotion += FlurryManager.Instance.PlayerAttackPowerPotion;
+      this._playerController.EventStaminaPotion += FlurryManager.Instance.PlayerStaminaPotion;
 
       this._effectsController = GameObject.Find("GeneralEffectsController").GetComponent<GeneralEffectsController>();
 
@@ -464,8 +464,8 @@ public class CombatController : MonoBehaviour
       float crowdFactor = _playerController.Statistics.GetCrowdFactor(victory);
       // Every reward is the base amount times a performance factor times the decay factor,
       // truncated to int. For example, 100 XP * 1.2 * 0.5 gives 60.
-      rewardInfo.CrowdXp = (int) ((double) _combatReward.XP * (double) crowdFactor * _rewardDecayFactor.XpFactor);
-      rewardInfo.CrowdSc = (int) ((double) _combatReward.SoftCurrency * (double) crowdFactor * _rewardDecayFactor.ScFactor);
+      rewardInfo.CrowdXp = (int) ((double) _combatReward.XP * crowdFactor * _rewardDecayFactor.XpFactor);
+      rewardInfo.CrowdSc = (int) ((double) _combatReward.SoftCurrency * crowdFactor * _rewardDecayFactor.ScFactor);
 
       float crowdRange = factor - minFactor;
       // The crowd factor is mapped onto 0..1 inside its min/max range. For example, min 0.5, max
@@ -474,11 +474,11 @@ public class CombatController : MonoBehaviour
       rewardInfo.CrowdPerformanceFactor = (crowdFactor - minFactor) / crowdRange;
 
       float baseFactor = this._playerController.Statistics.GetBaseFactor(victory);
-      rewardInfo.BaseXp = (int) ((double) this._combatReward.XP * (double) baseFactor * _rewardDecayFactor.XpFactor);
-      rewardInfo.BaseSc = (int) ((double) this._combatReward.SoftCurrency * (double) baseFactor * _rewardDecayFactor.ScFactor);
+      rewardInfo.BaseXp = (int) ((double) this._combatReward.XP * baseFactor * _rewardDecayFactor.XpFactor);
+      rewardInfo.BaseSc = (int) ((double) this._combatReward.SoftCurrency * baseFactor * _rewardDecayFactor.ScFactor);
 
-      rewardInfo.BonusXp = (int) ((double) this._combatReward.XP * (double) this._playerConfig.Stats.XpBonusFactor * _rewardDecayFactor.XpFactor);
-      rewardInfo.BonusSc = (int) ((double) this._combatReward.SoftCurrency * (double) this._playerConfig.Stats.SoftCurrencyBonusFactor * _rewardDecayFactor.ScFactor);
+      rewardInfo.BonusXp = (int) ((double) this._combatReward.XP * this._playerConfig.Stats.XpBonusFactor * _rewardDecayFactor.XpFactor);
+      rewardInfo.BonusSc = (int) ((double) this._combatReward.SoftCurrency * this._playerConfig.Stats.SoftCurrencyBonusFactor * _rewardDecayFactor.ScFactor);
 
       return rewardInfo;
     }
@@ -713,7 +713,7 @@ public class CombatController : MonoBehaviour
     private IEnumerator MoveToStageCombatCamera(EnemyData.EnemyStageVariationData currentStageData)
     {
       yield return new WaitForSeconds(currentStageData.CameraAndLight.HoldCameraTime);
-      this._cameraController.MoveToTransform(currentStageData.CameraAndLight.StageCameraTo, (Interpolation) currentStageData.CameraAndLight.CamSpeed);
+      this._cameraController.MoveToTransform(currentStageData.CameraAndLight.StageCameraTo, currentStageData.CameraAndLight.CamSpeed);
     }
 
     /// <summary>
@@ -753,7 +753,7 @@ public class CombatController : MonoBehaviour
     private IEnumerator MoveToPlayerVictoryCamera(PlayerVictoryStageData victoryStageData)
     {
       yield return new WaitForSeconds(victoryStageData.HoldCameraTime);
-      this._cameraController.MoveToTransform(victoryStageData.VictoryToCamera, (Interpolation) victoryStageData.CamSpeed);
+      this._cameraController.MoveToTransform(victoryStageData.VictoryToCamera, victoryStageData.CamSpeed);
     }
 
     private IEnumerator ShowPlayerVictoryFeedback(PlayerVictoryStageData victoryStageData)
@@ -778,7 +778,7 @@ public class CombatController : MonoBehaviour
       data.CurrentSc = this._playerProfile.CurrentSoftCurrency;
       data.CurrentXp = this._playerProfile.CurrentXp;
       data.ItemReward = null;
-      data.LevelUpEvent = new Action(this.LevelUpCameraAdjust);
+      data.LevelUpEvent = this.LevelUpCameraAdjust;
 
       // Fans bonuses are always zero here, yet still summed into the totals.
       int totalXp = data.BaseXpReward + data.CrowdXpBonus + data.EquipmentXpBonus + data.FansXpBonus;
@@ -795,9 +795,9 @@ public class CombatController : MonoBehaviour
       TournamentData.CombatData.CombatStatus lastCombatStatus = this._tournament.Tiers[this._tournament.Tiers.Length - 1].Combats[0].Status;
       if (lastCombatStatus == TournamentData.CombatData.CombatStatus.FINISHED || lastCombatStatus == TournamentData.CombatData.CombatStatus.INVICTUS)
       {
-        int tournamentXp = (int) ((double) this._tournament.TournamentReward.XP * (double) this._rewardDecayFactor.XpFactor);
+        int tournamentXp = (int) ((double) this._tournament.TournamentReward.XP * this._rewardDecayFactor.XpFactor);
         this._playerProfile.AddXP(tournamentXp);
-        int tournamentSc = (int) ((double) this._tournament.TournamentReward.SoftCurrency * (double) this._rewardDecayFactor.ScFactor);
+        int tournamentSc = (int) ((double) this._tournament.TournamentReward.SoftCurrency * this._rewardDecayFactor.ScFactor);
         this._playerProfile.AddSoftCurrency(tournamentSc);
         ResultTournamentData resultTournament = new ResultTournamentData();
         resultTournament.CurrentXp = tournamentXp;
@@ -878,7 +878,7 @@ public class CombatController : MonoBehaviour
     private IEnumerator ShowPlayerLostFeedback(PlayerLostStageData lostStageData)
     {
       yield return new WaitForSeconds(lostStageData.HoldCameraTime);
-      this._cameraController.MoveToTransform(lostStageData.LostCamera, (Interpolation) lostStageData.CamSpeed);
+      this._cameraController.MoveToTransform(lostStageData.LostCamera, lostStageData.CamSpeed);
       yield return new WaitForSeconds(lostStageData.ShowLostTextFeedbackTime);
       this._guiController.CinematicsStrip(false, false);
       this._guiController.SetVisible(false);
@@ -922,7 +922,7 @@ public class CombatController : MonoBehaviour
 
     private void EnemyHitPointsChanged(float currentHitPoints, float maxHitPoints,CombatEnums.AttackType attackType)
     {
-      if ((double) currentHitPoints == (double) maxHitPoints)
+      if (currentHitPoints == maxHitPoints)
       {
         this._guiController.SetupEnemyEnergyBar(maxHitPoints);
       }

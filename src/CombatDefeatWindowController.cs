@@ -163,26 +163,26 @@ public class CombatDefeatWindowController : CombatWindowController
         _restartBattle.Text = _restartBattleTextId;
         
         // BUTTONS
-        _moreGamesButton = _defeatWindow.transform.Find( "buttonMoreGamesAnchor/buttonMoreGames" ).GetComponent<UIButton>() as UIButton;
+        _moreGamesButton = _defeatWindow.transform.Find( "buttonMoreGamesAnchor/buttonMoreGames" ).GetComponent<UIButton>();
         _moreGamesButton.AddInputDelegate( MoreGames );
         // Every button starts disabled and only EnableButtons turns them on.
         _moreGamesButton.controlIsEnabled = false;
         
-        _restartButton = _defeatWindow.transform.Find( "buttonMoreGamesAnchor/buttonRestartBattle" ).GetComponent<UIButton>() as UIButton;
+        _restartButton = _defeatWindow.transform.Find( "buttonMoreGamesAnchor/buttonRestartBattle" ).GetComponent<UIButton>();
         _restartButton.AddInputDelegate( ConfirmRestartBattle );
         _restartButton.controlIsEnabled = false;
         
-        _continueButton = _defeatWindow.transform.Find( "buttonBackAnchor/buttonBack" ).GetComponent<UIButton>() as UIButton;
+        _continueButton = _defeatWindow.transform.Find( "buttonBackAnchor/buttonBack" ).GetComponent<UIButton>();
         _continueButton.AddInputDelegate( Continue );
         _continueButton.controlIsEnabled = false;
         
-        _quitTournamentButton = _defeatWindow.transform.Find( "buttonMoreGamesAnchor/buttonQuitTournament" ).GetComponent<UIButton>() as UIButton;
+        _quitTournamentButton = _defeatWindow.transform.Find( "buttonMoreGamesAnchor/buttonQuitTournament" ).GetComponent<UIButton>();
         _quitTournamentButton.AddInputDelegate( ConfirmQuitTournament );
         _quitTournamentButton.controlIsEnabled = false;
         
         // BUY BUTTON
         _buyButtonObject = _defeatWindow.transform.Find( "TipLabel/buttonBuy" ).gameObject;
-        _buyButton = _buyButtonObject.GetComponent<UIButton>() as UIButton;
+        _buyButton = _buyButtonObject.GetComponent<UIButton>();
         // _buyButton must be found before SetupSuggestedItem, which adds the buy delegate to it.
         _buyButton.controlIsEnabled = false;
         

@@ -184,7 +184,7 @@ public class EnemySelectionController : MonoBehaviour
 	
 	public void Awake()
 	{
-		_optionsPanel.GetComponent<OptionsController>().EventOptionsClose = new System.Action(OnOptionClose);
+		_optionsPanel.GetComponent<OptionsController>().EventOptionsClose = OnOptionClose;
 
 		GGNNotification = 0;
 

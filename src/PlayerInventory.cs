@@ -28,7 +28,7 @@ public class PlayerInventory : IEnumerable<ItemInventory>
 	
 	System.Collections.IEnumerator IEnumerable.GetEnumerator()
 	{
-		return (System.Collections.IEnumerator) GetEnumerator();
+		return GetEnumerator();
 	}
 	
 	public ItemInventory this[string name]

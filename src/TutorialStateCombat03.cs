@@ -112,7 +112,7 @@ public class TutorialStateCombat03 : TutorialManager.TutorialState
                 float playerTotalHp = _owner.PlayerControllerWrapper.PlayerConfig.Stats.Hp;
                 float playerBaseHp = _owner.PlayerControllerWrapper.PlayerConfig.Stats.BaseHp;
                 float playerDifferenceHp = playerTotalHp - (playerBaseHp * _playerHpPercentage);
-                float damageAmount = playerDifferenceHp / (float)_enemyRemainingHits;
+                float damageAmount = playerDifferenceHp / _enemyRemainingHits;
                 // A zero or negative result would heal or do nothing, so at least 1 is always
                 // dealt.
                 if (damageAmount < 1.0f)
@@ -143,12 +143,12 @@ public class TutorialStateCombat03 : TutorialManager.TutorialState
         _owner.InputControllerWrapper.CanPause = false;
         // Every subscription here must have a matching removal in FinishTutorial, otherwise the
         // listeners keep firing after the state exits.
-        _owner.EnemyControllerWrapper.EventStartAttackExecution += new System.Action(EnemyStartAttackExecution);
-        _owner.EnemyControllerWrapper.EventIdleLoop += new System.Action(EnemyIdleLoop);
-        _owner.PlayerControllerWrapper.EventReduceHitPoints += new PlayerController.ReduceHitPointsHandler(PlayerReceiveDamage);
-        _owner.GuiControllerWrapper.EventPotionMenuShow += new System.Action(GuiPotionMenuShow);
-        _owner.GuiControllerWrapper.EventPotionMenuHide += new System.Action(GuiPotionMenuHide);
-        _owner.PlayerControllerWrapper.EventHealthPotion += new System.Action(PlayerHealthPotion);
+        _owner.EnemyControllerWrapper.EventStartAttackExecution += EnemyStartAttackExecution;
+        _owner.EnemyControllerWrapper.EventIdleLoop += EnemyIdleLoop;
+        _owner.PlayerControllerWrapper.EventReduceHitPoints += PlayerReceiveDamage;
+        _owner.GuiControllerWrapper.EventPotionMenuShow += GuiPotionMenuShow;
+        _owner.GuiControllerWrapper.EventPotionMenuHide += GuiPotionMenuHide;
+        _owner.PlayerControllerWrapper.EventHealthPotion += PlayerHealthPotion;
         // The tap is ignored for this long, so a touch that is still held from before does not
         // dismiss the screen at once.
         _tapToContinueTimer = _combatIntroductionTapIgnoreTime;
@@ -173,12 +173,12 @@ public class TutorialStateCombat03 : TutorialManager.TutorialState
         _waitTapAfterTutorialEnd = false;
         // Removing a freshly created delegate works because delegate equality compares the target
         // and the method.
-        _owner.EnemyControllerWrapper.EventStartAttackExecution -= new System.Action(EnemyStartAttackExecution);
-        _owner.EnemyControllerWrapper.EventIdleLoop -= new System.Action(EnemyIdleLoop);
-        _owner.PlayerControllerWrapper.EventReduceHitPoints -= new PlayerController.ReduceHitPointsHandler(PlayerReceiveDamage);
-        _owner.GuiControllerWrapper.EventPotionMenuShow -= new System.Action(GuiPotionMenuShow);
-        _owner.GuiControllerWrapper.EventPotionMenuHide -= new System.Action(GuiPotionMenuHide);
-        _owner.PlayerControllerWrapper.EventHealthPotion -= new System.Action(PlayerHealthPotion);
+        _owner.EnemyControllerWrapper.EventStartAttackExecution -= EnemyStartAttackExecution;
+        _owner.EnemyControllerWrapper.EventIdleLoop -= EnemyIdleLoop;
+        _owner.PlayerControllerWrapper.EventReduceHitPoints -= PlayerReceiveDamage;
+        _owner.GuiControllerWrapper.EventPotionMenuShow -= GuiPotionMenuShow;
+        _owner.GuiControllerWrapper.EventPotionMenuHide -= GuiPotionMenuHide;
+        _owner.PlayerControllerWrapper.EventHealthPotion -= PlayerHealthPotion;
         if (_currentTutorialScreen != null)
         {
             GameObject.Destroy(_currentTutorialScreen);

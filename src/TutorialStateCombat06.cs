@@ -127,16 +127,16 @@ public class TutorialStateCombat06 : TutorialManager.TutorialState {
 			
 		_owner.InputControllerWrapper.CanPause = false;
 		
-		_owner.EnemyControllerWrapper.EventStartAttackExecution += new System.Action(EnemyStartAttackExecution);
+		_owner.EnemyControllerWrapper.EventStartAttackExecution += EnemyStartAttackExecution;
 		
-		_owner.PlayerControllerWrapper.EventHandleGesture += new System.Action<CombatEnums.Direction>(PlayerHandleGesture);
+		_owner.PlayerControllerWrapper.EventHandleGesture += PlayerHandleGesture;
 			
-		_owner.EnemyControllerWrapper.EventVulnerableParry += new System.Action<float>(EnemyVulnerableParry);
-		_owner.EnemyControllerWrapper.EventEnterBlockIdle += new System.Action(EnemyEnterBlockIdle);
-		_owner.EnemyControllerWrapper.EventIdleLoop += new System.Action(EnemyIdleLoop);
+		_owner.EnemyControllerWrapper.EventVulnerableParry += EnemyVulnerableParry;
+		_owner.EnemyControllerWrapper.EventEnterBlockIdle += EnemyEnterBlockIdle;
+		_owner.EnemyControllerWrapper.EventIdleLoop += EnemyIdleLoop;
 		// Every subscription here must be mirrored in FinishTutorial; removal works with a new
 		// delegate because delegates compare by target and method.
-		_owner.EnemyControllerWrapper.EventReduceHitPoints += new EnemyController.ReduceHitPointsHandler(EnemyReceiveDamage);
+		_owner.EnemyControllerWrapper.EventReduceHitPoints += EnemyReceiveDamage;
 	
 		// Taps during the first second are ignored so a tap that opened the screen does not
 		// dismiss it.
@@ -167,14 +167,14 @@ public class TutorialStateCombat06 : TutorialManager.TutorialState {
 		_waitEnemyBlockOrIdle = false;
 		_waitTapAfterEnemyBlockOrIdle = false;
 		
-		_owner.EnemyControllerWrapper.EventStartAttackExecution -= new System.Action(EnemyStartAttackExecution);
+		_owner.EnemyControllerWrapper.EventStartAttackExecution -= EnemyStartAttackExecution;
 		
-		_owner.PlayerControllerWrapper.EventHandleGesture -= new System.Action<CombatEnums.Direction>(PlayerHandleGesture);
+		_owner.PlayerControllerWrapper.EventHandleGesture -= PlayerHandleGesture;
 		
-		_owner.EnemyControllerWrapper.EventVulnerableParry -= new System.Action<float>(EnemyVulnerableParry);
-		_owner.EnemyControllerWrapper.EventEnterBlockIdle -= new System.Action(EnemyEnterBlockIdle);
-		_owner.EnemyControllerWrapper.EventIdleLoop -= new System.Action(EnemyIdleLoop);
-		_owner.EnemyControllerWrapper.EventReduceHitPoints -= new EnemyController.ReduceHitPointsHandler(EnemyReceiveDamage);
+		_owner.EnemyControllerWrapper.EventVulnerableParry -= EnemyVulnerableParry;
+		_owner.EnemyControllerWrapper.EventEnterBlockIdle -= EnemyEnterBlockIdle;
+		_owner.EnemyControllerWrapper.EventIdleLoop -= EnemyIdleLoop;
+		_owner.EnemyControllerWrapper.EventReduceHitPoints -= EnemyReceiveDamage;
 		
 		_tapToContinueTimer = 0.0f;
 		_beforePlayerAttackWaitTimer = 0.0f;

@@ -32,7 +32,7 @@ public class TutorialStateStore01 : TutorialManager.TutorialState {
 		_owner.EnemySelectionControllerWrapper.DisableAllButtonsExceptStore();
 		// Subscribes the Process method directly, so _waitOpenStore is not checked; FinishTutorial
 		// unsubscribes it.
-		_owner.EnemySelectionControllerWrapper.EventGoToItemInStore += new System.Action<string>(ProcessEnemySelectionControllerGoToStore);
+		_owner.EnemySelectionControllerWrapper.EventGoToItemInStore += ProcessEnemySelectionControllerGoToStore;
 		
 		_currentTutorialScreen = GameObject.Instantiate(_owner.TutorialData.Store[0]);
 		
@@ -41,7 +41,7 @@ public class TutorialStateStore01 : TutorialManager.TutorialState {
 	
 	public void FinishTutorial() {
 		_waitOpenStore = false;
-		_owner.EnemySelectionControllerWrapper.EventGoToItemInStore -= new System.Action<string>(ProcessEnemySelectionControllerGoToStore);
+		_owner.EnemySelectionControllerWrapper.EventGoToItemInStore -= ProcessEnemySelectionControllerGoToStore;
 		
 		if(_currentTutorialScreen != null) {
 			GameObject.Destroy(_currentTutorialScreen);

@@ -47,7 +47,7 @@ public class TutorialStateStore02 : TutorialManager.TutorialState {
 	}
 	
 	public void FinishTutorial() {
-		_owner.StoreControllerWrapper.BuyHelperWrapper.EventBuyProcessCompleted -= new System.Action<StoreData, BuyHelper.BuyResult>(StoreBuyProcessCompleted);
+		_owner.StoreControllerWrapper.BuyHelperWrapper.EventBuyProcessCompleted -= StoreBuyProcessCompleted;
 		_waitTapAfterEnterStore = false;
 		_waitItemBuy = false;
 		_waitTapAfterBuy = false;
@@ -65,7 +65,7 @@ public class TutorialStateStore02 : TutorialManager.TutorialState {
 		
 		// Waits for auto-scroll to end so the buy button is moved at its settled card position.
 		if(_tapToContinueTimer <= 0.0f && Input.anyKey && !_owner.StoreControllerWrapper.ListWrapper.AutoScrolling) {
-			_owner.StoreControllerWrapper.BuyHelperWrapper.EventBuyProcessCompleted += new System.Action<StoreData, BuyHelper.BuyResult>(StoreBuyProcessCompleted);
+			_owner.StoreControllerWrapper.BuyHelperWrapper.EventBuyProcessCompleted += StoreBuyProcessCompleted;
 			
 			// The buy button collider is shifted by -5.0 here and by +5.0 after a completed
 			// purchase; the two moves must stay paired.
