@@ -367,8 +367,8 @@ public class BuyHelper
 			}
 		}
 		
-		float maxCurrency = float.MaxValue;
-		StoreData maxDataFound = null;
+		float smallestAmount = float.MaxValue;
+		StoreData smallestPack = null;
 		foreach (var item in itemList)
 		{
 			ItemCurrency itemCurrency = (ItemCurrency)item.ItemData;
@@ -385,15 +385,15 @@ public class BuyHelper
 			
 			if (amount >= needed)
 			{
-				if (amount < maxCurrency)
+				if (amount < smallestAmount)
 				{
-					maxCurrency = amount;
-					maxDataFound = item;
+					smallestAmount = amount;
+					smallestPack = item;
 				}
 			}
 		}
 		
-		return maxDataFound;
+		return smallestPack;
 	}
 
 	public void BuySuccessed()

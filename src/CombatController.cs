@@ -458,8 +458,8 @@ public class CombatController : MonoBehaviour
       RewardInfo rewardInfo = new RewardInfo();
 
       float minFactor;
-      float factor;
-      _playerController.Statistics.GetMinMaxCrowdFactor(victory, out minFactor, out factor);
+      float maxFactor;
+      _playerController.Statistics.GetMinMaxCrowdFactor(victory, out minFactor, out maxFactor);
 
       float crowdFactor = _playerController.Statistics.GetCrowdFactor(victory);
       // Every reward is the base amount times a performance factor times the decay factor,
@@ -467,7 +467,7 @@ public class CombatController : MonoBehaviour
       rewardInfo.CrowdXp = (int) ((double) _combatReward.XP * crowdFactor * _rewardDecayFactor.XpFactor);
       rewardInfo.CrowdSc = (int) ((double) _combatReward.SoftCurrency * crowdFactor * _rewardDecayFactor.ScFactor);
 
-      float crowdRange = factor - minFactor;
+      float crowdRange = maxFactor - minFactor;
       // The crowd factor is mapped onto 0..1 inside its min/max range. For example, min 0.5, max
       // 1.5 and crowd 1.0 give 0.5. If min equals max the range is zero and the float division
       // yields NaN or infinity.

@@ -27,11 +27,11 @@ public class CombatVictoryWindowController : CombatWindowController
 	private GameObject _victoryWindow;
 	
 	public GameObject _resultTournamentWindowPrefab;
-	private GameObject _resultTournament;
+	private GameObject _tournamentWindow;
 	
 	//OTHER DATA
 	private ItemData _rewardedItem;
-	private ResultTournamentData _resultTournamentWindow;
+	private ResultTournamentData _resultTournamentData;
 	
 	//BUTTONS
 	private UIButton _continueButton;
@@ -96,7 +96,7 @@ public class CombatVictoryWindowController : CombatWindowController
 		
 		//DATA 
 		_disableBuyBoost = false;
-		_resultTournamentWindow = data.ResultTournament;
+		_resultTournamentData = data.ResultTournament;
 		_rewardedItem = data.ItemReward;
 		_playerProfile = data.Profile;
 		
@@ -251,8 +251,8 @@ public class CombatVictoryWindowController : CombatWindowController
 		_animateProgressBar = true;
 		
 		//INSTANTIATE CONFIG
-        _resultTournament = WindowManager.Instance.CreateWindow(_resultTournamentWindowPrefab);
-        Transform t = _resultTournament.transform;
+        _tournamentWindow = WindowManager.Instance.CreateWindow(_resultTournamentWindowPrefab);
+        Transform t = _tournamentWindow.transform;
 
 		GameObject go = null;
 
@@ -300,9 +300,9 @@ public class CombatVictoryWindowController : CombatWindowController
 		{
 			// With no prize item, the item card is hidden and the two reward cards are moved to
 			// the side nodes so they fill its place.
-			_resultTournament.transform.Find("FinalPrizeLabel/ItemPosition").gameObject.SetActiveRecursively(false);
-			_resultTournament.transform.Find("FinalPrizeLabel/CardXP").position = _resultTournament.transform.Find("FinalPrizeLabel/LeftNode").position;
-			_resultTournament.transform.Find("FinalPrizeLabel/CardSC").position = _resultTournament.transform.Find("FinalPrizeLabel/RightNode").position;
+			_tournamentWindow.transform.Find("FinalPrizeLabel/ItemPosition").gameObject.SetActiveRecursively(false);
+			_tournamentWindow.transform.Find("FinalPrizeLabel/CardXP").position = _tournamentWindow.transform.Find("FinalPrizeLabel/LeftNode").position;
+			_tournamentWindow.transform.Find("FinalPrizeLabel/CardSC").position = _tournamentWindow.transform.Find("FinalPrizeLabel/RightNode").position;
 		}
 		else
 		{
@@ -310,11 +310,11 @@ public class CombatVictoryWindowController : CombatWindowController
 		}
 		
 		//TOP BAR INFO
-        go = _resultTournament.transform.Find("iconXP/coinLabel").gameObject;
+        go = _tournamentWindow.transform.Find("iconXP/coinLabel").gameObject;
 		_txtTotalSc = go.GetComponent<SpriteText>();
 
         //CONTINUE BUTTON
-        _continueButton = _resultTournament.transform.Find("buttonBackAnchor/buttonBack").GetComponent<UIButton>();
+        _continueButton = _tournamentWindow.transform.Find("buttonBackAnchor/buttonBack").GetComponent<UIButton>();
 		_continueButton.AddInputDelegate(ContinueTournamentResult);
 		_continueButton.controlIsEnabled = false;
 		
@@ -322,7 +322,7 @@ public class CombatVictoryWindowController : CombatWindowController
 		SetupTournamentResultMessage(IsInvictus(_tournament));
 
 		//XP BAR SETUP
-		SetupXpBar(_resultTournament);
+		SetupXpBar(_tournamentWindow);
 		
         //ANIMATION PROGRESS BAR
 		StartCoroutine(AnimateXpBar(0, 2));
@@ -331,9 +331,9 @@ public class CombatVictoryWindowController : CombatWindowController
     
     private void SetupTournamentResultMessage(bool invictus)
     {
-    	GameObject go = _resultTournament.transform.Find("iconWinner/iconWinner").gameObject;
-        GameObject title = _resultTournament.transform.Find("iconWinner/iconWinner/winTitle").gameObject;
-        GameObject description = _resultTournament.transform.Find("basicText").gameObject;
+    	GameObject go = _tournamentWindow.transform.Find("iconWinner/iconWinner").gameObject;
+        GameObject title = _tournamentWindow.transform.Find("iconWinner/iconWinner/winTitle").gameObject;
+        GameObject description = _tournamentWindow.transform.Find("basicText").gameObject;
         
         //SHOW
     	if(invictus)
@@ -530,7 +530,7 @@ public class CombatVictoryWindowController : CombatWindowController
 	private void GoToResultTournament()
     {
     	HideWindow();
-    	ShowResultTournamentWindow(_resultTournamentWindow);
+    	ShowResultTournamentWindow(_resultTournamentData);
     }
 	
 }

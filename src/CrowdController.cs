@@ -31,7 +31,7 @@ public class CrowdController : MonoBehaviour
 			Cheer(_cheers);
 	}
 
-	public void PlayLastAttackAnimation(int first, int second)
+	public void PlayLastAttackAnimation(int hits, int damage)
 	{
 		Cheer(_cheers);
 	}

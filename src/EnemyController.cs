@@ -726,9 +726,9 @@ public class EnemyController : MonoBehaviour, IEnemyController
         }
     }
     
-    public void SetVorpalWeapon(bool ValueToSet, ItemWeapon.WeaponTypes type)
+    public void SetVorpalWeapon(bool vorpal, ItemWeapon.WeaponTypes type)
     {
-        _shouldLoseHead = ValueToSet;
+        _shouldLoseHead = vorpal;
         _weaponTypeOnPlayer = type;
     }
     

@@ -27,11 +27,11 @@ public class EnemySelectionCamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The parameter hides the field, so the controller passed in is reset, not this object's own.
+	/// Resets the controller passed in, not this object's own.
 	/// </summary>
-	public void Reset(CameraController _controller)
+	public void Reset(CameraController controller)
 	{
-		_controller.LocalTransform.Reset();
+		controller.LocalTransform.Reset();
 		_idleCamera.StopBehaviour();
 	}
 }

@@ -437,10 +437,10 @@ public class EnemySelectionController : MonoBehaviour
 			// The anchors are projected into screen space by the main camera, then back into world
 			// space by the UI camera. This keeps the button over the model as the idle camera
 			// moves.
-			Vector3 enemyNeckScreenPos = Camera.mainCamera.WorldToScreenPoint(_selectionAnchorLeftFoot.position);
-			Vector3 enemyFootScreenPos = Camera.mainCamera.WorldToScreenPoint(_selectionAnchorNeck.position);
-			Vector3 selectionAnchorScreenLowPoint = _uiCamera.ScreenToWorldPoint(enemyNeckScreenPos);
-			Vector3 selectionAnchorScreenHighPoint = _uiCamera.ScreenToWorldPoint(enemyFootScreenPos);
+			Vector3 enemyFootScreenPos = Camera.mainCamera.WorldToScreenPoint(_selectionAnchorLeftFoot.position);
+			Vector3 enemyNeckScreenPos = Camera.mainCamera.WorldToScreenPoint(_selectionAnchorNeck.position);
+			Vector3 selectionAnchorScreenLowPoint = _uiCamera.ScreenToWorldPoint(enemyFootScreenPos);
+			Vector3 selectionAnchorScreenHighPoint = _uiCamera.ScreenToWorldPoint(enemyNeckScreenPos);
 			
 			Vector3 newButtonCoords;
 			newButtonCoords.x = selectionAnchorScreenHighPoint.x;

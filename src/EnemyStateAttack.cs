@@ -306,14 +306,14 @@ public class EnemyStateAttack : EnemyController.EnemyState
 	// The parry clip of the strike's direction, weak or strong as the attack; the attack's own without one.
 	private AnimationClip ParryClip(CombatEnums.Direction direction)
 	{
-		EnemyFightStyleData.EnemyStateAttackData a = FightStyle.EnemyStateAttack;
+		EnemyFightStyleData.EnemyStateAttackData attackData = FightStyle.EnemyStateAttack;
 		if (direction == CombatEnums.Direction.None)
 		{
 			return CurrentAttack.GetAnimParry();
 		}
 		AnimationClip[] clips = CurrentAttack.GetAttackType() == CombatEnums.AttackType.Strong
-			? new AnimationClip[] { a.AnimParryStrongUp, a.AnimParryStrongUpRight, a.AnimParryStrongRight, a.AnimParryStrongDownRight, a.AnimParryStrongDown, a.AnimParryStrongDownLeft, a.AnimParryStrongLeft, a.AnimParryStrongUpLeft }
-			: new AnimationClip[] { a.AnimParryWeakUp, a.AnimParryWeakUpRight, a.AnimParryWeakRight, a.AnimParryWeakDownRight, a.AnimParryWeakDown, a.AnimParryWeakDownLeft, a.AnimParryWeakLeft, a.AnimParryWeakUpLeft };
+			? new AnimationClip[] { attackData.AnimParryStrongUp, attackData.AnimParryStrongUpRight, attackData.AnimParryStrongRight, attackData.AnimParryStrongDownRight, attackData.AnimParryStrongDown, attackData.AnimParryStrongDownLeft, attackData.AnimParryStrongLeft, attackData.AnimParryStrongUpLeft }
+			: new AnimationClip[] { attackData.AnimParryWeakUp, attackData.AnimParryWeakUpRight, attackData.AnimParryWeakRight, attackData.AnimParryWeakDownRight, attackData.AnimParryWeakDown, attackData.AnimParryWeakDownLeft, attackData.AnimParryWeakLeft, attackData.AnimParryWeakUpLeft };
 		return clips[(int)direction];
 	}
 

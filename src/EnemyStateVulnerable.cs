@@ -108,19 +108,19 @@ public class EnemyStateVulnerable : EnemyController.EnemyState
 	// Left, right, up or down: the side of the strike's direction, diagonals by their sideways part.
 	private AnimationClip DamageClip(CombatEnums.Direction direction, bool strong)
 	{
-		EnemyFightStyleData.EnemyStateVulnerableData v = VulnerableData;
+		EnemyFightStyleData.EnemyStateVulnerableData vulnerableData = VulnerableData;
 		switch (direction)
 		{
 			case CombatEnums.Direction.Up:
-				return strong ? v.AnimDamageStrongUp : v.AnimDamageWeakUp;
+				return strong ? vulnerableData.AnimDamageStrongUp : vulnerableData.AnimDamageWeakUp;
 			case CombatEnums.Direction.Down:
-				return strong ? v.AnimDamageStrongDown : v.AnimDamageWeakDown;
+				return strong ? vulnerableData.AnimDamageStrongDown : vulnerableData.AnimDamageWeakDown;
 			case CombatEnums.Direction.UpLeft:
 			case CombatEnums.Direction.Left:
 			case CombatEnums.Direction.DownLeft:
-				return strong ? v.AnimDamageStrongLeft : v.AnimDamageWeakLeft;
+				return strong ? vulnerableData.AnimDamageStrongLeft : vulnerableData.AnimDamageWeakLeft;
 			default:
-				return strong ? v.AnimDamageStrongRight : v.AnimDamageWeakRight;
+				return strong ? vulnerableData.AnimDamageStrongRight : vulnerableData.AnimDamageWeakRight;
 		}
 	}
 

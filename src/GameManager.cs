@@ -492,8 +492,8 @@ public class GameManager : MonoBehaviour
 	                    GameObject sel = GameObject.Find("EnemySelectionController");
 	                    if (sel != null)
 	                    {
-	                        var item = sel.GetComponent<EnemySelectionController>();
-	                        var panel = item._optionsPanel;
+	                        var enemySelection = sel.GetComponent<EnemySelectionController>();
+	                        var panel = enemySelection._optionsPanel;
 	                        
 	                        if (panel.active)
 	                        {
@@ -967,9 +967,9 @@ public class GameManager : MonoBehaviour
 
     protected void Save(SaveObject saveObject, SaveDocument document)
     {
-        SaveObject so = new SaveObject();
-        _playerProfile.Save(so, document);
-        saveObject[SAVE_TAG_PLAYER_PROFILE] = so;
+        SaveObject profile = new SaveObject();
+        _playerProfile.Save(profile, document);
+        saveObject[SAVE_TAG_PLAYER_PROFILE] = profile;
 
         SaveObject tournament = new SaveObject();
         _leagueManager.Save(tournament, document);

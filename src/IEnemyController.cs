@@ -15,7 +15,7 @@ public interface IEnemyController
     /// <summary>
     /// Toggles the vorpal state for a given weapon type.
     /// </summary>
-    void SetVorpalWeapon(bool valueToSet, ItemWeapon.WeaponTypes type);
+    void SetVorpalWeapon(bool vorpal, ItemWeapon.WeaponTypes type);
     int TotalStageVariations();
 
     bool IsEnemyLastAttack();

@@ -709,7 +709,7 @@ public class ItemCardController : MonoBehaviour
 		
 		ItemStatsModifier iStatsModifierItem = (ItemStatsModifier)this._storeItemData.ItemData;
 		
-		bool ret    = false;
+		bool hasStat = false;
 		string val  = string.Empty;
 		
 		// attack
@@ -717,7 +717,7 @@ public class ItemCardController : MonoBehaviour
 		{
 			this._lblStat.Text = this._statAttack;
 			val                = iStatsModifierItem.Attack.ToString();
-			ret                = true;
+			hasStat            = true;
 		}
 		
 		// jump/stamina
@@ -725,7 +725,7 @@ public class ItemCardController : MonoBehaviour
 		{
 			this._lblStat.Text = this._statStamina;
 			val                = iStatsModifierItem.Stamina.ToString();
-			ret                = true;
+			hasStat            = true;
 		}
 		
 		// hitpoints
@@ -733,7 +733,7 @@ public class ItemCardController : MonoBehaviour
 		{
 			this._lblStat.Text = this._statHp;
 			val                = iStatsModifierItem.HitPoints.ToString();
-			ret                = true;
+			hasStat            = true;
 		}
 		
 		// leveling/skillPoints
@@ -741,17 +741,17 @@ public class ItemCardController : MonoBehaviour
 		{
 			this._lblStat.Text = this._statSkill;
 			val                = iStatsModifierItem.SkillPoints.ToString();
-			ret                = true;
+			hasStat            = true;
 		}
 		
-		if( ret )
+		if( hasStat )
 		{
 			this._lblStatValue.Color = this._statUpColor;
 			this._lblStatValue.Text  = val;
 			
-			this._lblStat.renderer.enabled      = ret;
-			this._lblStatValue.renderer.enabled = ret;
-			this._statUp.renderer.enabled       = ret;
+			this._lblStat.renderer.enabled      = hasStat;
+			this._lblStatValue.renderer.enabled = hasStat;
+			this._statUp.renderer.enabled       = hasStat;
 		}
 	}
 	
@@ -853,11 +853,11 @@ public class ItemCardController : MonoBehaviour
 	}
 	
 	//-------------------------------------------------------------------------
-	private void PromotionBadge( ref GameObject promoBadge, GameObject storeDataPromoBadge0, ref Transform anchor )
+	private void PromotionBadge( ref GameObject promoBadge, GameObject storeDataPromoBadge, ref Transform anchor )
 	{
-		if( storeDataPromoBadge0 != null )
+		if( storeDataPromoBadge != null )
 		{
-			promoBadge = GameObject.Instantiate( storeDataPromoBadge0 ) as GameObject;
+			promoBadge = GameObject.Instantiate( storeDataPromoBadge ) as GameObject;
 			promoBadge.transform.parent = anchor;
 			
 			promoBadge.transform.localScale    = Vector3.one;

@@ -15,14 +15,14 @@ public class ItemDatabase : IEnumerable<ItemData>
 		_database = new Dictionary<string, ItemData>();
 		_storeDatabase = new StoreDatabase();
 
-		foreach (ItemDataList itemPaths in itemDataLists)
+		foreach (ItemDataList itemDataList in itemDataLists)
 		{
-			foreach (ItemData itemData in itemPaths.Items)
+			foreach (ItemData itemData in itemDataList.Items)
 			{
 				// A null slot in a list is skipped and logs only the list name.
 				if (itemData == null)
 				{
-					Debug.Log(itemPaths.name);
+					Debug.Log(itemDataList.name);
 					continue;
 				}
 
@@ -45,7 +45,7 @@ public class ItemDatabase : IEnumerable<ItemData>
 				{
 					// An item listed in several lists ends up with the colour of the last one
 					// processed.
-					itemData.StoreData[i].CategoryColor = itemPaths.CategoryColor;
+					itemData.StoreData[i].CategoryColor = itemDataList.CategoryColor;
 					itemData.StoreData[i].ItemData = itemData;
 
 					_storeDatabase.Add(itemData.StoreData[i]);
@@ -62,13 +62,13 @@ public class ItemDatabase : IEnumerable<ItemData>
 	/// <summary>
 	/// Unknown ids give null rather than throwing; a null id still throws from the dictionary.
 	/// </summary>
-	public ItemData this[string name]
+	public ItemData this[string id]
 	{
 		get
 		{
 			ItemData item;
 
-			if (_database.TryGetValue(name, out item))
+			if (_database.TryGetValue(id, out item))
 			{
 				return item;
 			}

@@ -41,10 +41,10 @@ public static class ItemSugestionController
         // Get the best item owned by the player
         foreach (ItemInventory data in ownedItens)
         {
-            ItemEquippable itemEquippableStore = data.ItemData as ItemEquippable;
-            if ((bestItemOwnedByPalyer == null) || (itemEquippableStore.GetScore() >= bestItemOwnedByPalyer.GetScore()))
+            ItemEquippable itemEquippableOwned = data.ItemData as ItemEquippable;
+            if ((bestItemOwnedByPalyer == null) || (itemEquippableOwned.GetScore() >= bestItemOwnedByPalyer.GetScore()))
             {
-                bestItemOwnedByPalyer = itemEquippableStore;
+                bestItemOwnedByPalyer = itemEquippableOwned;
             }
         }
 
@@ -76,8 +76,8 @@ public static class ItemSugestionController
 
         foreach (ItemInventory data in ownedItens)
         {
-            ItemEquippable itemEquippableStore = data.ItemData as ItemEquippable;
-            if (itemEquippableStore && ItemEquippable.GetEquipType(itemEquippableStore) == type)
+            ItemEquippable itemEquippableOwned = data.ItemData as ItemEquippable;
+            if (itemEquippableOwned && ItemEquippable.GetEquipType(itemEquippableOwned) == type)
             {
                 candidates.Add(data);
             }

@@ -83,8 +83,8 @@ public class SpecialAttackButtonController : MonoBehaviour
     {
         if (enabled)
         {
-            PackedSprite barLevel = _barLevels[_barLevel].GetComponent<PackedSprite>();
-            barLevel.PlayAnim("enable");
+            PackedSprite barLevelSprite = _barLevels[_barLevel].GetComponent<PackedSprite>();
+            barLevelSprite.PlayAnim("enable");
 
             Color newColor = _progressBar.color;
             newColor.a = 1f;
@@ -95,8 +95,8 @@ public class SpecialAttackButtonController : MonoBehaviour
         }
         else
         {
-            PackedSprite barLevel = _barLevels[_barLevel].GetComponent<PackedSprite>();
-            barLevel.PlayAnim("disable");
+            PackedSprite barLevelSprite = _barLevels[_barLevel].GetComponent<PackedSprite>();
+            barLevelSprite.PlayAnim("disable");
 
             Color newColor = _progressBar.color;
             // Disabled state is shown by half alpha on both the bar and the number.

@@ -183,9 +183,9 @@ public class StoreController : MonoBehaviour
 			// at 4 gives 7.
 			if (_playerProfile.IsEquipped(item.ItemData))
 			{
-				foreach (var categories in _storeCategoryDataList.Categories)
+				foreach (var category in _storeCategoryDataList.Categories)
 				{
-					if (categories.CategoryId == item.Category && categories.IsAlignedByEquipped)
+					if (category.CategoryId == item.Category && category.IsAlignedByEquipped)
 					{
 						_categoryIndexes[currCat] = index;
 						break;

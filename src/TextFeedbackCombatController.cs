@@ -75,9 +75,9 @@ public class TextFeedbackCombatController : MonoBehaviour
 			Show(_criticalAttackTextId);
 	}
 
-	public void LastAttack(int first, int second)
+	public void LastAttack(int hits, int damage)
 	{
-		ShowFormatted(_lastAttackTextId, first, second);
+		ShowFormatted(_lastAttackTextId, hits, damage);
 	}
 
 	public void Enable(bool enable)
