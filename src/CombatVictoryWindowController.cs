@@ -220,8 +220,8 @@ public class CombatVictoryWindowController : CombatWindowController
 		_continueButton.controlIsEnabled = false;
 
 		//ANIMATION PROGRESS BAR
-		StartCoroutine(AnimateSoftCurrency(0, 4));
-		StartCoroutine(AnimateXpBar(0, 4));
+		StartCoroutine(AnimateSoftCurrency(0, REWARD_SLOTS));
+		StartCoroutine(AnimateXpBar(0, REWARD_SLOTS));
     }
     
     private void SetupCrowdMessage(float performance)
@@ -494,7 +494,7 @@ public class CombatVictoryWindowController : CombatWindowController
 			_ready = true;
 			_animateProgressBar = true;
 			//SC ANIMATION FINISHED  AND REWARD UPDATE
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < REWARD_SLOTS; i++)
 			{
 				// Resetting these flags lets the count-up run again for every row after a
 				// purchase.
@@ -522,8 +522,8 @@ public class CombatVictoryWindowController : CombatWindowController
 			}
 			
 			//ANIMATE
-			StartCoroutine(AnimateSoftCurrency(0, 4));
-			StartCoroutine(AnimateXpBar(0, 4));			
+			StartCoroutine(AnimateSoftCurrency(0, REWARD_SLOTS));
+			StartCoroutine(AnimateXpBar(0, REWARD_SLOTS));			
 		}
 	}
     

@@ -18,7 +18,7 @@ public class ItemCardController : MonoBehaviour
 	/// zero, a buy tap raises EventNotEnoughCurrency instead of EventBuy.
 	/// </summary>
 	private int                 _currencyDelta       = 0;
-	private CurrencyType        _currencyTypeNeeded  = 0;
+	private CurrencyType        _currencyTypeNeeded  = CurrencyType.SoftCurrency;
 	
 	[TextId]
 	public string               _statHp;

@@ -59,15 +59,15 @@ public class PlayerEffectsController : MonoBehaviour, IPlayerEffectsController {
 
 		// Positions are sampled once here, so moving the spawn objects later has no effect.
 		_spawnPosition					= new Vector3[8];
-		_spawnPosition[0]				= _spawnPositionUp.transform.position;
-		_spawnPosition[4]				= _spawnPositionDown.transform.position;
-		_spawnPosition[2]				= _spawnPositionRight.transform.position;
-		_spawnPosition[6]				= _spawnPositionLeft.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.Up]	= _spawnPositionUp.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.Down]	= _spawnPositionDown.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.Right]	= _spawnPositionRight.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.Left]	= _spawnPositionLeft.transform.position;
 
-		_spawnPosition[1]				= _spawnPositionUpRight.transform.position;
-		_spawnPosition[7]				= _spawnPositionUpLeft.transform.position;
-		_spawnPosition[3]				= _spawnPositionDownRight.transform.position;
-		_spawnPosition[5]				= _spawnPositionDownLeft.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.UpRight]	= _spawnPositionUpRight.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.UpLeft]	= _spawnPositionUpLeft.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.DownRight]	= _spawnPositionDownRight.transform.position;
+		_spawnPosition[(int)CombatEnums.Direction.DownLeft]	= _spawnPositionDownLeft.transform.position;
 
 		for(int i=0; i<MAX_SCRATCH_EFFECTS; i++){
 			_scratchEffectsPool[i]			= new GenericEffect(_scratchAnimationTime, _scratchEffect);

@@ -40,7 +40,7 @@ public class PotionEffectsController : MonoBehaviour {
 		instance.transform.parent		= spawnerPosition;
 		instance.transform.localPosition= Vector3.zero;
 		// Tilts the effect 90 degrees about its local X axis after parenting.
-		instance.transform.Rotate(new Vector3(1.0f,0.0f,0.0f),90);
+		instance.transform.Rotate(Vector3.right,90);
 
 	}	
 }
