@@ -44,7 +44,7 @@ public class ModelSpawner : MonoBehaviour
 	public void InitEnemy(EnemyData.EnemyVisualData visualData)
 	{
 		_modelInstance = Spawn(visualData.EnemyBody, transform, visualData.BodyScale);
-		// Blank stand-in models come without an Animation.
+		// A model that comes without an Animation gets one.
 		Animation animation = _modelInstance.GetComponent<Animation>();
 		if (animation == null)
 		{
@@ -122,7 +122,7 @@ public class ModelSpawner : MonoBehaviour
 		return null;
 	}
 
-	// Blank stand-in models have no bones; their parts then hang on the body itself.
+	// A model without the named bone gets its part hung on the body itself.
 	private Transform BoneOrRoot(string nodeName)
 	{
 		GameObject node = GetNode(nodeName);
