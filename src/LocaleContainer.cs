@@ -23,11 +23,11 @@ public class LocaleContainer : MonoBehaviour
 
 		if (_locales.Length > 0)
 		{
-			foreach (LocaleContainer.Locale l in _locales)
+			foreach (LocaleContainer.Locale locale in _locales)
 			{
-				if (l.Lang.ToUpper() == lang)
+				if (locale.Lang.ToUpper() == lang)
 				{
-					dataBase = l.LangDatabase;
+					dataBase = locale.LangDatabase;
 					break;
 				}
 			}

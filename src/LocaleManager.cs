@@ -60,13 +60,13 @@ public static class LocaleManager
 	
 	static void LoadAditionalFile(string file)
 	{
-		IDictionaryLanguageParser _dictionaryParser = DictionaryParserCreator.Create(file);
+		IDictionaryLanguageParser dictionaryParser = DictionaryParserCreator.Create(file);
 		
-		if (_dictionaryParser != null)
+		if (dictionaryParser != null)
 		{
 			if (_textTable == null)
 				_textTable = new Dictionary<string,string>();
-			List<LocaleTextEntry> list = _dictionaryParser.Parse(file);
+			List<LocaleTextEntry> list = dictionaryParser.Parse(file);
 			
 			foreach (LocaleTextEntry e in list)
 			{
